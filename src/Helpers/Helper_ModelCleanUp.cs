@@ -1,0 +1,4 @@
+namespace SelreTo.Types
+{
+	internal enum EventType { None, DocumentChanged, Material, Layer, DimStyle, InstanceDefinition, WorksessionModelAdded }
+}

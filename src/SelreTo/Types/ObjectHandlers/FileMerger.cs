@@ -1,0 +1,79 @@
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.DocObjects;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SelreTo.Utilities;
+
+namespace SelreTo.Types.ObjectHandlers
+{
+    class FileMerger : ObjectCourier
+    {
+        private readonly IEnumerable<string> sourceFilePaths;
+        private readonly string destinationPath;
+
+        public FileMerger(IEnumerable<string> filepaths, string destinationFilePath, BakeSettings settings)
+        {
+            sourceFilePaths = filepaths;
+            destinationPath = destinationFilePath;
+            BakeSettings = settings;
+        }
+
+        internal bool MergeFiles(bool networkSave = false, int version = 0)
+        {
+            foreach (var sourceFilePath in sourceFilePaths)
+            {
+                if (!Files.FilePathIsValidRhinoReference(sourceFilePath))
+                    throw new FileNotFoundException($"File '{sourceFilePath}' is not a valid path to a Rhino model", sourceFilePath);
+            }
+
+            if (!Files.FilePathIsValidToWriteRhinoFile(destinationPath, false)) throw new AccessViolationException("File cannot be written to. Either it is locked, or is not a valid Rhino filepath.");
+
+            var selreToModel = RhinoDoc.CreateHeadless(null);
+
+            foreach (var sourceFilePath in sourceFilePaths)
+            {
+                using (RhinoDoc sourceDoc = RhinoDoc.CreateHeadless(sourceFilePath))
+                {
+                    ReInit();
+
+                    foreach (Layer sourceLayer in sourceDoc.Layers)
+                    {
+                        FindOrAddLayerToRhino(sourceLayer, sourceDoc, selreToModel, false);
+                    }
+
+                    foreach (InstanceDefinition sourceInstanceDef in sourceDoc.InstanceDefinitions)
+                    {
+                        FindOrAddInstanceDefinition(sourceInstanceDef, sourceDoc, selreToModel, BakeSettings.DuplicateBlockNameMethod);
+                    }
+
+                    foreach (var dimStyle in sourceDoc.DimStyles)
+                    {
+                        FindOrAddDimStyle(dimStyle.Id, sourceDoc, selreToModel, BakeSettings.DuplicateDimStyle);
+                    }
+
+                    foreach (var rhObj in sourceDoc.Objects)
+                    {
+                        AddRhinoObjectToFile(rhObj, sourceDoc, selreToModel);
+                    }
+                }
+
+
+            }
+
+            bool success = false;
+
+            if (version == 0)
+                version = selreToModel.ReadFileVersion();
+
+            success = networkSave ? Files.NetworkSave(selreToModel, destinationPath, version) : selreToModel.SaveAs(destinationPath, version);
+
+            return success;
+        }
+
+
+    }
+
+}

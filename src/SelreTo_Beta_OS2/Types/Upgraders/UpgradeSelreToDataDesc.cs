@@ -1,0 +1,22 @@
+using System;
+
+namespace SelreTo.Types.Upgraders
+{
+    /// <summary>
+    /// Upgrader from Param_SelreTo_Attributes version 5 to version 6.
+    /// </summary>
+    public class UpgradeSelreToDataDesc : SelreTo_ParamUpgrader
+    {
+
+        /// <summary>
+        /// Get the <see cref="Guid"/> of the Param that is being upgraded from. 
+        /// Should be same as ComponentGuid of extended GHParam.
+        /// </summary>
+        public override Guid UpgradeFrom => new Guid("d56d9dc8-d811-4aea-876b-171460ce6004");
+        /// <summary>
+        /// Get the <see cref="Guid"/> of the Param that is being upgraded to. 
+        /// Should be same as ComponentGuid of extended GHParam.
+        /// </summary>
+        public override Guid UpgradeTo => new Guid("5BD835D3-A4C1-4922-839B-3A9EBEB78B67");
+    }
+}
