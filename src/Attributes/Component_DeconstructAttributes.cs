@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Types;
 using SelreTo.Types.Components;
 using SelreTo.Utilities;
 using SelreTo.Types;
-using SelreTo.Templates;
 using SelreTo.Components.Params;
 using System.Drawing;
 

@@ -39,7 +39,7 @@ namespace SelreTo.Components.Attributes
 
         protected override void BeforeSolveInstance()
         {
-            if (Trees.DoParamTreesMatchPathsAndCounts(Params.Input[1], Params.Input[2])) return;
+            if (Utilities.Trees.DoParamTreesMatchPathsAndCounts(Params.Input[1], Params.Input[2])) return;
             if (Params.Input[1].VolatileData.PathCount != 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Lists of Keys and Values should be the same length.");

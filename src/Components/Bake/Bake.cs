@@ -93,7 +93,7 @@ namespace SelreTo.Components.Bake
             }
             else
             {
-                _inputsAreProper = Trees.DoParamTreesMatchPathsAndCounts(Params.Input[0], Params.Input[1]);
+                _inputsAreProper = Utilities.Trees.DoParamTreesMatchPathsAndCounts(Params.Input[0], Params.Input[1]);
                 if (!_inputsAreProper) AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Geometry and Attributes tree must match exactly.");
             }
 

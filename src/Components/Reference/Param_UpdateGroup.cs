@@ -1,4 +1,5 @@
 using SelreTo.Types.Components;
+using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 using System;

@@ -44,7 +44,7 @@ namespace SelreTo.Components.Trees
 
 
             var outputTreePrimary = primaryTree.ShallowDuplicate();
-            outputTreePrimary.Graft(GH_GraftMode.Flatten);
+            outputTreePrimary.Graft(GH_GraftMode.GraftAll);
             DA.SetDataTree(0, outputTreePrimary);
 
             for (int i = 1; i < Params.Input.Count; i++)

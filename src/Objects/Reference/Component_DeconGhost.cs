@@ -5,6 +5,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using SelreTo.Utilities;
 using SelreTo.Properties;
+using SelreTo.Types;
 using SelreTo.Types.Components;
 using Rhino.Display;
 using Rhino;

@@ -6,6 +6,7 @@ using Grasshopper.Kernel.Types;
 using SelreTo.Interaction;
 using SelreTo.Utilities;
 using SelreTo.Properties;
+using SelreTo.Types;
 using SelreTo.Types.Components;
 using Rhino.Display;
 using Rhino;

@@ -41,7 +41,7 @@ namespace SelreTo.Components.Reference
             var retrieved = Utilities.Reference.WithFilter(
                 _rhinoDoc, 
                 FilterSettings, 
-                Filter.FilterType.Names, 
+                Utilities.Filter.FilterType.Names, 
                 objectName, 
                 CaseSensitive, 
                 UseGhostGeometry);

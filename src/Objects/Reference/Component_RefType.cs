@@ -47,7 +47,7 @@ namespace SelreTo.Components.Reference
             var retrieved = Utilities.Reference.WithFilter(
                 _rhinoDoc, 
                 FilterSettings, 
-                Filter.FilterType.Type, 
+                Utilities.Filter.FilterType.Type, 
                 type, 
                 CaseSensitive, 
                 UseGhostGeometry );

@@ -62,7 +62,7 @@ namespace SelreTo.Components.Reference
 
             objects = Utilities.Reference.GetObjectsAsGeoGoo(_rhinoDoc, FilterSettings, UseGhostGeometry);
 
-            objects = Filter.ByKeyValue(objects, keys, vals, out _, CaseSensitive, false);
+            objects = Utilities.Filter.ByKeyValue(objects, keys, vals, out _, CaseSensitive, false);
 
             DA.SetDataList(0, objects);
         }

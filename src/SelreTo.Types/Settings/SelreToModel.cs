@@ -18,6 +18,18 @@ namespace SelreTo.Types
 {
    internal partial class SelreToModel : IGH_Goo
    {
+      internal RhinoDoc rhinoDocument;
+      internal DateTime readTime;
+      internal DateTime sourceFileModifiedDate;
+      internal ModelComponentMap<InstanceDefinition> InstanceDefinitionTable;
+      internal ModelComponentMap<Layer> LayerTable;
+      internal ModelComponentMap<ModelComponent> MaterialTable;
+      internal ModelComponentMap<DimensionStyle> DimStyleTable;
+      internal ModelComponentMap<Linetype> LineTypeTable;
+      internal ModelComponentMap<ModelComponent> altComponentMap;
+      internal Dictionary<Guid, SelreToAttributedGeometry> cachedGeoDict;
+      internal Dictionary<Guid, RenderMaterial> RenderMaterials;
+      internal Dictionary<Guid, Guid> RenderMaterialMap;
 
 
       public bool isCached { get => cachedGeoDict.Keys.Count > 0; }
@@ -105,6 +117,11 @@ namespace SelreTo.Types
 
       internal partial class ModelComponentMap<T> where T : ModelComponent
       {
+         Dictionary<Guid, SelreToModelComponent<T>> docToSelreTo;
+         Dictionary<SelreToModelComponent<T>, T> selreToToDoc;
+         Dictionary<SelreToModelComponent<T>, int> indexMap;
+         Dictionary<Guid, T> guidMap;
+         internal SelreToModelComponent<T> this[T modelComponent] => GetMatch(modelComponent);
          public List<SelreToModelComponent<T>> SelreToModelComponents { get => selreToToDoc.Keys.ToList(); }
 
          public List<string> GetNames(Rhino.DocObjects.ModelComponentType componentType)
@@ -372,6 +389,23 @@ namespace SelreTo.Types
       }
       internal void OnMaterialEvent(object sender, MaterialTableEventArgs e)
       {
+         var material = rhinoDocument.Materials.FindIndex(e.Index);
+
+         switch (e.EventType)
+         {
+            case MaterialTableEventType.Added:
+            case MaterialTableEventType.Undeleted:
+            case MaterialTableEventType.Modified:
+               MaterialTable.AddOrUpdate(material, new SelreToModelComponent<ModelComponent>(material));
+
+               if (material.IsReference) MaterialTable.ResetIndex(material);
+
+               break;
+            case MaterialTableEventType.Deleted:
+               MaterialTable.Remove(material);
+
+               break;
+         }
       }
       internal void OnRenderMaterialEvent(object sender, RenderContentEventArgs e)
       {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Eto.Forms;
 using SelreTo.Types;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
@@ -10,21 +9,15 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.FileIO;
 using Rhino.Geometry;
-using SelreTo.Types.Comparers;
 using Grasshopper.Kernel.Parameters;
 using Rhino.Input.Custom;
 using Grasshopper.Kernel.Data;
-using SelreTo.Types.Interfaces;
 using Grasshopper;
-using SelreTo.Types.Goo;
 using Grasshopper.Kernel.Special;
 using GH_IO;
 using GH_IO.Serialization;
 using SelreTo.Utilities;
-using GH_IO.Attributes;
 using Grasshopper.Kernel.Attributes;
-using Grasshopper.Kernel.Parameters.Hints;
-using SelreTo.Utilities.Conversions;
 
 namespace SelreTo.Utilities
 {
@@ -58,7 +51,7 @@ namespace SelreTo.Utilities
         /// </summary>
         /// <param name="ighGoo">SelreTo type or referencedGeometry</param>
         /// <returns>ObjectAttribute profile if found, or null if not</returns>
-        public static ObjectAttributes GetAttributes(IGH_Goo ighGoo)
+        public static ObjectAttributes GetAttributes(this IGH_Goo ighGoo)
         {
             switch (ighGoo)
             {
@@ -293,7 +286,7 @@ namespace SelreTo.Utilities
             return loadedArray[0]+".3dm";
         }
 
-        public static string RemoveFileNameFromLayer(string layerFullPath)
+        public static string RemoveFileNameFromLayer(this string layerFullPath)
         {
             if (string.IsNullOrEmpty(layerFullPath)) return null;
             string stripFileName = layerFullPath;

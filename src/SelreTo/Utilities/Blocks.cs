@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using SelreTo.Types;
 using SelreTo.Types.Blocks;
-using SelreTo.Types.Goo;
 using Grasshopper;
 using Grasshopper.Kernel.Types;
 using Rhino;

@@ -192,7 +192,7 @@ namespace SelreTo.Components.Bake
 
             if(Params.Input[2].VolatileDataCount > 0)
             {
-                if (!Trees.DoParamTreesMatchPathsAndCounts(Params.Input[1],Params.Input[2]))
+                if (!Utilities.Trees.DoParamTreesMatchPathsAndCounts(Params.Input[1],Params.Input[2]))
                 {
                     _inputsAreProper=false;
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error,"The Geometry and Attributes trees must have the same structure.");

@@ -15,7 +15,6 @@ using System.Drawing;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
-using SelreTo.Utilities.CustomException;
 using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace SelreTo.Types

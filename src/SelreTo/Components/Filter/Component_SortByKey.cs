@@ -2,7 +2,6 @@ using System;
 
 using Grasshopper.Kernel;
 
-using GH_IO.Types;
 using Grasshopper.Kernel.Data;
 
 using Grasshopper.Kernel.Parameters;

@@ -35,7 +35,7 @@ internal class FileModifier : ObjectCourier
 	public bool ModifyFile(string filePath, List<IGH_Goo> itemsToAdd, List<IGH_Goo> itemsToDelete, bool networkSave = false)
 	{
 		_currentTargetFilePath = filePath;
-		if (!Files.FilePathIsValidToWriteRhinoFile(filePath, throwError: false))
+		if (!Files.FilePathIsValidToWriteRhinoFile(filePath, createFolder: false))
 		{
 			throw new AccessViolationException("File cannot be written to. Either it is locked, or is not a valid Rhino filepath.");
 		}

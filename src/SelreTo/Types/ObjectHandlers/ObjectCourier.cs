@@ -38,7 +38,7 @@ internal abstract class ObjectCourier
 			}
 			Layer layer2 = destinationRhinoDoc.Layers.FindIndex(num);
 			layer.ParentLayerId = (layer2.ParentLayerId.Equals(Guid.Empty) ? Guid.Empty : layer2.ParentLayerId);
-			destinationRhinoDoc.Layers.Modify(layer, num, ignorePermission: true);
+			destinationRhinoDoc.Layers.Modify(layer, num, quiet: true);
 			return num;
 		}
 		string parentName = Layer.GetParentName(text);

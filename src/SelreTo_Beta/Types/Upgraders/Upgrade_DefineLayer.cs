@@ -1,5 +1,4 @@
 using SelreTo.Types.Components;
-using SelreTo.Types.Utils;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;

@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using System.Dynamic;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;
-using Grasshopper.GUI.Canvas.Interaction;
 
 
 namespace SelreTo.Types.Upgraders

@@ -48,6 +48,11 @@ namespace SelreTo.Types.Blocks
         public string Name { get; set; }
 
         /// <summary>
+        /// The index of this definition in the Rhino document, -1 if it is not there.
+        /// </summary>
+        public int Index { get; set; } = -1;
+
+        /// <summary>
         /// How to handle the geometry of this <see cref="InstanceDefinition"/> if its SourceArchive is set.
         /// </summary>
         public InstanceDefinitionUpdateType UpdateType { get; }

@@ -10,7 +10,6 @@ using SelreTo.Types.Components;
 using System.Drawing;
 using System.Windows.Forms;
 using SelreTo.Properties;
-using SelreTo.Types.Params;
 using SelreTo.Interaction;
 
 namespace SelreTo.Components.Reference

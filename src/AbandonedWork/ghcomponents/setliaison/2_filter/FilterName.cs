@@ -2,7 +2,6 @@ using SelreTo.Components.Params;
 using SelreTo.Interaction;
 using SelreTo.Types;
 using SelreTo.Types.Components;
-using SelreTo.Types.Params;
 using SelreTo.Utilities;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;

@@ -3,7 +3,6 @@ using SelreTo.Interaction;
 using SelreTo.Properties;
 using SelreTo.Types;
 using SelreTo.Types.Components;
-using SelreTo.Types.Params;
 using SelreTo.Utilities;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SelreTo.Params;
 using SelreTo.Types;
 
 using Grasshopper.Kernel.Data;

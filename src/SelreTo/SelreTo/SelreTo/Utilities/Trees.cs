@@ -2,10 +2,8 @@ using SelreTo.Types;
 
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
 using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Plugin;
 
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
@@ -98,7 +96,7 @@ namespace SelreTo.Utilities
             return outputTree;
         } 
          
-        public static GH_Structure<T> RemoveEmptyBranches<T>(GH_Structure<T> tree) where T : IGH_Goo
+        public static GH_Structure<T> RemoveEmptyBranches<T>(this GH_Structure<T> tree) where T : IGH_Goo
         {
             GH_Structure<T> outputTree = tree.ShallowDuplicate();
 
@@ -122,7 +120,7 @@ namespace SelreTo.Utilities
         /// <param name="primaryTree"></param>
         /// <param name="secondaryTree"></param>
         /// <returns></returns>
-        public static GH_Structure<T> GetMatchingBranches<T>(GH_Structure<T> primaryTree, GH_Structure<T> secondaryTree) where T : IGH_Goo
+        public static GH_Structure<T> GetMatchingBranches<T>(this GH_Structure<T> primaryTree, GH_Structure<T> secondaryTree) where T : IGH_Goo
         { 
 
             GH_Structure<T> outputTree = secondaryTree.ShallowDuplicate();

@@ -70,10 +70,10 @@ namespace SelreTo.Utilities
             if (searchBakeName.Equals("*")) rhObjs = rhinoDoc.Objects.GetObjectList(filterSettings).ToArray();
             else
             {
-                rhObjs = rhinoDoc.Objects.FindByUserString("BakeName", searchBakeName, caseSensitive, validate: false, purge: true, settings: filterSettings);
+                rhObjs = rhinoDoc.Objects.FindByUserString("BakeName", searchBakeName, caseSensitive, searchGeometry: false, searchAttributes: true, filter: filterSettings);
                 if (reverseCompatible && rhObjs.Count() == 0)
                 {
-                    rhObjs = rhinoDoc.Objects.FindByUserString("BakeName(" + searchBakeName + ")", "*", caseSensitive, validate: false, purge: true, settings: filterSettings);
+                    rhObjs = rhinoDoc.Objects.FindByUserString("BakeName(" + searchBakeName + ")", "*", caseSensitive, searchGeometry: false, searchAttributes: true, filter: filterSettings);
                 }
             }
             if (lightWeight)

@@ -51,7 +51,7 @@ namespace SelreTo.Interaction
             {
                 GH_Component selComponent = (GH_Component) component;
                 List<IGH_Param> createdParameters = CreateParams(selComponent.Params.Input, undoRecord);
-                ParameterUtilities.AlignParams(selComponent, createdParameters);
+                ParameterUtilities.AlignParams(selComponent, createdParameters, true);
 
                 createdParameters = CreateParams(selComponent.Params.Output, undoRecord, false);
                 ParameterUtilities.AlignParams(selComponent, createdParameters, false);
