@@ -77,6 +77,8 @@ namespace SelreToExample
                 Document.SolvedObjects.Clear();
                 Execute(line);
                 Document.NewSolution(false);
+                RhinoApp.RaiseIdle();
+                Document.NewSolution(false);
                 PrintSolved();
             }
             catch (Exception e)
@@ -219,7 +221,7 @@ namespace SelreToExample
             var att = obj.Attributes;
             att.ExpireLayout();
             att.PerformLayout();
-            var at = new System.Drawing.PointF(att.Bounds.Left + att.Bounds.Width / 2, att.Bounds.Bottom - 2);
+            var at = new System.Drawing.PointF(att.Bounds.Left + att.Bounds.Width / 2, att.Bounds.Bottom - 11);
             var e = new GH_CanvasMouseEvent(at, MouseButtons.Left);
             att.RespondToMouseDown(Instances.ActiveCanvas, e);
             att.RespondToMouseUp(Instances.ActiveCanvas, e);

@@ -1,4 +1,4 @@
-// Stand-in for the host (RhinoCommon): Curve and PolylineCurve; a curve is a polyline of its points with real length, closure and plane maths.
+// Stand-in for the host (RhinoCommon): Curve, PolylineCurve, LineCurve, ArcCurve; a curve is the polyline of its points, with real closure and plane maths.
 using System;
 using System.Collections.Generic;
 using System.Linq;
