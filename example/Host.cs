@@ -37,6 +37,13 @@ namespace SelreToExample
             if (LoadLog == null)
             {
                 LoadLog = new StringWriter();
+                // as Rhino does for plug-ins: a dependency is resolved from the plug-in's own folder, whatever its version
+                string folder = Path.GetDirectoryName(Path.GetFullPath(ghaPath));
+                AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+                {
+                    var file = Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
+                    return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+                };
                 var assembly = Assembly.LoadFrom(Path.GetFullPath(ghaPath));
                 foreach (var t in assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && t.IsPublic))
                 {
@@ -172,11 +179,36 @@ namespace SelreToExample
                 }
                 else
                 {
-                    var items = SplitItems(value).Select(v => (object)new GH_String(v)).ToArray();
+                    var items = SplitItems(value).Select(v => input.Type == typeof(GH_String) ? new GH_String(v) : ParseGeometry(v) ?? (object)new GH_String(v)).ToArray();
                     var setter = input.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }) ?? throw new InvalidOperationException($"{input.Name} takes no persistent data");
                     setter.Invoke(input, new object[] { items });
                 }
             }
+        }
+
+        /// <summary>The small text form of geometry that Grasshopper's own components would make:
+        /// {x,y,z} a point, line{a}{b}, polyline{a}{b}..., circle{centre}radius; null for any other text.</summary>
+        public static IGH_Goo ParseGeometry(string text)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(text.Trim(), @"^(line|polyline|circle)?((?:\{[^{}]*\})+)([-0-9.eE]*)$");
+            if (!m.Success) return null;
+            var points = new List<Rhino.Geometry.Point3d>();
+            foreach (System.Text.RegularExpressions.Match p in System.Text.RegularExpressions.Regex.Matches(m.Groups[2].Value, @"\{([^{}]*)\}"))
+            {
+                var c = p.Groups[1].Value.Split(',');
+                if (c.Length != 3 || !c.All(x => double.TryParse(x, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))) return null;
+                var v = c.Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                points.Add(new Rhino.Geometry.Point3d(v[0], v[1], v[2]));
+            }
+            bool hasRadius = double.TryParse(m.Groups[3].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double radius);
+            switch (m.Groups[1].Value)
+            {
+                case "" when points.Count == 1 && !hasRadius: return new GH_Point(points[0]);
+                case "line" when points.Count == 2: return new GH_Curve(new Rhino.Geometry.LineCurve(points[0], points[1]));
+                case "polyline" when points.Count >= 2: return new GH_Curve(new Rhino.Geometry.PolylineCurve(points));
+                case "circle" when points.Count == 1 && hasRadius: return new GH_Curve(new Rhino.Geometry.ArcCurve(new Rhino.Geometry.Circle(points[0], radius)));
+            }
+            return null;
         }
 
         /// <summary>Splits a value at the semicolons that stand outside braces (paths and points keep theirs).</summary>

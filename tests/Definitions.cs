@@ -2,6 +2,10 @@ using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
 using SelreToExample;
+using Xunit;
+
+// The host's state is process-wide (active documents, canvas), as in Rhino: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SelreTo.Tests
 {

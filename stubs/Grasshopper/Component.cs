@@ -237,7 +237,7 @@ namespace Grasshopper.Kernel
                 foreach (int i in nonTree) _branch[i] = Math.Min(b, Math.Max(0, In[i].VolatileData.PathCount - 1));
                 _outputPath = In[master].VolatileData.PathCount > 0 ? In[master].VolatileData.Paths[_branch[master]] : new GH_Path(0);
                 var itemInputs = nonTree.Where(i => In[i].Access == GH_ParamAccess.item && BranchOf(i) != null).ToList();
-                int items = itemInputs.Count == 0 ? 1 : itemInputs.Max(i => BranchOf(i).Count);
+                int items = itemInputs.Count == 0 ? 1 : Math.Max(1, itemInputs.Max(i => BranchOf(i).Count));
                 if (itemInputs.Any(i => BranchOf(i).Count == 0 && !In[i].Optional)) continue;
                 _appendIteration = items > 1;
                 for (int k = 0; k < items; k++)

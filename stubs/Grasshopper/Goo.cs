@@ -106,8 +106,9 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Stand-in helper: goo around a piece of Rhino geometry (a class).</summary>
-    public abstract class GH_RhinoGeometryGoo<T> : GH_GeometricGoo<T> where T : GeometryBase
+    public abstract class GH_RhinoGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData where T : GeometryBase
     {
+        public bool BakeGeometry(RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid) { obj_guid = m_value == null ? Guid.Empty : doc.Objects.Add(m_value, att); return obj_guid != Guid.Empty; }
         protected GH_RhinoGeometryGoo() { }
         protected GH_RhinoGeometryGoo(T geometry) : base(geometry) { }
         public override bool IsValid => m_value != null && m_value.IsValid;
@@ -130,11 +131,6 @@ namespace Grasshopper.Kernel.Types
             if (d.m_value != null) xmorph.Morph(d.m_value);
             d.ReferenceID = Guid.Empty;
             return d;
-        }
-        public override bool CastFrom(object source)
-        {
-            if (source is string text) source = GH_Convert.ParseGeometry(text);
-            return base.CastFrom(source);
         }
     }
 
@@ -171,8 +167,9 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Stand-in helper: goo around a geometric value (a struct) with its own transform.</summary>
-    public abstract class GH_ValueGeometryGoo<T> : GH_GeometricGoo<T> where T : struct
+    public abstract class GH_ValueGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData where T : struct
     {
+        public bool BakeGeometry(RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid) { var g = GH_Convert.ToGeometryBase(m_value); obj_guid = g == null ? Guid.Empty : doc.Objects.Add(g, att); return obj_guid != Guid.Empty; }
         protected GH_ValueGeometryGoo() { }
         protected GH_ValueGeometryGoo(T value) : base(value) { }
         protected abstract T Transformed(T value, Transform xform);
@@ -185,11 +182,6 @@ namespace Grasshopper.Kernel.Types
         public override IGH_GeometricGoo DuplicateGeometry() => (IGH_GeometricGoo)MemberwiseClone();
         public override IGH_GeometricGoo Transform(Transform xform) { var d = (GH_ValueGeometryGoo<T>)MemberwiseClone(); d.m_value = Transformed(m_value, xform); d.ReferenceID = Guid.Empty; return d; }
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph) => DuplicateGeometry();
-        public override bool CastFrom(object source)
-        {
-            if (source is string text) source = GH_Convert.ParseGeometry(text);
-            return base.CastFrom(source);
-        }
     }
 
     public class GH_Point : GH_ValueGeometryGoo<Point3d>
@@ -203,6 +195,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source)
         {
             if (source is IGH_Goo goo && !(source is GH_Point)) source = goo.ScriptVariable();
+            if (source is string text && GH_Convert.ParsePoint(text) is Point3d parsed) source = parsed;
             if (source is Rhino.Geometry.Point pt) source = pt.Location;
             return base.CastFrom(source);
         }
@@ -218,6 +211,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source)
         {
             if (source is IGH_Goo goo && !(source is GH_Plane)) source = goo.ScriptVariable();
+            if (source is string text && GH_Convert.ParsePoint(text) is Point3d parsed) source = parsed;
             if (source is Point3d p) source = new Plane(p, Vector3d.ZAxis);
             return base.CastFrom(source);
         }

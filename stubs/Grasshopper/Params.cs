@@ -185,9 +185,16 @@ namespace Grasshopper.Kernel
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
+            Menu_AppendPromptOne(menu);
+            Menu_AppendPromptMore(menu);
             Menu_AppendInternaliseData(menu);
             Menu_AppendManageCollection(menu);
         }
+        /// <summary>"Set one"/"Set Multiple": the prompt's answer becomes the persistent data and the solution runs again.</summary>
+        protected virtual void Menu_AppendPromptOne(ToolStripDropDown menu)
+            => Menu_AppendItem(menu, "Set one " + TypeName, (s, e) => { T v = null; if (Prompt_Singular(ref v) == GH_GetterResult.success) { SetPersistentData(v); ExpireSolution(true); } }, SourceCount == 0);
+        protected virtual void Menu_AppendPromptMore(ToolStripDropDown menu)
+            => Menu_AppendItem(menu, "Set Multiple " + (TypeName.EndsWith("y") ? TypeName.Substring(0, TypeName.Length - 1) + "ies" : TypeName + "s"), (s, e) => { var l = new List<T>(); if (Prompt_Plural(ref l) == GH_GetterResult.success) { SetPersistentData(l.ToArray()); ExpireSolution(true); } }, SourceCount == 0);
         protected virtual void Menu_AppendInternaliseData(ToolStripDropDown menu)
             => Menu_AppendItem(menu, "Internalise data", (s, e) => { SetPersistentData(m_data.AllData(false).Cast<object>().ToArray()); RemoveAllSources(); }, SourceCount > 0);
         protected virtual void Menu_AppendManageCollection(ToolStripDropDown menu) => Menu_AppendItem(menu, "Manage " + TypeName + " collection", null, false);
@@ -281,7 +288,7 @@ namespace Grasshopper.Kernel.Parameters
         public override Guid ComponentGuid => new Guid("d5967b9f-e8ee-436b-a8ad-29fdcecf32d5");
         protected override GH_Curve PreferredCast(object data)
         {
-            var geo = GH_Convert.ToGeometryBase(data is string s ? GH_Convert.ParseGeometry(s) : data);
+            var geo = GH_Convert.ToGeometryBase(data);
             return geo is Rhino.Geometry.Curve c ? new GH_Curve(c) { ReferenceID = (data as IGH_GeometricGoo)?.ReferenceID ?? Guid.Empty } : null;
         }
     }

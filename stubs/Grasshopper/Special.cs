@@ -79,7 +79,7 @@ namespace Grasshopper.Kernel
         /// <summary>Geometry or goo into geometric goo of the matching kind.</summary>
         public static IGH_GeometricGoo ToGeometricGoo(object data)
         {
-            if (data is string s) data = ParseGeometry(s);
+            if (data is string s) data = ParsePoint(s);
             switch (data)
             {
                 case IGH_GeometricGoo g: return g;
@@ -140,34 +140,14 @@ namespace Grasshopper.Kernel
             return true;
         }
 
-        /// <summary>Stand-in: the small text form of geometry: {x,y,z} a point, polyline{..}{..}.. , line{..}{..}, circle{c}r.</summary>
-        internal static object ParseGeometry(string text)
+        /// <summary>Grasshopper's text form of a point: {x,y,z}; null when the text is not one.</summary>
+        internal static Point3d? ParsePoint(string text)
         {
-            text = text.Trim();
-            int brace = text.IndexOf('{');
-            if (brace < 0) return null;
-            string kind = text.Substring(0, brace).Trim().ToLowerInvariant();
-            var pts = new List<Point3d>();
-            int i = brace;
-            while (i < text.Length && text[i] == '{')
-            {
-                int end = text.IndexOf('}', i);
-                if (end < 0) return null;
-                var c = text.Substring(i + 1, end - i - 1).Split(',');
-                if (c.Length != 3 || !c.All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _))) return null;
-                var v = c.Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-                pts.Add(new Point3d(v[0], v[1], v[2]));
-                i = end + 1;
-            }
-            string rest = text.Substring(i).Trim();
-            switch (kind)
-            {
-                case "" when pts.Count == 1 && rest.Length == 0: return pts[0];
-                case "line" when pts.Count == 2: return new LineCurve(pts[0], pts[1]);
-                case "polyline" when pts.Count >= 2: return new PolylineCurve(pts);
-                case "circle" when pts.Count == 1 && double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var r): return new ArcCurve(new Circle(pts[0], r));
-            }
-            return null;
+            var c = text.Trim().TrimStart('{').TrimEnd('}').Split(',');
+            if (!text.Trim().StartsWith("{") || c.Length != 3) return null;
+            var v = new double[3];
+            for (int i = 0; i < 3; i++) if (!double.TryParse(c[i], NumberStyles.Float, CultureInfo.InvariantCulture, out v[i])) return null;
+            return new Point3d(v[0], v[1], v[2]);
         }
 
         /// <summary>Stand-in helper: goo around geometry that has no goo type of its own here.</summary>

@@ -144,6 +144,8 @@ namespace Rhino.DocObjects
   {
     public enum MaskType { BackgroundColor = 0, MaskColor = 1 }
     public override ModelComponentType ComponentType => ModelComponentType.DimStyle;
+    /// <summary>As Rhino's: a style needs a name and a table index.</summary>
+    public override bool IsValid => base.IsValid && !string.IsNullOrEmpty(Name) && Index >= 0;
     public Guid ParentId { get; set; }
     public double TextHeight { get; set; } = 1.0;
     public int LengthResolution { get; set; } = 2;

@@ -53,12 +53,12 @@ namespace Rhino.DocObjects
 
     // user strings (keys compare case-insensitively, insertion order kept)
     int KeyIndex(string key) => m_userStrings.FindIndex(kv => string.Equals(kv.Key, key, StringComparison.OrdinalIgnoreCase));
-    /// <summary>Sets the value; a null value removes the key.</summary>
+    /// <summary>Sets the value; a null or empty value removes the key (as openNURBS does).</summary>
     public bool SetUserString(string key, string value)
     {
       if (string.IsNullOrEmpty(key)) return false;
       int i = KeyIndex(key);
-      if (value == null) { if (i >= 0) m_userStrings.RemoveAt(i); return true; }
+      if (string.IsNullOrEmpty(value)) { if (i >= 0) m_userStrings.RemoveAt(i); return true; }
       if (i >= 0) m_userStrings[i] = new KeyValuePair<string, string>(m_userStrings[i].Key, value);
       else m_userStrings.Add(new KeyValuePair<string, string>(key, value));
       return true;

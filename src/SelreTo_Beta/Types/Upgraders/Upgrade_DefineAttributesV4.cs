@@ -107,7 +107,7 @@ namespace SelreTo.Types.Upgraders
         {
             inputMapNewToOld = new Dictionary<string, string>
             {
-                { "Attributes", "Referenced Geometry or Selreto Attributes" },
+                { "Attributes", "Referenced Geometry or selreTo Attributes" },
                 { "Keys", "User Keys" },
                 { "Values", "User Values" },
                 { "Object Colour", "Color" },

@@ -20,7 +20,7 @@ namespace SelreTo.Types.Upgraders
         {
             inputMapNewToOld = new Dictionary<string, string>
             {
-                { "Full Path", "Layer Name" },
+                { "Full Path", "Name" },
                 { "Display Colour", "Color" },
                 { "Print Width", "Line Thickness" },
                 { "Print Colour", "Plot Color" },
