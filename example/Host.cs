@@ -79,6 +79,9 @@ namespace SelreToExample
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return;
             _out.WriteLine("> " + line);
+            var dialogs = new Timer { Interval = 50 };
+            dialogs.Tick += AnswerDialogs;
+            dialogs.Start();
             try
             {
                 Document.SolvedObjects.Clear();
@@ -92,6 +95,18 @@ namespace SelreToExample
             {
                 Failed = true;
                 _out.WriteLine("  FAILED: " + e.GetType().Name + ": " + e.Message);
+            }
+            finally { dialogs.Dispose(); }
+        }
+
+        /// <summary>Plays the user at a modal dialog (a message box): prints its text and answers OK.</summary>
+        private void AnswerDialogs(object sender, EventArgs e)
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                _out.WriteLine($"  dialog '{form.Text}' answered OK");
+                form.DialogResult = DialogResult.OK;
+                form.Close();
             }
         }
 
@@ -118,6 +133,8 @@ namespace SelreToExample
                 case "upgrade": Upgrade(); return;
                 case "bake": Bake(words[1]); return;
                 case "doc": PrintDoc(); return;
+                case "zoom": Zoom(Get(words[1]), words.Skip(2)); return;
+                case "wire": foreach (var arg in words.Skip(2)) SetInput(Get(words[1]), arg); return;
             }
             if (words.Count >= 3 && words[1] == "=") { Place(words[0], words.Skip(2).ToList()); return; }
             throw new InvalidOperationException("unknown command: " + cmd);
@@ -168,21 +185,24 @@ namespace SelreToExample
             obj.Attributes.Pivot = new System.Drawing.PointF(200 * Ids.Count, 0);
             Document.AddObject(obj, false);
             Ids[id] = obj;
-            foreach (var arg in words.Skip(firstArg))
+            foreach (var arg in words.Skip(firstArg)) SetInput(obj, arg);
+        }
+
+        /// <summary>INPUT=VALUE: sets the input's persistent values, or wires it (@ID / @ID.OUTPUT).</summary>
+        private void SetInput(IGH_DocumentObject obj, string arg)
+        {
+            int eq = arg.IndexOf('=');
+            var input = FindInput(obj, arg.Substring(0, eq));
+            var value = arg.Substring(eq + 1);
+            if (value.StartsWith("@"))
             {
-                int eq = arg.IndexOf('=');
-                var input = FindInput(obj, arg.Substring(0, eq));
-                var value = arg.Substring(eq + 1);
-                if (value.StartsWith("@"))
-                {
-                    foreach (var src in SplitItems(value)) input.AddSource(FindOutput(src.Substring(1)));
-                }
-                else
-                {
-                    var items = SplitItems(value).Select(v => input.Type == typeof(GH_String) ? new GH_String(v) : ParseGeometry(v) ?? (object)new GH_String(v)).ToArray();
-                    var setter = input.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }) ?? throw new InvalidOperationException($"{input.Name} takes no persistent data");
-                    setter.Invoke(input, new object[] { items });
-                }
+                foreach (var src in SplitItems(value)) input.AddSource(FindOutput(src.Substring(1)));
+            }
+            else
+            {
+                var items = SplitItems(value).Select(v => input.Type == typeof(GH_String) ? new GH_String(v) : ParseGeometry(v) ?? (object)new GH_String(v)).ToArray();
+                var setter = input.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }) ?? throw new InvalidOperationException($"{input.Name} takes no persistent data");
+                setter.Invoke(input, new object[] { items });
             }
         }
 
@@ -209,6 +229,24 @@ namespace SelreToExample
                 case "circle" when points.Count == 1 && hasRadius: return new GH_Curve(new Rhino.Geometry.ArcCurve(new Rhino.Geometry.Circle(points[0], radius)));
             }
             return null;
+        }
+
+        /// <summary>zoom ID INPUT[=VALUE]...: Grasshopper's zoomable "+" below the last input (else above the first), once for each INPUT,
+        /// then sets the input so named as ID = NAME does when a VALUE is given.</summary>
+        private void Zoom(IGH_DocumentObject obj, IEnumerable<string> args)
+        {
+            var comp = (IGH_Component)obj;
+            var variable = obj as IGH_VariableParameterComponent ?? throw new InvalidOperationException($"{obj.Name} has no zoomable inputs");
+            foreach (var arg in args)
+            {
+                int index = variable.CanInsertParameter(GH_ParameterSide.Input, comp.Params.Input.Count) ? comp.Params.Input.Count : 0;
+                if (!variable.CanInsertParameter(GH_ParameterSide.Input, index)) throw new InvalidOperationException($"{obj.Name} takes no further input");
+                comp.Params.RegisterInputParam(variable.CreateParameter(GH_ParameterSide.Input, index), index);
+                variable.VariableParameterMaintenance();
+                comp.Params.OnParametersChanged();
+                if (arg.Contains("=")) SetInput(obj, arg);
+            }
+            ((IGH_ActiveObject)obj).ExpireSolution(false);
         }
 
         /// <summary>Splits a value at the semicolons that stand outside braces (paths and points keep theirs).</summary>
@@ -322,7 +360,8 @@ namespace SelreToExample
                 var layer = a.LayerIndex >= 0 && a.LayerIndex < doc.Layers.Count ? doc.Layers[a.LayerIndex].FullPath : "?";
                 var text = a.GetUserStrings();
                 var user = string.Join(", ", text.AllKeys.Select(k => k + "=" + text[k]));
-                _out.WriteLine($"  object {o.Id} {o.ObjectType} name '{a.Name}' layer {layer} [{user}]");
+                var groups = a.GetGroupList();
+                _out.WriteLine($"  object {o.Id} {o.ObjectType} name '{a.Name}' layer {layer} [{user}]{(o.IsHidden ? " hidden" : "")}{(o.IsSelected(false) > 0 ? " selected" : "")}{(groups == null ? "" : " groups " + string.Join(",", groups))}");
             }
             foreach (var l in doc.Layers) _out.WriteLine($"  layer {l.FullPath} colour {l.Color.R},{l.Color.G},{l.Color.B}");
             foreach (var d in doc.InstanceDefinitions) _out.WriteLine($"  block {d.Name} ({d.GetObjects().Length} objects)");
@@ -331,7 +370,7 @@ namespace SelreToExample
 
         private void PrintSolved()
         {
-            foreach (var obj in Document.SolvedObjects.ToList())
+            foreach (var obj in Document.SolvedObjects.Where(o => Document.Objects.Contains(o)).ToList())
             {
                 var id = Ids.FirstOrDefault(kv => kv.Value == obj).Key ?? "?";
                 _out.WriteLine($"  [{id}] {obj.Name}{(obj is IGH_Component c && !string.IsNullOrEmpty(c.Message) ? " {" + c.Message.Replace("\n", " ") + "}" : "")}");

@@ -75,10 +75,10 @@ namespace SelreTo.Components.Files
             if (!DA.GetData(0, ref file)) return;
 
             List<IGH_Goo> objectsToAdd = new List<IGH_Goo>();
-            if (!DA.GetDataList(1, objectsToAdd)) return;
+            DA.GetDataList(1, objectsToAdd);
 
             List<IGH_Goo> objectsToDelete = new List<IGH_Goo>();
-            if (!DA.GetDataList(2, objectsToDelete)) return;
+            DA.GetDataList(2, objectsToDelete);
 
             if (!File.Exists(file))
             {

@@ -30,6 +30,7 @@ namespace Grasshopper.Kernel
             _objects.Insert(Math.Max(0, Math.Min(index, _objects.Count)), obj);
             if (obj is GH_DocumentObject d) d.m_document = this;
             obj.AddedToDocument(this);
+            obj.Attributes.PerformLayout(); // the canvas lays out what it shows
             if (obj is GH_ActiveObject a) a.ExpireDownStreamObjects();
             if (update) NewSolution(false);
             return true;

@@ -106,8 +106,11 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Stand-in helper: goo around a piece of Rhino geometry (a class).</summary>
-    public abstract class GH_RhinoGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData where T : GeometryBase
+    public abstract class GH_RhinoGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData, IGH_PreviewData where T : GeometryBase
     {
+        public BoundingBox ClippingBox => Boundingbox;
+        public void DrawViewportWires(GH_PreviewWireArgs args) { }
+        public void DrawViewportMeshes(GH_PreviewMeshArgs args) { }
         public bool BakeGeometry(RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid) { obj_guid = m_value == null ? Guid.Empty : doc.Objects.Add(m_value, att); return obj_guid != Guid.Empty; }
         protected GH_RhinoGeometryGoo() { }
         protected GH_RhinoGeometryGoo(T geometry) : base(geometry) { }
@@ -167,8 +170,11 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Stand-in helper: goo around a geometric value (a struct) with its own transform.</summary>
-    public abstract class GH_ValueGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData where T : struct
+    public abstract class GH_ValueGeometryGoo<T> : GH_GeometricGoo<T>, IGH_BakeAwareData, IGH_PreviewData where T : struct
     {
+        public BoundingBox ClippingBox => Boundingbox;
+        public void DrawViewportWires(GH_PreviewWireArgs args) { }
+        public void DrawViewportMeshes(GH_PreviewMeshArgs args) { }
         public bool BakeGeometry(RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid) { var g = GH_Convert.ToGeometryBase(m_value); obj_guid = g == null ? Guid.Empty : doc.Objects.Add(g, att); return obj_guid != Guid.Empty; }
         protected GH_ValueGeometryGoo() { }
         protected GH_ValueGeometryGoo(T value) : base(value) { }
@@ -403,7 +409,7 @@ namespace Grasshopper.Kernel.Types
         public override IGH_Goo Duplicate() => new GH_Guid(m_value);
         public override bool CastFrom(object source)
         {
-            if (source is IGH_GeometricGoo geo && geo.IsReferencedGeometry) { m_value = geo.ReferenceID; return true; }
+            if (source is IGH_GeometricGoo geo) { if (!geo.IsReferencedGeometry) return false; m_value = geo.ReferenceID; return true; }
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
             switch (source)
             {

@@ -169,7 +169,6 @@ namespace Grasshopper.Kernel
 
         public virtual bool Write(GH_IWriter writer) => true;
         public virtual bool Read(GH_IReader reader) => true;
-        public override string ToString() => $"{Name} ({NickName})";
     }
 
     public abstract class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject

@@ -93,6 +93,7 @@ namespace Grasshopper.Kernel
 
         internal override IEnumerable<GH_ActiveObject> DownstreamObjects()
         {
+            if (Attributes?.GetTopLevel?.DocObject is GH_ActiveObject owner && !ReferenceEquals(owner, this)) yield return owner;
             foreach (var r in _recipients)
             {
                 var top = r.Attributes?.GetTopLevel?.DocObject as GH_ActiveObject;
@@ -113,9 +114,10 @@ namespace Grasshopper.Kernel
         }
         public override void ComputeData() { Expired = false; }
 
-        /// <summary>Copies the data of every source, cast into T, keeping the paths.</summary>
+        /// <summary>Copies the data of every source afresh, cast into T, keeping the paths.</summary>
         protected virtual void CollectVolatileData_FromSources()
         {
+            m_data = new GH_Structure<T>();
             foreach (var source in _sources)
             {
                 var data = source.VolatileData;

@@ -86,6 +86,7 @@ namespace SelreTo.Components.Params
         {
             base.AddedToDocument(document);
             this.Hidden = true;
+            ObjectChanged += OnObjectChanged;
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Management.Instrumentation;
+using InstanceNotFoundException = System.Collections.Generic.KeyNotFoundException; // Mono has no System.Management.Instrumentation.InstanceNotFoundException
 using SelreTo.Types.Blocks;
 using Grasshopper.Kernel.Types;
 using Rhino;

@@ -86,11 +86,11 @@ namespace Rhino.DocObjects
       }
     }
 
-    /// <summary>Copies the display/plot settings (not name, id, index or parent).</summary>
+    /// <summary>Copies the name and the display/plot settings (not id, index or parent).</summary>
     public void CopyAttributesFrom(Layer otherLayer)
     {
       if (otherLayer == null) return;
-      Color = otherLayer.Color; PlotColor = otherLayer.PlotColor; PlotWeight = otherLayer.PlotWeight;
+      Name = otherLayer.Name; Color = otherLayer.Color; PlotColor = otherLayer.PlotColor; PlotWeight = otherLayer.PlotWeight;
       LinetypeIndex = otherLayer.LinetypeIndex; RenderMaterialIndex = otherLayer.RenderMaterialIndex;
       IsVisible = otherLayer.IsVisible; IsLocked = otherLayer.IsLocked;
     }
@@ -220,7 +220,7 @@ namespace Rhino.DocObjects
     public InstanceDefinitionLayerStyle LayerStyle
     {
       get => m_layerStyle;
-      set { m_layerStyle = value; m_doc?.InstanceDefinitions.Raise(Tables.InstanceDefinitionTableEventType.Modified, this); }
+      set { m_layerStyle = value; if (IsLinked) m_doc?.InstanceDefinitions.ReadLinked(this); m_doc?.InstanceDefinitions.Raise(Tables.InstanceDefinitionTableEventType.Modified, this); }
     }
     public int ObjectCount => m_objects.Count;
     public RhinoObject Object(int index) => index >= 0 && index < m_objects.Count ? m_objects[index] : null;

@@ -76,6 +76,7 @@ namespace Rhino.DocObjects
     internal void AddToGroup(int groupIndex) { if (groupIndex >= 0 && !m_groups.Contains(groupIndex)) m_groups.Add(groupIndex); }
     internal void RemoveFromAllGroups() => m_groups.Clear();
     internal IEnumerable<int> Groups => m_groups;
+    public int[] GetGroupList() => m_groups.Count == 0 ? null : m_groups.ToArray();
 
     public ObjectAttributes Duplicate()
     {
@@ -162,7 +163,7 @@ namespace Rhino.DocObjects
     /// <summary>Objects of worksession reference models; the stand-in has none.</summary>
     public bool IsReference => false;
     public ObjectType ObjectType => TypeOf(m_geometry);
-    internal bool IsHidden => m_attributes.m_hidden;
+    public bool IsHidden => m_attributes.m_hidden;
     internal bool IsLocked => m_attributes.m_locked;
     internal bool Visible => !IsHidden && (m_doc?.Layers.FindIndex(m_attributes.LayerIndex)?.IsVisible ?? true);
     public RenderMaterial RenderMaterial => m_doc?.Materials.ResolveIndex(m_attributes)?.RenderMaterial;
@@ -182,6 +183,8 @@ namespace Rhino.DocObjects
       if (!IsSelectable) return 0;
       m_selected = true; return 2;
     }
+    /// <summary>2 when selected, else 0.</summary>
+    public int IsSelected(bool checkSubObjects) => m_selected ? 2 : 0;
     public override string ToString() => $"{ObjectType} {Id}";
   }
 

@@ -320,18 +320,22 @@ namespace Rhino.DocObjects.Tables
     }
 
     /// <summary>Reads the linked file's model objects into the definition; their layers come along by full path
-    /// (under a reference layer named after the file when the layer style is Reference).</summary>
-    bool ReadLinked(InstanceDefinition d)
+    /// (under a reference layer named after the file when the layer style is Reference), the file's own block definitions
+    /// as nested reference definitions named "file.3dm : name", which its instances then use.</summary>
+    internal bool ReadLinked(InstanceDefinition d)
     {
       var src = FileIO.ModelFile.TryRead(d.SourceArchive);
       if (src == null) return false;
-      string prefix = null;
+      string file = System.IO.Path.GetFileName(d.SourceArchive), prefix = null;
       if (d.LayerStyle == InstanceDefinitionLayerStyle.Reference)
       {
-        var root = Document.Layers[Document.Layers.AddPath(System.IO.Path.GetFileName(d.SourceArchive), Color.Black)];
+        var root = Document.Layers[Document.Layers.AddPath(file, Color.Black)];
         root.m_reference = true; prefix = root.FullPath + Layer.PathSeparator;
       }
-      d.m_objects = src.Objects.Select(o =>
+      var nested = src.InstanceDefinitions.Where(n => !n.IsDeleted)
+        .Select(n => (n, FindName(file + " : " + n.Name) ?? Insert(new InstanceDefinition { Name = file + " : " + n.Name, Description = n.Description }))).ToList();
+      var ids = nested.ToDictionary(x => x.n.Id, x => x.Item2.Id);
+      RhinoObject Copy(RhinoObject o)
       {
         var a = o.Attributes.Duplicate();
         var srcLayer = src.Layers.FindIndex(a.LayerIndex);
@@ -340,8 +344,12 @@ namespace Rhino.DocObjects.Tables
           a.LayerIndex = Document.Layers.AddPath(prefix + srcLayer.FullPath, srcLayer.Color);
           if (prefix != null && a.LayerIndex >= 0) Document.Layers[a.LayerIndex].m_reference = true;
         }
-        return Document.Objects.MakeObject(o.Geometry.Duplicate(), a, true);
-      }).ToList();
+        var g = o.Geometry is InstanceReferenceGeometry r && ids.TryGetValue(r.ParentIdefId, out var id) ? new InstanceReferenceGeometry(id, r.Xform) : o.Geometry.Duplicate();
+        return Document.Objects.MakeObject(g, a, true);
+      }
+      foreach (var (n, m) in nested) { m.m_reference = true; m.m_objects = n.m_objects.Select(Copy).ToList(); }
+      foreach (var (n, m) in nested) Raise(InstanceDefinitionTableEventType.Added, m);
+      d.m_objects = src.Objects.Select(Copy).ToList();
       return true;
     }
   }

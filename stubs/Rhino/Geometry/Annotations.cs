@@ -159,6 +159,7 @@ namespace Rhino.Geometry
         public Leader() { }
         public static Leader Create(string text, Plane plane, DimensionStyle dimstyle, Point3d[] points)
         {
+            if (dimstyle == null) throw new NullReferenceException("Object reference not set to an instance of an object"); // Rhino reads the style's native pointer
             var l = new Leader { Plane = plane, ParentDimensionStyle = dimstyle, PlainText = text };
             l.Points3D = points;
             return l;

@@ -92,7 +92,8 @@ namespace SelreTo.Types
             var bakeAwareGeometry = m_value as IGH_BakeAwareData;
             obj_guid = Guid.Empty;
             if (bakeAwareGeometry == null) return false;
-            bakeAwareGeometry.BakeGeometry(doc, att, out obj_guid);
+            SelreToData.SyncToDocument(doc);
+            bakeAwareGeometry.BakeGeometry(doc, SelreToData.Attributes, out obj_guid);
             return true;
         }
 

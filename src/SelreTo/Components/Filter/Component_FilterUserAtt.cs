@@ -94,7 +94,7 @@ namespace SelreTo.Components.Filter
             // Actual Component
             if (keys.Count == vals.Count)
             {
-                var sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, vals, out List<IGH_Goo> rejected, GetValue("ignoreCase", true), booleanToggles[0].State);
+                var sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, vals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
 
                 newTree.AppendRange(sortedObjs, curPath);
                 DA.SetDataList(0, newTree);
@@ -127,7 +127,7 @@ namespace SelreTo.Components.Filter
                     var newPath = curPath.AppendElement(i);
 
                     List<string> newVals = new List<string>() { vals[i] };
-                    sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, newVals, out List<IGH_Goo> rejected, GetValue("ignoreCase", true), booleanToggles[0].State);
+                    sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, newVals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
                     newTree.AppendRange(sortedObjs, newPath);
                 }
 

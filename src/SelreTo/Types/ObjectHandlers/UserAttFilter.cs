@@ -40,7 +40,7 @@ namespace SelreTo.Types.ObjectHandlers
         {
             var output = new List<IGH_Goo>();
 
-            bool useAdvancedMatch = caseSensitive || filterValues.Any(val => val.Contains("*") || val.Contains("?"));
+            bool useAdvancedMatch = !caseSensitive || filterValues.Any(val => val.Contains("*") || val.Contains("?"));
 
             foreach (var ighGoo in sourceGoo)
             {
@@ -66,7 +66,7 @@ namespace SelreTo.Types.ObjectHandlers
                 throw new ArgumentOutOfRangeException("If more than one key is provided, the number of values must match.");
 
             var output = new List<IGH_Goo>();
-            bool usingAdvancedMatch = filterValue.Contains("*") || filterValue.Contains("?") || caseSensitive;
+            bool usingAdvancedMatch = filterValue.Contains("*") || filterValue.Contains("?") || !caseSensitive;
 
 
             foreach (var ighGoo in sourceGoo)

@@ -176,7 +176,7 @@ namespace SelreTo.Types.Blocks
             {
                 var g = selreToDatas.Count > 0 ? new SelreToData(selreToDatas[i]): new SelreToData();
                 if (!geometricGoos[i].IsValid) throw SelreToException.InvalidObjectException(geometricGoos[i].IsValidWhyNot);
-                AttributedGeos.Add(new SelreToAttributedGeometry((geometricGoos[i]).Transform(Transform.ChangeBasis(basePlane, Plane.WorldXY)), g));
+                AttributedGeos.Add(new SelreToAttributedGeometry((geometricGoos[i]).Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane)), g));
             }
         }
 
@@ -190,7 +190,7 @@ namespace SelreTo.Types.Blocks
         {
             AttributedGeos = new List<SelreToAttributedGeometry>();
             _lastRefresh = DateTime.Now;
-            var cachedModel = GlobalModelReference.GetReferenceModel(filepath);
+            var cachedModel = GlobalModelReference.GetReferenceModel(filepath, true);
             AttributedGeos = cachedModel.cachedGeoDict.Values.ToList();
             Id = Guid.NewGuid();
             Name = Path.GetFileNameWithoutExtension(filepath);
