@@ -181,7 +181,7 @@ namespace SelreToExample
             int firstArg = words.FindIndex(w => w.Contains("="));
             if (firstArg < 0) firstArg = words.Count;
             var obj = (IGH_DocumentObject)Activator.CreateInstance(FindType(string.Join(" ", words.Take(firstArg))));
-            obj.CreateAttributes();
+            // as Grasshopper: attributes are created only when the object has none yet
             obj.Attributes.Pivot = new System.Drawing.PointF(200 * Ids.Count, 0);
             Document.AddObject(obj, false);
             Ids[id] = obj;

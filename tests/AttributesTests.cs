@@ -158,6 +158,7 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:door|existing", d.Tree("oldD.V"));
             Assert.Equal("{0}:D1", d.Tree("kv.B"));
             Assert.Equal("{0}:old", d.Tree("check.N"));
+            Assert.Equal("{0}:type", d.Tree("check.K")); // SelreTo Attributes drops the BakeName keys
             Assert.Equal("{0}:Layer: Old::Layer*", d.Tree("check.L"));
             Assert.Equal("{0}:1,2,3", d.Tree("check.C"));
         }

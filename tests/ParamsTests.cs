@@ -58,6 +58,7 @@ namespace SelreTo.Tests
             Assert.Equal("Shift -1", label.GetType().GetProperty("Label").GetValue(label));
             d.Run("menu desc Remove Shifting");
             Assert.Equal("{0;0}:a {0;1}:b {1;0}:c {1;1}:d", d.Tree("desc"));
+            Assert.Equal("", label.GetType().GetProperty("Label").GetValue(label));
         }
 
         [Fact]
@@ -141,6 +142,20 @@ namespace SelreTo.Tests
             Assert.Equal("Default|Site", List(d, "layers"));
             Assert.Equal("ThrowError|Overwrite|UseExisting|AddSuffix", List(d, "names"));
             Assert.Equal("\"Overwrite\"", ((GH_ValueList)d["names"]).ListItems[1].Expression);
+        }
+
+        [Fact]
+        public void ValueListsFillWithSourcesWithoutMaterialForMaterialsLinetypesTypesAndDimStyles()
+        {
+            var d = new Definition("open " + Model.Replace("site", "materials"), "cs = Value List", "ms = Value List", "lt = Value List", "mn = Value List",
+                "att = SelreTo Attributes \"Colour Source=@cs\" \"Material Source=@ms\" Linetype=@lt \"Material Name=@mn\"", "types = Value List", "rt = Reference by Type \"Object Type=@types\"",
+                "styles = Value List", "rd = Define Radial Dimension \"Dimension Style=@styles\"");
+            Assert.Equal("Layer|Material|Object|Parent", List(d, "cs"));
+            Assert.Equal("Layer|Object|Parent", List(d, "ms"));
+            Assert.Equal("Continuous|Dashed", List(d, "lt"));
+            Assert.Equal("Brick|Glass", List(d, "mn"));
+            Assert.StartsWith("Point|Curve|Arc|", List(d, "types"));
+            Assert.Equal("Default", List(d, "styles"));
         }
 
         [Fact]

@@ -111,7 +111,7 @@ namespace SelreTo.Tests
         }
 
         [Fact]
-        public void UpdateGroupRerunsItsGroupAndUpdateAllEveryReferenceComponent()
+        public void UpdateGroupRerunsItsGroupAndTheOneUpdateAllEveryReferenceComponent()
         {
             var d = Referenced("name", "name = Reference by Name N=tower", "other = Reference by Name N=tower", "upd = Update Group",
                 "group upd name", "all = Update All Reference Components", "bk2 = Bake Objects G={5,5,0} A=@tower N=extra", "press bk2");
@@ -121,6 +121,9 @@ namespace SelreTo.Tests
             Assert.Single(d.Tree("other").Split('|'));
             d.Run("press all");
             Assert.Equal(2, d.Tree("other").Split('|').Length);
+            d.Run("all2 = Update All Reference Components");
+            Assert.Contains("dialog", d.Log.ToString());
+            Assert.Single(d.Host.Document.Objects, o => o.Name == "Update All Reference Components");
         }
 
         [Fact]

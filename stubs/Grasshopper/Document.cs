@@ -31,7 +31,7 @@ namespace Grasshopper.Kernel
             if (obj is GH_DocumentObject d) d.m_document = this;
             obj.AddedToDocument(this);
             obj.Attributes.PerformLayout(); // the canvas lays out what it shows
-            if (obj is GH_ActiveObject a) a.ExpireDownStreamObjects();
+            if (obj is GH_ActiveObject a && _objects.Contains(obj)) a.ExpireDownStreamObjects(); // unless it removed itself
             if (update) NewSolution(false);
             return true;
         }

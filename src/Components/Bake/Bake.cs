@@ -36,8 +36,6 @@ namespace SelreTo.Components.Bake
             AddToggleState("createGroups", "Group Objects in Same Branch", "", "Grouped", "When checked, objects on the same branch will be grouped", false);
         }
 
-        public override void CreateAttributes() => m_attributes = new ComponentButton(this, "Bake");
-
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGeometryParameter("Geometry", "G", "Geometry to bake", GH_ParamAccess.tree);

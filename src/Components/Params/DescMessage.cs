@@ -17,20 +17,25 @@ namespace SelreTo.Components.Params
         }
 
         /// <summary>
+        /// The owner's current shift (Remove Shifting resets only the owner's).
+        /// </summary>
+        private int Current => (Owner as Param_DataDesc)?.shift ?? shift;
+
+        /// <summary>
         /// Text of the label, empty while the data is not shifted.
         /// </summary>
-        public string Label => shift == 0 ? string.Empty : $"Shift {(shift > 0 ? "+" : "")}{shift}";
+        public string Label => Current == 0 ? string.Empty : $"Shift {(Current > 0 ? "+" : "")}{Current}";
 
         protected override void Layout()
         {
             base.Layout();
-            if (shift != 0) Bounds = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height + 12);
+            if (Current != 0) Bounds = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height + 12);
         }
 
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
         {
             base.Render(canvas, graphics, channel);
-            if (channel != GH_CanvasChannel.Objects || shift == 0) return;
+            if (channel != GH_CanvasChannel.Objects || Current == 0) return;
             using (var font = new Font(FontFamily.GenericSansSerif, 6))
                 graphics.DrawString(Label, font, Brushes.Black, Bounds.X, Bounds.Bottom - 12);
         }

@@ -332,6 +332,7 @@ namespace Rhino.DocObjects.Tables
         var root = Document.Layers[Document.Layers.AddPath(file, Color.Black)];
         root.m_reference = true; prefix = root.FullPath + Layer.PathSeparator;
       }
+      var known = new HashSet<InstanceDefinition>(m_items);
       var nested = src.InstanceDefinitions.Where(n => !n.IsDeleted)
         .Select(n => (n, FindName(file + " : " + n.Name) ?? Insert(new InstanceDefinition { Name = file + " : " + n.Name, Description = n.Description }))).ToList();
       var ids = nested.ToDictionary(x => x.n.Id, x => x.Item2.Id);
@@ -348,7 +349,7 @@ namespace Rhino.DocObjects.Tables
         return Document.Objects.MakeObject(g, a, true);
       }
       foreach (var (n, m) in nested) { m.m_reference = true; m.m_objects = n.m_objects.Select(Copy).ToList(); }
-      foreach (var (n, m) in nested) Raise(InstanceDefinitionTableEventType.Added, m);
+      foreach (var (n, m) in nested) Raise(known.Contains(m) ? InstanceDefinitionTableEventType.Modified : InstanceDefinitionTableEventType.Added, m);
       d.m_objects = src.Objects.Select(Copy).ToList();
       return true;
     }

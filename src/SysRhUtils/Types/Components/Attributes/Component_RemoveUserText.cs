@@ -18,7 +18,6 @@ namespace SelreTo.Components.Attributes
             this.m_attributes = new ComponentButton(this, buttonText: "Activate");
         }
         public override GH_Exposure Exposure => GH_Exposure.quarternary;
-        public override void CreateAttributes() => m_attributes = new ComponentButton(this, buttonText: "Activate");
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter("Geometry", "G", "Geometry to bake", GH_ParamAccess.item);
