@@ -40,7 +40,12 @@ namespace Grasshopper.Kernel
 
     public static class GH_Convert
     {
-        private static object Unwrap(object data) => data is IGH_Goo goo && !(goo is IGH_GeometricGoo g && g.IsReferencedGeometry && goo.ScriptVariable() == null) ? goo.ScriptVariable() : data;
+        /// <summary>The value inside goo, through goo that wraps goo.</summary>
+        private static object Unwrap(object data)
+        {
+            while (data is IGH_Goo goo && goo.ScriptVariable() is object inner && !ReferenceEquals(inner, goo)) data = inner;
+            return data;
+        }
 
         public static bool ToString(object data, out string destination, GH_Conversion conversion_level)
         {
