@@ -21,9 +21,7 @@ namespace Grasshopper.Kernel
     public interface IGH_VariableParameterComponent
     {
         bool CanInsertParameter(GH_ParameterSide side, int index);
-        bool CanRemoveParameter(GH_ParameterSide side, int index);
         IGH_Param CreateParameter(GH_ParameterSide side, int index);
-        bool DestroyParameter(GH_ParameterSide side, int index);
         void VariableParameterMaintenance();
     }
 
@@ -35,11 +33,9 @@ namespace Grasshopper.Kernel
         bool GetDataList<T>(int index, List<T> list);
         bool GetDataList<T>(string name, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
-        bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
         bool SetData(string name, object data);
         bool SetDataList(int index, IEnumerable data);
-        bool SetDataList(string name, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
         bool SetDataTree(int index, IGH_DataTree tree);
     }
@@ -87,7 +83,6 @@ namespace Grasshopper.Kernel
 
         public GH_ComponentParamServer Params { get; }
         public string Message { get; set; }
-        public override bool IsPreviewCapable => Params.Output.Any(p => typeof(IGH_PreviewData).IsAssignableFrom(p.Type) || p.Type == typeof(IGH_GeometricGoo));
 
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
@@ -108,12 +103,8 @@ namespace Grasshopper.Kernel
 
         // persistent values of the component (GetValue / SetValue)
         public void SetValue(string name, bool value) => _values[name] = value;
-        public void SetValue(string name, int value) => _values[name] = value;
-        public void SetValue(string name, double value) => _values[name] = value;
         public void SetValue(string name, string value) => _values[name] = value;
         public bool GetValue(string name, bool @default) => _values.TryGetValue(name, out var v) && v is bool b ? b : @default;
-        public int GetValue(string name, int @default) => _values.TryGetValue(name, out var v) && v is int i ? i : @default;
-        public double GetValue(string name, double @default) => _values.TryGetValue(name, out var v) && v is double d ? d : @default;
         public string GetValue(string name, string @default) => _values.TryGetValue(name, out var v) && v is string s ? s : @default;
 
         internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.SelectMany(p => ((GH_ActiveObject)p).DownstreamObjects());
@@ -158,7 +149,6 @@ namespace Grasshopper.Kernel
             internal GH_ParamManager(GH_Component owner, bool input) { _owner = owner; _input = input; }
             private List<IGH_Param> List => _input ? _owner.Params.Input : _owner.Params.Output;
             public IGH_Param this[int index] => List[index];
-            public int ParamCount => List.Count;
 
             public int AddParameter(IGH_Param param)
             {
@@ -183,7 +173,6 @@ namespace Grasshopper.Kernel
             public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default) => Add(new Param_String(), name, nickname, description, access, new object[] { @default });
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Boolean(), name, nickname, description, access, null);
             public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => Add(new Param_Boolean(), name, nickname, description, access, new object[] { @default });
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Number(), name, nickname, description, access, null);
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(new Param_Number(), name, nickname, description, access, new object[] { @default });
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Integer(), name, nickname, description, access, null);
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => Add(new Param_Integer(), name, nickname, description, access, new object[] { @default });
@@ -315,7 +304,6 @@ namespace Grasshopper.Kernel
             }
             return true;
         }
-        public bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo => GetDataTree(InputIndex(name), out tree);
 
         private GH_Path PathFor(int index) => Out[index].Access != GH_ParamAccess.item && _appendIteration ? _outputPath.AppendElement(_itemIndex) : _outputPath;
 
@@ -333,7 +321,6 @@ namespace Grasshopper.Kernel
             ((IGH_DataSink)Out[index]).AddVolatileDataList(PathFor(index), data ?? new object[0]);
             return true;
         }
-        public bool SetDataList(string name, IEnumerable data) => SetDataList(OutputIndex(name), data);
         public bool SetDataTree(int index, IGH_Structure tree)
         {
             if (index < 0 || index >= Out.Count || tree == null) return false;

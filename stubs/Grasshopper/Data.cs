@@ -7,7 +7,7 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Data
 {
-    [Flags] public enum GH_GraftMode { None = 0, GraftNullItems = 1, GraftEmptyLists = 2, GraftAll = 3 }
+    [Flags] public enum GH_GraftMode { GraftNullItems = 1, GraftEmptyLists = 2, GraftAll = 3 }
 
     /// <summary>A branch address {a;b;c}. Ordered lexicographically, a prefix before its extensions.</summary>
     [Serializable]
@@ -21,14 +21,12 @@ namespace Grasshopper.Kernel.Data
 
         public int[] Indices => (int[])_indices.Clone();
         public int Length => _indices.Length;
-        public int this[int index] => _indices[index];
 
         public GH_Path AppendElement(int element) => new GH_Path(_indices.Concat(new[] { element }).ToArray(), true);
         public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(_indices).ToArray(), true);
         public GH_Path CullElement() => new GH_Path(_indices.Take(Math.Max(0, _indices.Length - 1)).ToArray(), true);
         public GH_Path CullFirstElement() => new GH_Path(_indices.Skip(1).ToArray(), true);
         public bool IsCoincident(GH_Path other) => other is not null && _indices.SequenceEqual(other._indices);
-        public bool IsCoincident(params int[] indexList) => indexList != null && _indices.SequenceEqual(indexList);
 
         public int CompareTo(GH_Path other)
         {
@@ -43,8 +41,6 @@ namespace Grasshopper.Kernel.Data
         public override int GetHashCode() => _indices.Aggregate(17, (h, i) => h * 31 + i);
         public static bool operator ==(GH_Path a, GH_Path b) => a is null ? b is null : a.Equals(b);
         public static bool operator !=(GH_Path a, GH_Path b) => !(a == b);
-        public static bool operator <(GH_Path a, GH_Path b) => a.CompareTo(b) < 0;
-        public static bool operator >(GH_Path a, GH_Path b) => a.CompareTo(b) > 0;
         public override string ToString() => "{" + string.Join(";", _indices) + "}";
         public string ToString(bool includeBrackets) => includeBrackets ? ToString() : string.Join(";", _indices);
     }
@@ -65,9 +61,6 @@ namespace Grasshopper.Kernel.Data
         IList get_Branch(int index);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         void Flatten(GH_Path path = null);
-        bool PathExists(GH_Path path);
-        void Clear();
-        void AddData(IGH_Goo data, GH_Path path);
     }
 
     /// <summary>A tree of goo: branches kept sorted by path.</summary>
@@ -94,19 +87,14 @@ namespace Grasshopper.Kernel.Data
         IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
         IList IGH_Structure.get_Branch(int index) => get_Branch(index);
         public List<T> get_DataList(GH_Path path) => _data.TryGetValue(path, out var b) ? b : null;
-        public List<T> get_DataList(int index) => _data.Values[index];
         public bool PathExists(GH_Path path) => path is not null && _data.ContainsKey(path);
-        public bool PathExists(params int[] indices) => PathExists(new GH_Path(indices));
 
         public List<T> EnsurePath(GH_Path path)
         {
             if (!_data.TryGetValue(path, out var b)) { b = new List<T>(); _data.Add(new GH_Path(path), b); }
             return b;
         }
-        public List<T> EnsurePath(params int[] indices) => EnsurePath(new GH_Path(indices));
-        public void Append(T data) => Append(data, _data.Count == 0 ? new GH_Path(0) : _data.Keys[_data.Count - 1]);
         public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
-        public void AppendRange(IEnumerable<T> data) => AppendRange(data, _data.Count == 0 ? new GH_Path(0) : _data.Keys[_data.Count - 1]);
         public void AppendRange(IEnumerable<T> data, GH_Path path) { var b = EnsurePath(path); if (data != null) b.AddRange(data); }
         public void Insert(T data, GH_Path path, int index)
         {
@@ -114,9 +102,7 @@ namespace Grasshopper.Kernel.Data
             while (b.Count < index) b.Add(default);
             b.Insert(index, data);
         }
-        public void AddData(IGH_Goo data, GH_Path path) => Append((T)data, path);
         public bool RemovePath(GH_Path path) => path is not null && _data.Remove(path);
-        public void Clear() => _data.Clear();
 
         public IEnumerable<IGH_Goo> AllData(bool skipNulls) => _data.Values.SelectMany(b => b).Where(x => !skipNulls || x != null).Cast<IGH_Goo>();
         public List<T> FlattenData() => _data.Values.SelectMany(b => b).ToList();
@@ -124,7 +110,6 @@ namespace Grasshopper.Kernel.Data
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public GH_Structure<T> ShallowDuplicate() => new GH_Structure<T>(this, true);
-        public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
 
         /// <summary>Every item gets a branch of its own: {path;index}; the mode says whether nulls and empty lists stay.</summary>
         public void Graft(GH_GraftMode mode)
@@ -156,14 +141,12 @@ namespace Grasshopper
     using Grasshopper.Kernel.Data;
 
     /// <summary>A tree of plain values.</summary>
-    public class DataTree<T> : IGH_DataTree, IEnumerable
+    public class DataTree<T> : IGH_DataTree
     {
         private readonly SortedList<GH_Path, List<T>> _data = new SortedList<GH_Path, List<T>>();
         public DataTree() { }
 
         public IList<GH_Path> Paths => _data.Keys;
-        public IList<List<T>> Branches => _data.Values;
-        public List<T> AllData() => _data.Values.SelectMany(b => b).ToList();
         public bool PathExists(GH_Path path) => _data.ContainsKey(path);
         public List<T> EnsurePath(GH_Path path)
         {
@@ -172,6 +155,5 @@ namespace Grasshopper
         }
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
         IList IGH_DataTree.Branch(int index) => _data.Values[index];
-        public IEnumerator GetEnumerator() => AllData().GetEnumerator();
     }
 }

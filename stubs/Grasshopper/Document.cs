@@ -130,14 +130,12 @@ namespace Grasshopper.Kernel
     public interface IGH_UpgradeObject
     {
         Guid UpgradeFrom { get; }
-        Guid UpgradeTo { get; }
         DateTime Version { get; }
         IGH_DocumentObject Upgrade(IGH_DocumentObject target, GH_Document document);
     }
 
     public interface IGH_InstanceGuidDependent
     {
-        void InstanceGuidsChanged(SortedDictionary<Guid, Guid> map);
     }
 
     public static class GH_UpgradeUtil

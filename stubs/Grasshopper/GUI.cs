@@ -35,29 +35,13 @@ namespace Grasshopper.GUI
             Controls.Add(MainMenuStrip);
         }
         public static event EventHandler<GH_MenuShortcutEventArgs> AggregateShortcutMenuItems;
-        public static List<ToolStripMenuItem> ShortcutMenuItems()
-        {
-            var e = new GH_MenuShortcutEventArgs();
-            AggregateShortcutMenuItems?.Invoke(null, e);
-            return e.Items;
-        }
     }
 }
 
 namespace Grasshopper.GUI.Canvas
 {
-    public enum GH_CanvasChannel { Groups, Wires, Objects, Overlay, First = Groups, Last = Overlay }
-    public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
-
-    public enum GH_Palette { Normal, Grey, Black, White, Pink, Blue, Transparent }
-
-    /// <summary>A rounded box with text; rendering draws nothing here.</summary>
-    public class GH_Capsule : IDisposable
-    {
-        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text, int radius, int highlight) => new GH_Capsule();
-        public void Render(Graphics graphics, bool selected, bool locked, bool hidden) { }
-        public void Dispose() { }
-    }
+    public enum GH_CanvasChannel { Objects }
+    public enum GH_ObjectResponse { Ignore, Capture, Release }
 
     public class GH_Canvas : Control
     {
@@ -71,7 +55,6 @@ namespace Grasshopper.Kernel
     public interface IGH_Attributes
     {
         IGH_DocumentObject DocObject { get; }
-        IGH_Attributes Parent { get; set; }
         IGH_Attributes GetTopLevel { get; }
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
@@ -80,7 +63,6 @@ namespace Grasshopper.Kernel
         void PerformLayout();
         GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
         GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e);
-        void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
     }
 
     public abstract class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
@@ -98,10 +80,6 @@ namespace Grasshopper.Kernel
         public void PerformLayout() { if (!_layoutExpired) return; Layout(); _layoutExpired = false; }
         protected virtual void Layout() => Bounds = new RectangleF(Pivot.X - 50, Pivot.Y - 10, 100, 20);
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
-        public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel)
-        {
-            using (var bmp = new Bitmap(1, 1)) using (var g = Graphics.FromImage(bmp)) Render(canvas, g, channel);
-        }
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
         public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
     }
@@ -157,7 +135,6 @@ namespace Grasshopper
     {
         private readonly Dictionary<Guid, Type> _types = new Dictionary<Guid, Type>();
         public List<IGH_UpgradeObject> Upgraders { get; } = new List<IGH_UpgradeObject>();
-        public IEnumerable<Type> ObjectTypes => _types.Values;
 
         /// <summary>Stand-in: registers an object type (IGH_DocumentObject) or an upgrader (IGH_UpgradeObject) found in a plug-in; a second type with an id already known is refused.</summary>
         public bool AddType(Type type)

@@ -44,7 +44,6 @@ namespace Grasshopper.Kernel.Types
         protected T m_value;
         protected GH_Goo() { }
         protected GH_Goo(T internal_data) { m_value = internal_data; }
-        protected GH_Goo(GH_Goo<T> other) { m_value = other.m_value; }
 
         public virtual T Value { get => m_value; set => m_value = value; }
         public abstract bool IsValid { get; }
@@ -153,7 +152,6 @@ namespace Grasshopper.Kernel.Types
     public class GH_Surface : GH_RhinoGeometryGoo<Brep>
     {
         public GH_Surface() { }
-        public GH_Surface(Brep brep) : base(brep) { }
         public override string TypeName => "Surface";
     }
 
@@ -259,7 +257,6 @@ namespace Grasshopper.Kernel.Types
     public class GH_Rectangle : GH_ValueGeometryGoo<Rectangle3d>
     {
         public GH_Rectangle() { }
-        public GH_Rectangle(Rectangle3d rectangle) : base(rectangle) { }
         public override string TypeName => "Rectangle";
         protected override Rectangle3d Transformed(Rectangle3d r, Transform xform) { r.Transform(xform); return r; }
         protected override BoundingBox Box(Rectangle3d r) => r.BoundingBox;
@@ -370,7 +367,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Colour() { }
         public GH_Colour(Color colour) : base(colour) { }
-        public GH_Colour(GH_Colour other) : base(other.m_value) { }
         public override bool IsValid => true;
         public override string TypeName => "Colour";
         public override string TypeDescription => "An ARGB colour";
@@ -457,7 +453,6 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_ObjectWrapper : GH_Goo<object>
     {
-        public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }
         public override bool IsValid => m_value != null;
         public override string TypeName => m_value?.GetType().Name ?? "Object";

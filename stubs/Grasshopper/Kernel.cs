@@ -13,12 +13,12 @@ namespace Grasshopper.Kernel
 {
     [Flags] public enum GH_Exposure { primary = 2, secondary = 4, tertiary = 8, quarternary = 16, hidden = 65536 }
     public enum GH_ParamAccess { item, list, tree }
-    public enum GH_RuntimeMessageLevel { Blank, Remark, Warning, Error }
+    public enum GH_RuntimeMessageLevel { Warning, Error }
     public enum GH_ParameterSide { Input, Output }
-    public enum GH_ParamKind { unknown, floating, input, output }
-    public enum GH_ObjectEventType { NickName, Sources, Icon, Layout, Options, PersistentData }
-    public enum GH_GetterResult { success, cancel, accept }
-    public enum GH_LoadingInstruction { Proceed, Abort }
+    public enum GH_ParamKind { floating, input, output }
+    public enum GH_ObjectEventType { NickName, Sources, Layout, PersistentData }
+    public enum GH_GetterResult { success, cancel }
+    public enum GH_LoadingInstruction { Proceed }
 
     public abstract class GH_AssemblyInfo
     {
@@ -45,15 +45,13 @@ namespace Grasshopper.Kernel
 
     public class GH_ObjectChangedEventArgs : EventArgs
     {
-        public GH_ObjectChangedEventArgs(IGH_DocumentObject sender, GH_ObjectEventType type) { Sender = sender; Type = type; }
-        public IGH_DocumentObject Sender { get; }
+        public GH_ObjectChangedEventArgs(IGH_DocumentObject sender, GH_ObjectEventType type) { Type = type; }
         public GH_ObjectEventType Type { get; }
     }
 
     public class GH_SolutionExpiredEventArgs : EventArgs
     {
-        public GH_SolutionExpiredEventArgs(bool recompute) { Recompute = recompute; }
-        public bool Recompute { get; }
+        public GH_SolutionExpiredEventArgs(bool recompute) { }
     }
 
     public delegate void IGH_DocumentObject_ObjectChangedEventHandler(IGH_DocumentObject sender, GH_ObjectChangedEventArgs e);
@@ -81,19 +79,11 @@ namespace Grasshopper.Kernel
         void AddedToDocument(GH_Document document);
         bool AppendMenuItems(ToolStripDropDown menu);
         event IGH_DocumentObject_ObjectChangedEventHandler ObjectChanged;
-        event IGH_DocumentObject_SolutionExpiredEventHandler SolutionExpired;
     }
 
     public interface IGH_ActiveObject : IGH_DocumentObject
     {
         bool Locked { get; set; }
-        void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
-        IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
-        void ClearRuntimeMessages();
-        void CollectData();
-        void ComputeData();
-        void ClearData();
-        bool Expired { get; }
     }
 
     public abstract class GH_DocumentObject : IGH_DocumentObject
@@ -144,7 +134,6 @@ namespace Grasshopper.Kernel
         }
         public virtual void AppendAdditionalMenuItems(ToolStripDropDown menu) { }
 
-        public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text) => Menu_AppendItem(menu, text, null, true, false);
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click) => Menu_AppendItem(menu, text, click, true, false);
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, bool enabled) => Menu_AppendItem(menu, text, click, enabled, false);
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, bool enabled, bool @checked)
@@ -152,12 +141,6 @@ namespace Grasshopper.Kernel
             var item = new ToolStripMenuItem(text) { Enabled = enabled, Checked = @checked };
             if (click != null) item.Click += click;
             menu.Items.Add(item);
-            return item;
-        }
-        public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, Image icon, bool enabled, bool @checked)
-        {
-            var item = Menu_AppendItem(menu, text, click, enabled, @checked);
-            item.Image = icon;
             return item;
         }
         public static ToolStripSeparator Menu_AppendSeparator(ToolStrip menu)
@@ -179,12 +162,10 @@ namespace Grasshopper.Kernel
         public bool Locked { get; set; }
         public bool Expired { get; internal set; } = true;
         public bool Hidden { get; set; }
-        public virtual bool IsPreviewCapable => false;
 
         public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text) => _messages.Add((level, text));
         public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level) => _messages.Where(m => m.level == level).Select(m => m.text).ToList();
         public IEnumerable<(GH_RuntimeMessageLevel level, string text)> AllRuntimeMessages => _messages;
-        public GH_RuntimeMessageLevel RuntimeMessageLevel => _messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : _messages.Max(m => m.level);
         public virtual void ClearRuntimeMessages() => _messages.Clear();
 
         public abstract void CollectData();

@@ -26,7 +26,6 @@ namespace Grasshopper.Kernel
         void AddSource(IGH_Param source);
         void AddSource(IGH_Param source, int index);
         void RemoveSource(IGH_Param source);
-        void RemoveSource(Guid sourceId);
         void RemoveAllSources();
         void AddVolatileData(GH_Path path, int index, object data);
     }
@@ -45,9 +44,6 @@ namespace Grasshopper.Kernel
         private readonly List<IGH_Param> _recipients = new List<IGH_Param>();
 
         protected GH_Param(GH_InstanceDescription tag) : base(tag) { }
-        protected GH_Param(GH_InstanceDescription tag, GH_ParamAccess access) : base(tag) { Access = access; }
-        protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
-            : base(new GH_InstanceDescription(name, nickname, description, category, subcategory)) { Access = access; }
 
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
@@ -65,7 +61,6 @@ namespace Grasshopper.Kernel
         public IList<IGH_Param> Sources => _sources;
         public IList<IGH_Param> Recipients => _recipients;
         public int SourceCount => _sources.Count;
-        public GH_Structure<T> VolatileData => m_data;
         IGH_Structure IGH_Param.VolatileData => m_data;
         public int VolatileDataCount => m_data.DataCount;
 
@@ -88,7 +83,6 @@ namespace Grasshopper.Kernel
             OnObjectChanged(GH_ObjectEventType.Sources);
             ExpireDownStreamObjects();
         }
-        public void RemoveSource(Guid sourceId) { var s = _sources.FirstOrDefault(x => x.InstanceGuid == sourceId); if (s != null) RemoveSource(s); }
         public void RemoveAllSources() { foreach (var s in _sources.ToList()) RemoveSource(s); }
 
         internal override IEnumerable<GH_ActiveObject> DownstreamObjects()
@@ -160,11 +154,7 @@ namespace Grasshopper.Kernel
     {
         private GH_Structure<T> _persistent = new GH_Structure<T>();
         protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
-        protected GH_PersistentParam(string name, string nickname, string description, string category, string subcategory)
-            : base(new GH_InstanceDescription(name, nickname, description, category, subcategory)) { }
 
-        public GH_Structure<T> PersistentData => _persistent;
-        public int PersistentDataCount => _persistent.DataCount;
 
         /// <summary>Sets the persistent data; each value is cast into T.</summary>
         public void SetPersistentData(params object[] values)
@@ -174,7 +164,6 @@ namespace Grasshopper.Kernel
             OnObjectChanged(GH_ObjectEventType.PersistentData);
             ExpireSolution(false);
         }
-        public void ClearPersistentData() => _persistent = new GH_Structure<T>();
 
         protected override void CollectVolatileData_Custom()
         {
@@ -228,12 +217,6 @@ namespace Grasshopper.Kernel.Parameters
     {
         public Param_String() : base("Text", "Txt", "Contains a collection of text fragments") { }
         public override Guid ComponentGuid => new Guid("3ede854e-c753-40eb-84cb-b48008f14fd4");
-    }
-
-    public class Param_FilePath : GH_NoPromptParam<GH_String>
-    {
-        public Param_FilePath() : base("File Path", "File", "Contains a collection of file paths") { }
-        public override Guid ComponentGuid => new Guid("06953bda-1d37-4d58-9b38-4b3c74e54c8f");
     }
 
     public class Param_Number : GH_NoPromptParam<GH_Number>

@@ -12,7 +12,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel
 {
-    public enum GH_Conversion { Primary, Secondary, Both }
+    public enum GH_Conversion { Primary, Both }
 
     public interface IGH_PreviewData
     {
@@ -194,7 +194,6 @@ namespace Grasshopper.Kernel.Special
         public override Guid ComponentGuid => new Guid("00027467-0d24-4fa7-b178-8dc0ac5f42ec");
         public List<GH_ValueListItem> ListItems { get; } = new List<GH_ValueListItem>();
         public IEnumerable<GH_ValueListItem> SelectedItems => ListItems.Where(i => i.Selected).DefaultIfEmpty(ListItems.FirstOrDefault()).Where(i => i != null);
-        public void SelectItem(int index) { for (int i = 0; i < ListItems.Count; i++) ListItems[i].Selected = i == index; ExpireSolution(true); }
         protected override void CollectVolatileData_Custom()
         {
             foreach (var item in SelectedItems) m_data.Append(item.Value, new Grasshopper.Kernel.Data.GH_Path(0));

@@ -220,7 +220,6 @@ namespace Rhino.Geometry
     public class LinearDimension : Dimension
     {
         Point2d m_def1, m_def2, m_dimLine;
-        public LinearDimension() { }
         public LinearDimension(Plane dimensionPlane, Point2d extensionLine1End, Point2d extensionLine2End, Point2d pointOnDimensionLine)
         {
             m_plane = dimensionPlane; m_def1 = extensionLine1End; m_def2 = extensionLine2End; m_dimLine = pointOnDimensionLine;

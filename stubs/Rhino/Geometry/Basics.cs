@@ -42,10 +42,7 @@ namespace Rhino.Geometry
         public void Transform(Transform xform) => this = xform * this;
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.m_x + v.X, p.m_y + v.Y, p.m_z + v.Z);
         public static Point3d operator +(Point3d p, Point3d q) => new Point3d(p.m_x + q.m_x, p.m_y + q.m_y, p.m_z + q.m_z);
-        public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.m_x - v.X, p.m_y - v.Y, p.m_z - v.Z);
         public static Vector3d operator -(Point3d p, Point3d q) => new Vector3d(p.m_x - q.m_x, p.m_y - q.m_y, p.m_z - q.m_z);
-        public static Point3d operator *(Point3d p, double t) => new Point3d(p.m_x * t, p.m_y * t, p.m_z * t);
-        public static Point3d operator *(double t, Point3d p) => p * t;
         public static Point3d operator /(Point3d p, double t) => new Point3d(p.m_x / t, p.m_y / t, p.m_z / t);
         public static bool operator ==(Point3d a, Point3d b) => a.m_x == b.m_x && a.m_y == b.m_y && a.m_z == b.m_z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
@@ -100,7 +97,6 @@ namespace Rhino.Geometry
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.m_x - b.m_x, a.m_y - b.m_y, a.m_z - b.m_z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.m_x, -a.m_y, -a.m_z);
         public static Vector3d operator *(Vector3d a, double t) => new Vector3d(a.m_x * t, a.m_y * t, a.m_z * t);
-        public static Vector3d operator *(double t, Vector3d a) => a * t;
         public static Vector3d operator /(Vector3d a, double t) => new Vector3d(a.m_x / t, a.m_y / t, a.m_z / t);
         /// dot product, as in RhinoCommon
         public static double operator *(Vector3d a, Vector3d b) => a.m_x * b.m_x + a.m_y * b.m_y + a.m_z * b.m_z;
@@ -221,7 +217,6 @@ namespace Rhino.Geometry
         public Point3d Min { get => m_min; set => m_min = value; }
         public Point3d Max { get => m_max; set => m_max = value; }
         public bool IsValid => m_min.IsValid && m_max.IsValid && m_min.X <= m_max.X && m_min.Y <= m_max.Y && m_min.Z <= m_max.Z;
-        public Point3d Center => (m_min + m_max) * 0.5;
         internal Point3d[] GetCorners()
         {
             if (!IsValid) return null;
@@ -262,7 +257,6 @@ namespace Rhino.Geometry
     public struct Line
     {
         Point3d m_from, m_to;
-        public Line(Point3d from, Point3d to) { m_from = from; m_to = to; }
         internal Point3d From => m_from;
         internal Point3d To => m_to;
         public BoundingBox BoundingBox => new BoundingBox(new[] { m_from, m_to });
@@ -306,7 +300,6 @@ namespace Rhino.Geometry
             m_angle = GeoMath.Angle(m_plane, endPoint);
         }
         public Plane Plane { get => m_plane; set => m_plane = value; }
-        public double Radius { get => m_radius; set => m_radius = value; }
         internal double Angle => m_angle;
         internal Point3d Center => m_plane.Origin;
         internal Point3d StartPoint => PointAt(0);
@@ -351,8 +344,6 @@ namespace Rhino.Geometry
     public struct Rectangle3d
     {
         Plane m_plane; double m_width, m_height;
-        public Rectangle3d(Plane plane, double width, double height) { m_plane = plane; m_width = width; m_height = height; }
-        public Plane Plane { get => m_plane; set => m_plane = value; }
         internal Point3d Corner(int index) => index switch
         {
             0 => m_plane.PointAt(0, 0), 1 => m_plane.PointAt(m_width, 0), 2 => m_plane.PointAt(m_width, m_height), 3 => m_plane.PointAt(0, m_height), _ => Point3d.Unset

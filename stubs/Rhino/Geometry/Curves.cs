@@ -9,13 +9,10 @@ namespace Rhino.Geometry
     public class Curve : GeometryBase
     {
         internal List<Point3d> m_points = new List<Point3d>();
-        protected Curve() { }
         internal Curve(IEnumerable<Point3d> points) { m_points = points.ToList(); }
 
         public override bool IsValid => m_points.Count >= 2 && m_points.All(p => p.IsValid) && Length > 0;
         internal bool IsClosed => m_points.Count > 3 && m_points[0].DistanceTo(m_points[m_points.Count - 1]) <= 1e-9 * Math.Max(1, Length);
-        internal Point3d PointAtStart => m_points.Count > 0 ? m_points[0] : Point3d.Unset;
-        internal Point3d PointAtEnd => m_points.Count > 0 ? m_points[m_points.Count - 1] : Point3d.Unset;
         internal double Length { get { double l = 0; for (int i = 1; i < m_points.Count; i++) l += m_points[i - 1].DistanceTo(m_points[i]); return l; } }
 
         /// best-fit plane through the points (Newell normal), origin at the first point
@@ -46,7 +43,6 @@ namespace Rhino.Geometry
     [Serializable]
     public class PolylineCurve : Curve
     {
-        public PolylineCurve() { }
         public PolylineCurve(IEnumerable<Point3d> points) : base(points) { }
     }
 

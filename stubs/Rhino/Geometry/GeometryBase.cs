@@ -47,7 +47,6 @@ namespace Rhino.Geometry
             else m_userStrings.Add(new KeyValuePair<string, string>(key, value));
             return true;
         }
-        public string GetUserString(string key) => m_userStrings.FirstOrDefault(kv => kv.Key == key).Value;
         public NameValueCollection GetUserStrings()
         {
             var c = new NameValueCollection();

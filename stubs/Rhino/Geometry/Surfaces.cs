@@ -11,7 +11,6 @@ namespace Rhino.Geometry
     public class Brep : GeometryBase
     {
         internal List<List<Point3d>> m_faces = new List<List<Point3d>>();
-        public Brep() { }
         internal Brep(List<List<Point3d>> faces) { m_faces = faces; }
         public BrepFaceList Faces => new BrepFaceList(this);
         public override bool IsValid => m_faces.Count > 0 && m_faces.All(f => f.Count > 0);
@@ -35,20 +34,17 @@ namespace Rhino.Geometry
     [Serializable]
     public class Extrusion : Surface
     {
-        public Extrusion() { }
     }
 
     [Serializable]
     public class ClippingPlaneSurface : Surface
     {
-        public ClippingPlaneSurface() { }
     }
 
     [Serializable]
     public class Mesh : GeometryBase
     {
         internal List<Point3d> m_vertices = new List<Point3d>();
-        public Mesh() { }
         public override bool IsValid => m_vertices.Count >= 3;
         internal override void MapPoints(Func<Point3d, Point3d> map) { for (int i = 0; i < m_vertices.Count; i++) m_vertices[i] = map(m_vertices[i]); }
         internal override IEnumerable<Point3d> BoxPoints() => m_vertices;
@@ -59,7 +55,6 @@ namespace Rhino.Geometry
     public class SubD : GeometryBase
     {
         internal List<Point3d> m_vertices = new List<Point3d>();
-        public SubD() { }
         public override bool IsValid => m_vertices.Count >= 3;
         internal override void MapPoints(Func<Point3d, Point3d> map) { for (int i = 0; i < m_vertices.Count; i++) m_vertices[i] = map(m_vertices[i]); }
         internal override IEnumerable<Point3d> BoxPoints() => m_vertices;

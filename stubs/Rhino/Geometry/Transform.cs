@@ -103,10 +103,6 @@ namespace Rhino.Geometry
             if (w != 0 && w != 1) { x /= w; y /= w; z /= w; }
             return new Point3d(x, y, z);
         }
-        public static Vector3d operator *(Transform t, Vector3d v) => new Vector3d(
-            t[0, 0] * v.X + t[0, 1] * v.Y + t[0, 2] * v.Z,
-            t[1, 0] * v.X + t[1, 1] * v.Y + t[1, 2] * v.Z,
-            t[2, 0] * v.X + t[2, 1] * v.Y + t[2, 2] * v.Z);
 
         public static bool operator ==(Transform a, Transform b)
         {
