@@ -172,6 +172,8 @@ namespace SelreTo.Tests
             d.Run("all = Bake All selreTo");
             d.Run("press all");
             Assert.Equal(new[] { "a", "b" }, Doc.Objects.Select(o => o.Attributes.GetUserStrings()["BakeName"]).OrderBy(n => n).ToArray());
+            d.Run("all2 = Bake All selreTo");
+            Assert.Single(d.Host.Document.Objects, o => o.Name == "Bake All selreTo");
         }
     }
 }
