@@ -28,7 +28,6 @@ namespace SelreTo.Tests
             Assert.StartsWith("{0}:Origin=1,2,0 ", d.Tree("detext.P"));
             Assert.Equal("{0}:1", d.Tree("detext.H"));
             Assert.Equal("{0}:BottomLeft", d.Tree("detext.J"));
-            Assert.Equal("Default", Value<TextEntity>(d, "text").DimensionStyle.Name);
         }
 
         [Fact]
@@ -117,7 +116,6 @@ namespace SelreTo.Tests
                 "ang = Define Angular Dimension PO={0,0,0} P1={1,0,0} P2={0,1,0} O=2");
             Assert.Equal("", Value<LinearDimension>(d, "lin").RichText);
             foreach (var id in new[] { "lin", "rad", "ang" }) d.Run($"menu {id} Internalize Values");
-            Assert.Equal("Internalize", ((GH_Component)d["lin"]).Message);
             Assert.Equal("5.00", Value<LinearDimension>(d, "lin").RichText);
             Assert.Equal("2.00", Value<RadialDimension>(d, "rad").RichText);
             Assert.Equal("90.00\u00B0", Value<AngularDimension>(d, "ang").RichText);

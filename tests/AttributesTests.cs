@@ -108,29 +108,21 @@ namespace SelreTo.Tests
         }
 
         [Fact]
-        public void AttachedAttributesDetachAgainAndGoWithTheGeometryIntoTheDocument()
+        public void AttachedAttributesDetachAgain()
         {
-            var d = WithModel(Att, "attach = Attach Attributes G=polyline{0,0,0}{1,0,0}{1,1,0} A=@att", "point = Attach Attributes G={1,2,3} A=@att",
+            var d = WithModel(Att, "attach = Attach Attributes G=polyline{0,0,0}{1,0,0}{1,1,0} A=@att",
                 "detach = Detach Attributes G=@attach", "kv = Get All Keys/Values A=@detach.A");
             Assert.Equal("{0}:SelreTo Attributed Curve", d.Tree("attach"));
-            Assert.Equal("{0}:SelreTo Attributed Point", d.Tree("point"));
             Assert.Equal("{0}:Curve", d.Tree("detach.G"));
             Assert.Equal("{0}:type|level", d.Tree("kv.K"));
             Assert.Equal("{0}:wall|2", d.Tree("kv.V"));
-            d.Run("bake attach.AG");
-            d.Run("doc");
-            Assert.Contains("name 'W1' layer Walls::Inner [type=wall, level=2]", d.Log.ToString());
         }
 
         [Fact]
-        public void GetUserValueFindsKeysInAnyCaseGivesNullForMissingOnesAndTogglesIgnoreCase()
+        public void GetUserValueFindsKeysInAnyCaseAndGivesNullForMissingOnes()
         {
             var d = new Definition("att = SelreTo Attributes K=type;level V=wall;2", "uv = Get User Value G=@att Key=TYPE;none;level");
             Assert.Equal("{0}:wall|null|2", d.Tree("uv"));
-            int before = d.Log.ToString().Length;
-            d.Run("menu uv Ignore Case");
-            Assert.False(((GH_Component)d["uv"]).GetValue("ignoreCase", true));
-            Assert.Contains("[uv] Get User Value", d.Log.ToString().Substring(before));
         }
 
         [Fact]

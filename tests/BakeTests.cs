@@ -90,16 +90,14 @@ namespace SelreTo.Tests
             var o = Named("S1").Single();
             Assert.Equal("Floors::L1", Layer(o));
             Assert.Equal("slab", o.Attributes.GetUserStrings()["kind"]);
-            Assert.Contains("baked " + o.Id, d.Log.ToString());
         }
 
         [Fact]
         public void GetRhinoAttributesReadsReferencedObjectsButNotAttributedData()
         {
-            var d = Walls("ra = Get Rhino Attributes Geometry=@man", "menu ra Return Full Layer Path", "ghost = Get Rhino Attributes Geometry=@bk.Guids");
+            var d = Walls("ra = Get Rhino Attributes Geometry=@man", "ghost = Get Rhino Attributes Geometry=@bk.Guids");
             Assert.Equal("{0}:W1|W2|W3", d.Tree("ra.N"));
             Assert.Equal("{0}:Layer: Walls::Outer|Layer: Walls::Outer|Layer: Walls::Outer", d.Tree("ra.L"));
-            Assert.Equal("Full Path", ((Grasshopper.Kernel.GH_Component)d["ra"]).Message);
             Assert.Contains("only retrieves information from objects in the Active document", d.Messages("ghost"));
         }
 

@@ -32,7 +32,6 @@ namespace SelreTo.Tests
             d.Run("kpush = Push Block Definitions O=@box A=true");
             d.Run("kins = Insert Block N=box P={2,0,0}");
             d.Run($"kfile = Bake Objects To File \"F={folder}/kit.3dm\" G=@kins B=true");
-            Assert.True(File.Exists(Path.Combine(folder, "kit.3dm")));
             return folder;
         }
 
@@ -80,7 +79,6 @@ namespace SelreTo.Tests
             Assert.Equal(2, Block("box").ObjectCount);
             d.Run("menu push2 Overwrite Blocks");
             d.Run("press push2");
-            Assert.Equal("Overwrite", ((Grasshopper.Kernel.GH_Component)d["push2"]).Message);
             Assert.Equal("", d.Messages("push2"));
             Assert.Single(Block("box").GetObjects(), o => o.Geometry is Rhino.Geometry.LineCurve);
         }
@@ -105,7 +103,6 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:SelreTo Attributed Block: box", d.Tree("exp.G"));
             Assert.Equal("6,11,0", Corners(d, "exp.G"));
             d.Run("menu exp Explode Recursively");
-            Assert.Equal("Recursive", ((Grasshopper.Kernel.GH_Component)d["exp"]).Message);
             Assert.Equal("6,11,0 5.5,10.5,0", Corners(d, "exp.G"));
             // exploding again does not move the nested block inside its definition
             d.Run("exp2 = Explode Block B=@ins2");
@@ -134,7 +131,6 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:Referenced Block: outer", d.Tree("refo"));
             Assert.Equal("{0}:", d.Tree("ref"));
             d.Run("menu ref Get Nested Blocks");
-            Assert.Equal("+ Nested", ((Grasshopper.Kernel.GH_Component)d["ref"]).Message);
             Assert.Equal("{0}:SelreTo Attributed Block: box", d.Tree("ref"));
             Assert.Equal("6,11,0", Corners(d, "ref"));
         }

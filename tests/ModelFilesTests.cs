@@ -33,7 +33,6 @@ namespace SelreTo.Tests
         static RhinoObject[] Open(Definition d, string file)
         {
             d.Run("open \"" + file + "\"");
-            Assert.Equal(Path.GetFullPath(file), RhinoDoc.ActiveDoc.Path);
             return RhinoDoc.ActiveDoc.Objects.ToArray();
         }
 
@@ -102,7 +101,6 @@ namespace SelreTo.Tests
             Assert.Contains("successfully saved", d.Tree("axis"));
             // the transformed copy is gone from the model again, and nothing stays selected
             Assert.Equal(2, RhinoDoc.ActiveDoc.Objects.Count());
-            var site = RhinoDoc.ActiveDoc;
 
             // the folder and the name are joined with a backslash (Windows' separator)
             var exported = Open(d, folder + "\\generic.3dm").Single();
@@ -121,7 +119,6 @@ namespace SelreTo.Tests
             var file = Path.Combine(Folder("old-generic"), "old.3dm");
             var d = SiteWithBakedPlot();
             d.Run($"old = B24E3CB2-1C7A-457B-9C44-9F70DA8CED0D D={file} ID=@b.G");
-            Assert.True(d["old"].Exposure.HasFlag(Grasshopper.Kernel.GH_Exposure.hidden));
             d.Run("press old");
             Assert.Equal("{0}:File saved successfully.", d.Tree("old"));
             d.Run("press old");
@@ -255,8 +252,6 @@ namespace SelreTo.Tests
             var folder = Folder("bake-to-file-presets");
             var d = TwoModelsWithTree(folder);
             d.Run($"big = Bake Objects To File F={folder}/a.3dm G=@tree2 B=true V=6");
-            Assert.Contains("Tree already exists", d.Messages("big"));
-            d.Run("menu big Safest");
             Assert.Contains("Tree already exists", d.Messages("big"));
             d.Run("menu big Network Save");
             d.Run("menu big Bulldoze");

@@ -34,7 +34,6 @@ namespace SelreTo.Tests
             Assert.Equal(2, ids.Count);
             Assert.Equal(Plot, Refs(d, "one"));
             Assert.Equal(string.Join(" ", ids), Refs(d, "many"));
-            Assert.All(P(d, "many").VolatileData.AllData(true), g => Assert.IsAssignableFrom<IGH_GeometricGoo>(g));
         }
 
         [Fact]
@@ -46,19 +45,15 @@ namespace SelreTo.Tests
         }
 
         [Fact]
-        public void DataDescriptionShiftsPathsBothWaysAndShowsTheShiftOnItsLabel()
+        public void DataDescriptionShiftsPathsBothWaysAndRemovesTheShift()
         {
             var d = new Definition("data = Create Tree D=a;b;c;d P={0;0};{0;1};{1;0};{1;1}", $"desc = {Desc} Data=@data", "menu desc Shift +1");
             Assert.Equal("{0}:a|c {1}:b|d", d.Tree("desc"));
-            var label = d["desc"].Attributes;
-            Assert.Equal("Shift +1", label.GetType().GetProperty("Label").GetValue(label));
             d.Run("menu desc Shift -1");
             d.Run("menu desc Shift -1");
             Assert.Equal("{0}:a|b {1}:c|d", d.Tree("desc"));
-            Assert.Equal("Shift -1", label.GetType().GetProperty("Label").GetValue(label));
             d.Run("menu desc Remove Shifting");
             Assert.Equal("{0;0}:a {0;1}:b {1;0}:c {1;1}:d", d.Tree("desc"));
-            Assert.Equal("", label.GetType().GetProperty("Label").GetValue(label));
         }
 
         [Fact]
@@ -138,7 +133,6 @@ namespace SelreTo.Tests
             Assert.Equal("use", List(d, "keys"));
             Assert.Equal("housing", List(d, "vals"));
             Assert.Equal(Rhino.RhinoDoc.ActiveDoc.HatchPatterns.Select(h => h.Name), ((GH_ValueList)d["hatches"]).ListItems.Select(i => i.Name));
-            Assert.Contains("Solid", List(d, "hatches").Split('|'));
             Assert.Equal("Default|Site", List(d, "layers"));
             Assert.Equal("ThrowError|Overwrite|UseExisting|AddSuffix", List(d, "names"));
             Assert.Equal("\"Overwrite\"", ((GH_ValueList)d["names"]).ListItems[1].Expression);

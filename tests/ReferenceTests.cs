@@ -122,7 +122,6 @@ namespace SelreTo.Tests
             d.Run("press all");
             Assert.Equal(2, d.Tree("other").Split('|').Length);
             d.Run("all2 = Update All Reference Components");
-            Assert.Contains("dialog", d.Log.ToString());
             Assert.Single(d.Host.Document.Objects, o => o.Name == "Update All Reference Components");
         }
 

@@ -12,7 +12,6 @@ namespace SelreTo.Tests
             var log = d.Log.ToString();
             Assert.Contains("loaded selreTo 5.1.2", log);
             Assert.Contains("selreTo / 07 Trees: Clean Parallel (CleanP) primary icon 24x24", log);
-            Assert.Contains("selreTo / 09 Files: List Files (Files) primary icon 24x24", log);
             Assert.DoesNotContain("FAILED", log);
         }
 

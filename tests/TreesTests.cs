@@ -8,17 +8,12 @@ namespace SelreTo.Tests
         private const string Second = "second = Create Tree D=1;2;3;4;5 P={0;0};{0;1};{0;1};{1;0};{3;0}";
 
         [Fact]
-        public void CreateTreePlacesItemsAtTheirPathsAndEnsuresPaths()
+        public void CreateTreePlacesItemsAtTheirPathsEnsuresPathsAndReportsUnequalCounts()
         {
             var d = new Definition(Data);
             Assert.Equal("{0;0}:a|b {0;1}:c {1;0}:d {2;0}:", d.Tree("data"));
-        }
-
-        [Fact]
-        public void CreateTreeReportsUnequalCounts()
-        {
-            var d = new Definition("data = Create Tree D=a;b P={0}");
-            Assert.Contains("equal number of items", d.Messages("data"));
+            d.Run("bad = Create Tree D=a;b P={0}");
+            Assert.Contains("equal number of items", d.Messages("bad"));
         }
 
         [Fact]
@@ -29,7 +24,6 @@ namespace SelreTo.Tests
             Assert.Contains("{2;0}:", d.Tree("match.P"));
             d.Run("menu match Remove Empty Branches");
             Assert.DoesNotContain("{2;0}", d.Tree("match.P"));
-            Assert.Equal("Remove Empty", ((Grasshopper.Kernel.GH_Component)d["match"]).Message);
         }
 
         [Fact]

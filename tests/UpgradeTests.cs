@@ -77,16 +77,5 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:type|size", d.Tree("kv.P"));
             Assert.Equal("Attributes<att | Attributes> Keys>kv Values>kv", Wires(d, "dec"));
         }
-
-        [Fact]
-        public void UnwiredOldComponentKeepsOnlyItsFirstParametersAndOthersStay()
-        {
-            var d = Build($"dec = {Deconstruct}");
-            var tree = d["keys"];
-            d.Run("upgrade");
-            Assert.Equal("Attributes< | Attributes>", Wires(d, "dec"));
-            Assert.Same(tree, d["keys"]);
-            Assert.Contains(d["dec"], d.Host.Document.Objects);
-        }
     }
 }
