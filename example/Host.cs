@@ -99,7 +99,7 @@ namespace SelreToExample
             finally { dialogs.Dispose(); }
         }
 
-        /// <summary>Plays the user at a modal dialog (a message box): prints its text and answers OK.</summary>
+        /// <summary>Plays the user at a modal dialog (a message box): notes it and answers OK.</summary>
         private void AnswerDialogs(object sender, EventArgs e)
         {
             foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
