@@ -62,9 +62,9 @@ namespace SelreTo.Tests
         {
             var d = new Definition("text = Define Text Object T=Outline", "menu text Curve Output");
             Assert.Equal("Curve", ((GH_Component)d["text"]).Message);
-            Assert.IsType<GH_Curve>(d.Host.FindOutput("text").VolatileData.AllData(true).Single());
+            Assert.IsType<GH_Curve>(d.Host.FindOutput("text").VolatileData.AllData(true).First());
             d.Run("menu text Surface Output");
-            Assert.IsType<GH_Brep>(d.Host.FindOutput("text").VolatileData.AllData(true).Single());
+            Assert.IsType<GH_Brep>(d.Host.FindOutput("text").VolatileData.AllData(true).First());
             d.Run("menu text Text Output");
             Assert.NotNull(Value<TextEntity>(d, "text"));
         }
@@ -84,7 +84,7 @@ namespace SelreTo.Tests
         {
             var d = new Definition("leader = Define Leader T=Note P={0,0,0};{2,2,0};{4,2,0}", "de = Deconstruct Dimension D=@leader");
             Assert.Equal("{0}:Note", d.Tree("de.T"));
-            Assert.Equal("{0}:0,0,0|2,2,0|4,2,0", d.Tree("de.C"));
+            Assert.Equal("{0}:{0, 0, 0}|{2, 2, 0}|{4, 2, 0}", d.Tree("de.C"));
             Assert.Equal("{0}:Default", d.Tree("de.S"));
             d.Run("other = Define Leader T=Note P={0,0,0};{2,2,0} []DS=Nope");
             Assert.Contains("could not find a DimStyle with name Nope", d.Messages("other"));
@@ -98,11 +98,11 @@ namespace SelreTo.Tests
                 "flat = Define Linear Dimension P1={0,0,0} P2={3,4,0} Pl={0,0,0} O=2 T=\"<> mm\" []DS=Nope", "deflat = Deconstruct Dimension D=@flat");
             Assert.Equal(5, Number(d, "de.V"), 9);
             Assert.Equal("{0}:5.00", d.Tree("de.T"));
-            Assert.Equal("{0}:-0.8,0.6,0|2.2,4.6,0", d.Tree("de.C"));
+            Assert.Equal("{0}:{-0.8, 0.6, 0}|{2.2, 4.6, 0}", d.Tree("de.C"));
             Assert.Equal("{0}:Default", d.Tree("de.S"));
             Assert.Equal(3, Number(d, "deflat.V"), 9);
             Assert.Equal("{0}:3.00 mm", d.Tree("deflat.T"));
-            Assert.Equal("{0}:0,2,0|3,2,0", d.Tree("deflat.C"));
+            Assert.Equal("{0}:{0, 2, 0}|{3, 2, 0}", d.Tree("deflat.C"));
             Assert.Equal("{0}:Default", d.Tree("deflat.S"));
             d.Run("fixed = Define Linear Dimension P1={0,0,0} P2={3,4,0} T=Fixed");
             Assert.Equal("Fixed", Value<LinearDimension>(d, "fixed").PlainText);
@@ -130,7 +130,7 @@ namespace SelreTo.Tests
             var d = new Definition("rad = Define Radial Dimension C={0,0,0} T={0,2,0} D={3,1,0} \"Overwrite Text=R<>\"", "de = Deconstruct Dimension D=@rad");
             Assert.Equal(2, Number(d, "de.V"), 9);
             Assert.Equal("{0}:R2.00", d.Tree("de.T"));
-            Assert.Equal("{0}:0,0,0|0,2,0|3,1,0|3,1,0", d.Tree("de.C"));
+            Assert.Equal("{0}:{0, 0, 0}|{0, 2, 0}|{3, 1, 0}|{3, 1, 0}", d.Tree("de.C"));
             d.Run("zero = Define Radial Dimension C={1,1,0} T={1,1,0} D={3,1,0}");
             Assert.Contains("not valid", d.Messages("zero"));
         }

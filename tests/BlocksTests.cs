@@ -108,6 +108,9 @@ namespace SelreTo.Tests
             d.Run("exp2 = Explode Block B=@ins2");
             d.Run("menu exp2 Explode Recursively");
             Assert.Equal("6,11,0 5.5,10.5,0", Corners(d, "exp2.G"));
+            // curves fail the block cast: an error of that object, and the document goes on solving
+            d.Run("bad = Explode Block B=@exp2.G");
+            Assert.Contains("cast is not valid", d.Messages("bad"));
         }
 
         [Fact]

@@ -185,6 +185,10 @@ namespace SelreTo.Tests
             var d = Filtered("ft = Filter by Type \"Object Type=Point\" G=@geo", "zoom ft " + Labels);
             Assert.Equal("{0}:tree", d.Tree("ft.1"));
             Assert.Equal(3, d.Tree("ft.Ex").Split('|').Length);
+            d.Run("pts = Bake Objects G={3,3,0} N=pts Bake=true");
+            d.Run("refp = Reference by BakeName BakeName=pts");
+            d.Run("fp = Filter by Type \"Object Type=Point\" G=@refp");
+            Assert.Equal("{0}:{3, 3, 0}", d.Tree("fp.G"));
         }
 
         [Fact]

@@ -100,8 +100,8 @@ namespace Grasshopper.Kernel
             if (!obj.Expired || !seen.Add(obj)) return;
             foreach (var up in obj.UpstreamObjects().ToList()) Solve(up, seen);
             obj.ClearRuntimeMessages();
-            obj.CollectData();
-            obj.ComputeData();
+            try { obj.CollectData(); obj.ComputeData(); }
+            catch (Exception e) { obj.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, e.Message); }
             obj.Expired = false;
             SolvedObjects.Remove(obj);
             SolvedObjects.Add(obj);

@@ -195,7 +195,7 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName => "Point";
         protected override Point3d Transformed(Point3d p, Transform xform) { p.Transform(xform); return p; }
         protected override BoundingBox Box(Point3d p) => new BoundingBox(p, p);
-        public override string ToString() => m_value.ToString();
+        public override string ToString() => $"{{{GeoMath.F(m_value.X)}, {GeoMath.F(m_value.Y)}, {GeoMath.F(m_value.Z)}}}";
         public override bool CastFrom(object source)
         {
             if (source is IGH_Goo goo && !(source is GH_Point)) source = goo.ScriptVariable();
