@@ -70,8 +70,11 @@ namespace SelreTo.Tests
             d.Run($"exp = Export to Rhino File D={folder}/moved.3dm ID=@b.G P={{5,5,0}} V=6");
             d.Run("menu exp Network Save");
             d.Run("press exp");
+            d.Run($"net = Export to Rhino File D={folder}/net.3dm ID=@b.G P={{5,5,0}}");
+            d.Run("press net");
             Assert.Equal(-5, MinX(Open(d, folder + "/moved.3dm").Single()), 9);
             Assert.Equal(6, RhinoDoc.ActiveDoc.ReadFileVersion());
+            Assert.Equal(-5, MinX(Open(d, folder + "/net.3dm").Single()), 9);
         }
 
         [Fact]
@@ -95,8 +98,12 @@ namespace SelreTo.Tests
             var folder = Folder("generic");
             var d = SiteWithBakedPlot();
             var id = RhinoDoc.ActiveDoc.Objects.Single(o => o.Name == "plot2").Id;
-            d.Run($"gen = Export Generic F={folder} N=generic ID=@b.G S=Default");
+            // on Linux folder\name.3dm lies beside the folder, not in it: remove what an earlier run left there
+            File.Delete(folder + "\\generic.3dm"); File.Delete(folder + "\\axis.3dm");
+            d.Run($"gen = Export Generic F={folder} N=generic.3dm E=3dm ID=@b.G S=Default");
             d.Run("press gen");
+            d.Run("press gen");
+            Assert.Contains("generic.3dm' already exists", d.Messages("gen"));
             d.Run($"axis = Export Generic F={folder} N=axis ID=@b.G P={{5,5,0}} A=true");
             Assert.Contains("successfully saved", d.Tree("axis"));
             // the transformed copy is gone from the model again, and nothing stays selected
@@ -244,6 +251,8 @@ namespace SelreTo.Tests
             d.Run("menu plots Overwrite File");
             Assert.Equal("plots", BakeNames());
             Assert.Equal("{0}:SelreToGhost:Polyline", d.Tree("plots"));
+            d.Run("ghost = Deconstruct Ghost G=@plots");
+            Assert.Equal("{0}:" + file, d.Tree("ghost.F"));
         }
 
         [Fact]

@@ -47,6 +47,8 @@ namespace SelreTo.Tests
             Assert.Equal(2, d.Tree("files").Split('|').Length);
             d.Run("menu files Include Subfolders");
             Assert.Equal($"{{0}}:{Path.Combine(folder, "a.3dm")}", d.Tree("files"));
+            d.Run($"named = List Files F={folder} S=a*");
+            Assert.Equal($"{{0}}:{Path.Combine(folder, "a.3dm")}", d.Tree("named"));
         }
     }
 }

@@ -114,7 +114,7 @@ namespace SelreTo.Components.Files
                 fileWriteOptions.FileVersion = fileVersion;
 
                 fileSaved = booleanToggles[1].State
-                    ? Utilities.Files.NetworkSave(doc, destination, fileVersion)
+                    ? Utilities.Files.NetworkSave(doc, destination, fileVersion, fileWriteOptions)
                     : doc.Write3dmFile(destination, fileWriteOptions);
             }
             catch (Exception ex)

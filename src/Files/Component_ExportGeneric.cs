@@ -88,6 +88,21 @@ namespace SelreTo.Components.Files
                 return;
             }
 
+            // determine the file name
+            string dirPath = FolderPath;
+            dirPath = dirPath + @"\";
+            string exportFile = System.IO.Path.ChangeExtension(fileName, null);
+            outputMsg.Add("name is: " + fileName);
+            // Build Output file Path
+            fileExtension = fileExtension.Replace(".", "");
+            fileExtension = "." + fileExtension;
+            string filePathAndName = dirPath + exportFile + fileExtension;
+            if (File.Exists(filePathAndName) && !booleanToggles[0].State)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "File '" + filePathAndName + "' already exists. Change the file name or set component to Overwrite.");
+                return;
+            }
+
             List<Guid> objectsToExport = new List<Guid>();
             List<Guid> objectsToDelete = new List<Guid>();
 
@@ -110,15 +125,6 @@ namespace SelreTo.Components.Files
                 }
                 doc.UndoRecordingEnabled = true;
             }
-            // determine the file name
-            string dirPath = FolderPath;
-            dirPath = dirPath + @"\";
-            string exportFile = System.IO.Path.ChangeExtension(fileName, null);
-            outputMsg.Add("name is: " + fileName);
-            // Build Output file Path
-            fileExtension = fileExtension.Replace(".", "");
-            fileExtension = "." + fileExtension;
-            string filePathAndName = dirPath + fileName + fileExtension;
 
             // Make sure directory exists
             if (!string.IsNullOrEmpty(dirPath))
@@ -147,7 +153,8 @@ namespace SelreTo.Components.Files
             //// ExportName
             ExportScheme = quote + (ExportScheme ?? "").Replace(quote, "") + quote;
             // Save Variable
-            string savePath = quote + filePathAndName.Replace(quote, "") + quote;
+            string tempPath = Path.Combine(Path.GetTempPath(), exportFile + fileExtension);
+            string savePath = quote + (booleanToggles[1].State ? tempPath : filePathAndName).Replace(quote, "") + quote;
             int objectsSelected = doc.Objects.Select(objectsToExport);
             if (objectsToExport.Count > 0)
             {
@@ -178,6 +185,7 @@ namespace SelreTo.Components.Files
                 {
                     // Do nothing until the command has completed its operation.
                 }
+                if (booleanToggles[1].State) { File.Copy(tempPath, filePathAndName, true); File.Delete(tempPath); }
 
                 // Delete oriented objects
                 doc.Objects.UnselectAll();

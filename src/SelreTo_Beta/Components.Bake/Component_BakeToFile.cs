@@ -317,7 +317,6 @@ namespace SelreTo.Components.Bake
                     // Push Blocks 
                     bakeSettings.AutoPush = true;
                     bakedObjects = bakeUtility.Bake(doc, geomList, selreToData, bakename, bakeSettings, bakeBlocks);
-                    bakedGhosts = bakedObjects.Select(objId => new SelreToGhost(objId, doc)).ToList();
 
                     var ns = booleanToggles[0].State;
 
@@ -343,6 +342,9 @@ namespace SelreTo.Components.Bake
 
                     if (!v) throw new Exception("Something went wrong. File not saved.");
 
+                    doc.Dispose();
+                    doc = RhinoDoc.CreateHeadless(filePath);
+                    bakedGhosts = bakedObjects.Select(objId => new SelreToGhost(objId, doc)).ToList();
                     doc.Dispose();
                 }
                 catch (Exception e)

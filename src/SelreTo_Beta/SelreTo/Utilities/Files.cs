@@ -90,7 +90,7 @@ namespace SelreTo.Utilities
       return fileMerger.MergeFiles(networkSave, version);
     }
 
-    public static bool NetworkSave(RhinoDoc rhinoDoc, string destinationPath, int version = 7)
+    public static bool NetworkSave(RhinoDoc rhinoDoc, string destinationPath, int version = 7, Rhino.FileIO.FileWriteOptions options = null)
     {
       bool success;
 
@@ -98,7 +98,7 @@ namespace SelreTo.Utilities
       string fileName = Path.GetFileName(destinationPath);
       tmpPath = Path.Combine(tmpPath, fileName);
 
-      success = rhinoDoc.SaveAs(tmpPath, version > 0 ? version : rhinoDoc.ReadFileVersion());
+      success = options != null ? rhinoDoc.Write3dmFile(tmpPath, options) : rhinoDoc.SaveAs(tmpPath, version > 0 ? version : rhinoDoc.ReadFileVersion());
 
       File.Copy(tmpPath, destinationPath, true);
       File.Delete(tmpPath);
