@@ -123,6 +123,8 @@ namespace SelreTo.Tests
         {
             var d = new Definition("att = SelreTo Attributes K=type;level V=wall;2", "uv = Get User Value G=@att Key=TYPE;none;level");
             Assert.Equal("{0}:wall|null|2", d.Tree("uv"));
+            d.Run("menu uv Ignore Case");
+            Assert.Equal("{0}:null|null|2", d.Tree("uv"));
         }
 
         [Fact]

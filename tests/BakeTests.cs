@@ -12,6 +12,7 @@ namespace SelreTo.Tests
         private const string Geo = "geo = Create Tree D=polyline{0,0,0}{1,0,0}{1,1,0};{1,2,3};{4,5,6} P={0};{0};{1}";
         private const string Atts = "atts = Create Tree D=@att.Attributes P={0};{0};{1}";
         private static readonly string Model = Path.Combine(Path.GetDirectoryName(typeof(BakeTests).Assembly.Location), "../../../../example/models/site.3dm");
+        private static readonly string Materials = "open " + Model.Replace("site.3dm", "materials.3dm"); // linetype Dashed, render material Glass
 
         private static RhinoDoc Doc => RhinoDoc.ActiveDoc;
         private static string Layer(RhinoObject o) => Doc.Layers[o.Attributes.LayerIndex].FullPath;
@@ -51,6 +52,13 @@ namespace SelreTo.Tests
             Assert.Single(Doc.Objects, o => o.Attributes.GetUserStrings()["BakeName"] == "pt");
             Assert.DoesNotContain(Doc.Objects, o => o.Id == first.Id);
             Assert.Equal(2, Doc.Objects.Count(o => o.Attributes.GetUserStrings()["BakeName"] == null));
+            d.Run("json = AttributesFromJSON J={'use':'office','OldBakeName':'x'}");
+            d.Run("js = Bake Objects Geometry={2,2,2} Attributes=@json BakeName=js Bake=true");
+            var js = Doc.Objects.Single(o => o.Attributes.GetUserStrings()["BakeName"] == "js");
+            Assert.Equal("Default", Layer(js));
+            Assert.Equal(new[] { "use", "BakeName" }, js.Attributes.GetUserStrings().AllKeys);
+            d.Run("kv = Get All Keys/Values A=@json");
+            Assert.Equal("{0}:use|OldBakeName", d.Tree("kv.K"));
         }
 
         [Fact]
@@ -86,10 +94,11 @@ namespace SelreTo.Tests
         [Fact]
         public void GrasshopperBakeOfAttributedGeometryCarriesItsAttributes()
         {
-            var d = new Definition("slab = SelreTo Attributes Keys=kind Values=slab Name=S1 Layer=Floors::L1", "aa = Attach Attributes G=polyline{0,0,0}{2,0,0}{2,2,0} A=@slab.Attributes", "bake aa.AG");
+            var d = new Definition(Materials, "slab = SelreTo Attributes Keys=kind Values=slab Name=S1 Layer=Floors::L1 LT=Dashed", "aa = Attach Attributes G=polyline{0,0,0}{2,0,0}{2,2,0} A=@slab.Attributes", "bake aa.AG");
             var o = Named("S1").Single();
             Assert.Equal("Floors::L1", Layer(o));
             Assert.Equal("slab", o.Attributes.GetUserStrings()["kind"]);
+            Assert.Equal("Dashed", Doc.Linetypes.FindIndex(o.Attributes.LinetypeIndex).Name);
         }
 
         [Fact]
@@ -153,12 +162,15 @@ namespace SelreTo.Tests
         [Fact]
         public void BakeLayersPushesTheLayerDescriptionWhenPressed()
         {
-            var d = new Definition("lay = SelreTo Layer \"Full Path\"=Roads::Main \"Display Colour\"=255,0,0", "bl = Bake Layers L=@lay.L");
+            var d = new Definition(Materials, "lay = SelreTo Layer \"Full Path\"=Roads::Main \"Display Colour\"=255,0,0 M=Glass", "bl = Bake Layers L=@lay.L");
             Assert.Equal(-1, Doc.Layers.FindByFullPath("Roads::Main", -1));
             d.Run("press bl");
             var main = Doc.Layers[Doc.Layers.FindByFullPath("Roads::Main", -1)];
             Assert.Equal(255, main.Color.R);
+            Assert.Equal("Glass", main.RenderMaterial?.Name);
             Assert.NotEqual(-1, Doc.Layers.FindByFullPath("Roads", -1));
+            d.Run("att = SelreTo Attributes Layer=Roads::Main");
+            Assert.Equal("{0}:255,0,0", d.Tree("att.C"));
         }
 
         [Fact]

@@ -65,7 +65,7 @@ namespace SelreTo.Components.Params
             SelreToModel lace = GlobalModelReference.ActiveModel;
             foreach (SelreToModelComponent<Rhino.DocObjects.Layer> layer in lace.LayerTable.SelreToModelComponents.ToArray())
             {
-                if (layer.Value.FullPath == fullpath)
+                if ((layer as SelreToLayer).FullPath == fullpath)
                 {
                     return layer as SelreToLayer;
                 }

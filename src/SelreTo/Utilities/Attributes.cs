@@ -120,11 +120,11 @@ namespace SelreTo.Utilities
             }
         }
 
-        public static List<string> GetUserValues(IGH_Goo ighGoo, List<string> searchKeys)
+        public static List<string> GetUserValues(IGH_Goo ighGoo, List<string> searchKeys, bool caseSensitive = false)
         {
             if (Attributes.GetAttributes(ighGoo) is not { } attributes) return null;
             var values = new List<string>();
-            foreach (string result in searchKeys.Select(key => attributes.GetUserString(key)))
+            foreach (string result in searchKeys.Select(key => caseSensitive && !attributes.GetUserStrings().AllKeys.Contains(key) ? null : attributes.GetUserString(key)))
             {
                 values.Add(result != string.Empty ? result : null);
             }

@@ -196,9 +196,9 @@ namespace SelreTo.Types
             bakeSettings ??= new BakeSettings(BakeSettingPresets.Safest);
 
 
-            int LayerIndex = Layer.SyncToDocument(rhinoDoc, bakeSettings);
+            int LayerIndex = Layer?.SyncToDocument(rhinoDoc, bakeSettings) ?? -1;
             int MaterialIndex = -1;
-            int LinetypeIndex = -1;
+            int LinetypeIndex = Attributes.LinetypeIndex;
 
 
             if (LayerIndex == -1)

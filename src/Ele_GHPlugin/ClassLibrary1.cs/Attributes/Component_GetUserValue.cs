@@ -59,7 +59,7 @@ namespace SelreTo.Components.Attributes
 
             string errorMessage = string.Empty;
 
-            var values = SelreTo.Utilities.Attributes.GetUserValues(iGoo, keys);
+            var values = SelreTo.Utilities.Attributes.GetUserValues(iGoo, keys, !GetValue("ignoreCase", true));
 
             if (!string.IsNullOrEmpty(errorMessage))
             {

@@ -73,7 +73,7 @@ namespace SelreTo.Types.ObjectHandlers
                     foreach (string s in geoData.Attributes.GetUserStrings().AllKeys)
                     {
                         if (s.Contains("BakeName"))
-                            geoData.Attributes.SetUserString(s, null);
+                            newGeoData.Attributes.SetUserString(s, null);
                     }
                     newGeoData.Attributes.SetUserString("BakeName", bakeName);
 

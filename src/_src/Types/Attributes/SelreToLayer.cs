@@ -250,6 +250,7 @@ namespace SelreTo.Types
                 }
                 toSyncSelreToLayer.Value.ParentLayerId = rhinoDoc.Layers.FindIndex(parentLayerfullPathInCollectionIndex).Id;
                 rhinoLayerInCollectionIndex = rhinoDoc.Layers.Add(toSyncSelreToLayer.Value);
+                rhinoDoc.Layers.FindIndex(rhinoLayerInCollectionIndex).RenderMaterial = selreToModel.SyncRenderMaterial(renderMaterial, bakeSettings);
             }
             
             selreToModel.LayerTable.AddOrUpdate(rhinoDoc.Layers.FindIndex(rhinoLayerInCollectionIndex), 
