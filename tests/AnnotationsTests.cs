@@ -88,6 +88,7 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:Default", d.Tree("de.S"));
             d.Run("other = Define Leader T=Note P={0,0,0};{2,2,0} []DS=Nope");
             Assert.Contains("could not find a DimStyle with name Nope", d.Messages("other"));
+            Assert.Single(((GH_ActiveObject)d["other"]).AllRuntimeMessages);
             Assert.Empty(d.Host.FindOutput("other").VolatileData.AllData(true));
         }
 

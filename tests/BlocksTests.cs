@@ -46,14 +46,23 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:False", d.Tree("info.D"));
             Assert.Equal("1,1,0 0.5,0.5,0", Corners(d, "exp.G"));
             Assert.Null(Block("box"));
+            // a block (which stays where it was inserted) and exploded geometry, both relative to the base plane
+            d.Run("push = Push Block Definitions O=@box A=true");
+            d.Run("ins = Insert Block N=box P={5,0,0}");
+            d.Run("moved = Define Embedded Block G=@ins;@exp.G N=moved P={1,0,0}");
+            d.Run("exp2 = Explode Block B=@moved");
+            Assert.Equal("5,1,0 0,1,0 -0.5,0.5,0", Corners(d, "exp2.G"));
+            Assert.Equal("6,1,0", Corners(d, "ins"));
         }
 
         [Fact]
         public void DefineEmbeddedBlockGivesEachObjectItsAttributesAndRejectsACountMismatch()
         {
             var d = new Definition("att = SelreTo Attributes Name=a;b", "two = Define Embedded Block G=line{0,0,0}{1,0,0};line{0,0,0}{0,1,0} A=@att N=two",
-                "push = Push Block Definitions O=@two A=true", "three = Define Embedded Block G=line{0,0,0}{1,0,0};line{0,0,0}{0,1,0};{0,0,1} A=@att N=three");
+                "push = Push Block Definitions O=@two A=true", "three = Define Embedded Block G=line{0,0,0}{1,0,0};line{0,0,0}{0,1,0};{0,0,1} A=@att N=three",
+                "one = SelreTo Attributes Name=c", "all = Define Embedded Block G=line{0,0,0}{1,0,0};{0,0,1} A=@one N=all", "pushall = Push Block Definitions O=@all A=true");
             Assert.Equal(new[] { "a", "b" }, Block("two").GetObjects().Select(o => o.Attributes.Name));
+            Assert.Equal(new[] { "c", "c" }, Block("all").GetObjects().Select(o => o.Attributes.Name));
             Assert.Contains("must be the same length as the Geometry input", d.Messages("three"));
         }
 
@@ -136,6 +145,14 @@ namespace SelreTo.Tests
             d.Run("menu ref Get Nested Blocks");
             Assert.Equal("{0}:SelreTo Attributed Block: box", d.Tree("ref"));
             Assert.Equal("6,11,0", Corners(d, "ref"));
+            // inside "hi", "up" uses both matching definitions: its "outer" comes once
+            d.Run("up = Define Embedded Block G=@outer N=up");
+            d.Run("hi = Define Embedded Block G=@up N=hi");
+            d.Run("pushhi = Push Block Definitions O=@hi A=true");
+            d.Run("bkhi = Bake Objects G=@hi B=true");
+            d.Run("both = Reference Block by Name \"[]BN=*o*\"");
+            d.Run("menu both Get Nested Blocks");
+            Assert.Equal("{0}:Referenced Block: outer|SelreTo Attributed Block: outer|SelreTo Attributed Block: box", d.Tree("both"));
         }
 
         [Fact]

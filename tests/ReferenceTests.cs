@@ -75,6 +75,9 @@ namespace SelreTo.Tests
             var d = Referenced("lay", "lay = Reference by Layer \"Layer name=site::h*\"", "site = Reference by Layer \"Layer name=Site\"");
             Assert.Equal("{0}:house", d.Tree("names.N"));
             Assert.Equal("{0}:", d.Tree("site"));
+            var menu = new System.Windows.Forms.ToolStripDropDown();
+            d["lay"].AppendMenuItems(menu);
+            Assert.True(menu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == "Ignore Case").Checked);
             AssertFromModelFileAsGeometryThenGhost(d, "site");
         }
 
@@ -138,8 +141,9 @@ namespace SelreTo.Tests
         [Fact]
         public void FilterByUserAttributesMatchesSeveralKeysIgnoringCaseUntilUnchecked()
         {
-            var d = Filtered("fk = Filter by User Attributes Key=use;zone Val=HOUSING;s* A=@geo", "fe = Filter by User Attributes Key=use Val=HOUSING A=@geo");
+            var d = Filtered("fk = Filter by User Attributes Key=use;zone Val=HOUSING;s* A=@geo", "zoom fk " + Labels, "fe = Filter by User Attributes Key=use Val=HOUSING A=@geo");
             Assert.Equal("{0}:SelreTo Attributed Curve", d.Tree("fk"));
+            Assert.Equal("{0}:house", d.Tree("fk.1"));
             Assert.Equal(2, d.Tree("fe").Split('|').Length);
             d.Run("menu fk Ignore Case");
             d.Run("menu fe Ignore Case");
@@ -154,6 +158,9 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:house|hut", d.Tree("old.1"));
             d.Run("menu old Ignore Case");
             Assert.Equal("{0}:", d.Tree("old.1"));
+            d.Run("two = CFA44321-B911-4401-BFCC-6D8329ED2356 Key=use Val=h*;office A=@geo");
+            d.Run("zoom two " + Labels);
+            Assert.Equal("{0;0}:house|hut {0;1}:tower", d.Tree("two.1"));
             d.Run("bad = CFA44321-B911-4401-BFCC-6D8329ED2356 Key=use;zone Val=x A=@geo");
             Assert.Contains("must be the same length", d.Messages("bad"));
         }

@@ -84,6 +84,7 @@ namespace SelreTo.Components.Annotations
                 if (dimStyle == null)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, SelreToException.MissingModelComponent(ModelComponentType.DimStyle, sDimStyle).Message);
+                    return;
                 }
             }
 

@@ -146,7 +146,7 @@ namespace SelreTo.Components.Reference
                                 block.Transform(xf);
                                 instanceBlocks.Add(block);
                             }
-                            continue;
+                            break;
                         }
                     }
 

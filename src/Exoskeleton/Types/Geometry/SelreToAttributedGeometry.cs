@@ -174,7 +174,7 @@ namespace SelreTo.Types
 
         public IGH_GeometricGoo Transform(Transform xform)
         {
-            m_value.Transform(xform);
+            m_value = m_value.Transform(xform);
             return this;
         }
         // Primary conversion methods - Grasshopper instances will call these two routines in 

@@ -129,29 +129,29 @@ namespace SelreTo.Components.Filter
                     List<string> newVals = new List<string>() { vals[i] };
                     sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, newVals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
                     newTree.AppendRange(sortedObjs, newPath);
+
+                    for (int k = 3; k < Params.Input.Count; k++)
+                    {
+                        var referenced = new List<IGH_Goo>();
+                        DA.GetDataList(k, referenced);
+
+                        var newRefObjList = new List<IGH_Goo>();
+                        var newRefTree = new GH_Structure<IGH_Goo>();
+
+                        for (int j = 0; j < objs.Count; j++)
+                        {
+                            if (sortedObjs.Contains(objs[j]))
+                            {
+                                newRefObjList.Add(referenced[j]);
+                            }
+                        }
+
+                        newRefTree.AppendRange(newRefObjList, newPath);
+                        DA.SetDataTree(k - 2, newRefTree);
+                    }
                 }
 
                 DA.SetDataTree(0, newTree);
-
-                for (int i = 3; i < Params.Input.Count; i++)
-                {
-                    var referenced = new List<IGH_Goo>();
-                    DA.GetDataList(i, referenced);
-
-                    var newRefObjList = new List<IGH_Goo>();
-                    var newRefTree = new GH_Structure<IGH_Goo>();
-
-                    for (int j = 0; j < objs.Count; j++)
-                    {
-                        if (sortedObjs.Contains(objs[j]))
-                        {
-                            newRefObjList.Add(referenced[j]);
-                        }
-                    }
-
-                    newRefTree.AppendRange(newRefObjList, curPath);
-                    DA.SetDataTree(i - 2, newRefTree);
-                }
             }
             else
             {

@@ -174,9 +174,9 @@ namespace SelreTo.Types.Blocks
             UpdateType = InstanceDefinitionUpdateType.Static;
             for (var i = 0; i < geometricGoos.Count; i++)
             {
-                var g = selreToDatas.Count > 0 ? new SelreToData(selreToDatas[i]): new SelreToData();
+                var g = selreToDatas.Count > 0 ? new SelreToData(selreToDatas[selreToDatas.Count > 1 ? i : 0]): new SelreToData();
                 if (!geometricGoos[i].IsValid) throw SelreToException.InvalidObjectException(geometricGoos[i].IsValidWhyNot);
-                AttributedGeos.Add(new SelreToAttributedGeometry((geometricGoos[i]).Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane)), g));
+                AttributedGeos.Add(new SelreToAttributedGeometry(((IGH_GeometricGoo)geometricGoos[i].Duplicate()).Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane)), g));
             }
         }
 

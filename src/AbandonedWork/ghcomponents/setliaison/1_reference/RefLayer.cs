@@ -37,7 +37,7 @@ namespace SelreTo.Components.Reference
         {
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Ignore Case", OnMenuClickIgnoreCase, true, this.CaseSensitive);
+            Menu_AppendItem(menu, "Ignore Case", OnMenuClickIgnoreCase, true, GetValue("ignoreCase", true));
         }
 
 

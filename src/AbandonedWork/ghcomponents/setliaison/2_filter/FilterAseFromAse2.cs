@@ -168,7 +168,7 @@ namespace SelreTo.Components.Filter
             {
                 var returnedObjs = this.filter.FilterList(attributes, refValues, this.booleanToggles[0].State, !GetValue("ignoreCase", true));
 
-                GH_Path attIterPath = iterPath.AppendElement(0);
+                GH_Path attIterPath = iterPath;
 
                 returnedItems.AppendRange(returnedObjs, iterPath);
 
