@@ -159,6 +159,15 @@ namespace SelreTo.Tests
             Merge("existing", "[]BN=UseExisting []DS=UseExisting V=6");
             Merge("suffix", "[]BN=AddSuffix []DS=AddSuffix");
             Merge("overwrite", "[]BN=Overwrite []DS=Overwrite");
+            // an instance that Export to Rhino File wrote (Network Save on) is merged onto its block
+            d.Run("kiosk = Define Embedded Block G=circle{0,0,0}1 N=Kiosk");
+            d.Run("push = Push Block Definitions O=@kiosk A=true");
+            d.Run("ins = Insert Block N=Kiosk P={5,0,0}");
+            d.Run("bk = Bake Objects G=@ins B=true");
+            d.Run($"k = Export to Rhino File D={folder}/k.3dm ID=@bk.G");
+            d.Run("press k");
+            d.Run($"kiosks = Merge Rhino Files S={folder}/a.3dm;{folder}/k.3dm D={folder}/kiosks.3dm []DS=UseExisting");
+            d.Run("press kiosks");
 
             Assert.Equal(2, Open(d, folder + "/existing.3dm").Length);
             Assert.Equal("Tree:1", Blocks());
@@ -170,6 +179,7 @@ namespace SelreTo.Tests
             Assert.Equal("Tree:2", Blocks());
             Assert.Single(RhinoDoc.ActiveDoc.DimStyles);
             Assert.All(objects, o => Assert.Equal("Tree", ((InstanceObject)o).InstanceDefinition.Name));
+            Assert.Equal("Tree Kiosk", string.Join(" ", Open(d, folder + "/kiosks.3dm").Select(o => ((InstanceObject)o).InstanceDefinition?.Name)));
         }
 
         [Fact]

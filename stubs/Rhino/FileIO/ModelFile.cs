@@ -64,7 +64,9 @@ namespace Rhino.FileIO
         if (xform == null) return o;
         var g = o.Geometry.Duplicate();
         g.Transform(xform.Value);
-        return new RhinoObject(g, o.Attributes) { m_idefObject = o.m_idefObject };
+        var r = RhinoObject.Create(g, o.Attributes);
+        r.m_idefObject = o.m_idefObject;
+        return r;
       }
       var snap = new Snapshot
       {
