@@ -235,6 +235,17 @@ namespace SelreTo.Tests
                 $"add = Modify Rhino File F={folder}/site.3dm A=@other.G",
                 "press add");
             Assert.Equal("plot roads", string.Join(" ", Open(d, folder + "/site.3dm").Select(o => o.Name.Length > 0 ? o.Name : o.Attributes.GetUserString("BakeName"))));
+
+            // an object of the active document and a ghost of another model, their layers at the same index, each keeps its own
+            d.Run("ratt = SelreTo Attributes N=road L=Roads::Main");
+            d.Run($"road = Bake Objects To File F={folder}/road.3dm G=line{{0,0,0}}{{0,50,0}} A=@ratt B=true");
+            d.Run("open " + Site);
+            d.Run("att = SelreTo Attributes N=plot2 L=Site::Plots");
+            d.Run("b = Bake Objects G=polyline{0,0,0}{10,0,0}{10,10,0}{0,0,0} A=@att");
+            d.Run("press b");
+            d.Run($"both = Modify Rhino File F={folder}/site.3dm A=@b.G;@road.G");
+            d.Run("press both");
+            Assert.Equal("Site::Plots Roads::Main", string.Join(" ", Open(d, folder + "/site.3dm").Skip(2).Select(o => RhinoDoc.ActiveDoc.Layers[o.Attributes.LayerIndex].FullPath)));
         }
 
         [Fact]

@@ -159,11 +159,11 @@ namespace SelreTo.Components.Bake
             var guids = new List<System.Guid>();
             if (IsButtonActive || forceBake)
             {
+                var doc = RhinoDoc.ActiveDoc;
+                // Get an undo record, run the bake utility, close the undo record
+                var id = doc.BeginUndoRecord("selreTo Bake");
                 try
                 {
-                    var doc = RhinoDoc.ActiveDoc;
-                    // Get an undo record, run the bake utility, close the undo record
-                    var id = doc.BeginUndoRecord("selreTo Bake");
                     references = bakeUtility.Bake(doc, geometryTree.Branches[0], attributesList, bakeName, bakeSettings, true)
                         .Select(g => new SelreToGhost(g, RhinoDoc.ActiveDoc)).ToList();
 
@@ -185,12 +185,14 @@ namespace SelreTo.Components.Bake
                             doc.Groups.Add(branchGuids);
                         }
                     }
-
-                    var result = doc.EndUndoRecord(id);
                 }
                 catch (Exception e)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
+                }
+                finally
+                {
+                    doc.EndUndoRecord(id);
                 }
             }
             DA.SetDataList(1, references);

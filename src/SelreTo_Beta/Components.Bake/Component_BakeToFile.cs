@@ -205,6 +205,11 @@ namespace SelreTo.Components.Bake
                 SetValue("preset", "Custom");
                 SetMessage();
             }
+            else if (Preset.Equals("Custom"))
+            {
+                SetValue("preset", "Moderate");
+                SetMessage();
+            }
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -282,6 +287,7 @@ namespace SelreTo.Components.Bake
 
             if (IsButtonActive || custom)
             {
+                RhinoDoc doc = null;
                 try
                 {
 
@@ -292,7 +298,7 @@ namespace SelreTo.Components.Bake
                         throw new Exception("File path is not valid, or folder could not be created / accessed");
                     }
 
-                    var doc = RhinoDoc.CreateHeadless(GetValue("overwriteMode", "add").Equals("Overwrite") ? null : filePath);
+                    doc = RhinoDoc.CreateHeadless(GetValue("overwriteMode", "add").Equals("Overwrite") ? null : filePath);
 
                     // Set dimatrible values from invoking doc
 
@@ -349,6 +355,7 @@ namespace SelreTo.Components.Bake
                 }
                 catch (Exception e)
                 {
+                    doc?.Dispose();
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, e.Message);
                 }
             }

@@ -70,12 +70,15 @@ namespace SelreTo.Types.ObjectHandlers
 
                     SelreToData newGeoData = new SelreToData(geoData);
 
-                    foreach (string s in geoData.Attributes.GetUserStrings().AllKeys)
+                    if (!string.IsNullOrEmpty(bakeName))
                     {
-                        if (s.Contains("BakeName"))
-                            newGeoData.Attributes.SetUserString(s, null);
+                        foreach (string s in geoData.Attributes.GetUserStrings().AllKeys)
+                        {
+                            if (s.Contains("BakeName"))
+                                newGeoData.Attributes.SetUserString(s, null);
+                        }
+                        newGeoData.Attributes.SetUserString("BakeName", bakeName);
                     }
-                    newGeoData.Attributes.SetUserString("BakeName", bakeName);
 
                     distinctDataDict.Add(geoData, newGeoData);
                     mergedDataSet.Add(newGeoData);
@@ -126,6 +129,8 @@ namespace SelreTo.Types.ObjectHandlers
                     throw new Exception($"selreTo could not bake an object: {_bakeReadyGoos[i]}");
                 }
             }
+            foreach (RhinoDoc sourceDoc in _rhinoDocDictionary.Values)
+                sourceDoc.Dispose();
 
             var userName = System.Environment.UserName;
             var date = DateTime.UtcNow;
@@ -148,6 +153,7 @@ namespace SelreTo.Types.ObjectHandlers
                 rhObj.Geometry.SetUserString("BAKE_USER", userName);
                 rhObj.Geometry.SetUserString("BAKE_DATE", formattedDate);
                 rhObj.Geometry.SetUserString("BAKE_SCRIPT", filePath);
+                rhObj.CommitChanges();
             }
 
             DeleteObjects(rhinoDoc, existingObjects);

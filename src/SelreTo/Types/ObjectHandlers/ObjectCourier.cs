@@ -13,9 +13,9 @@ namespace SelreTo.Types.ObjectHandlers;
 
 internal abstract class ObjectCourier
 {
-	private Dictionary<int, int> _layerMap = new Dictionary<int, int>();
+	private Dictionary<(RhinoDoc, int), int> _layerMap = new Dictionary<(RhinoDoc, int), int>();
 
-	private Dictionary<int, int> _instanceDefinitionMap = new Dictionary<int, int>();
+	private Dictionary<(RhinoDoc, int), int> _instanceDefinitionMap = new Dictionary<(RhinoDoc, int), int>();
 
 	private Dictionary<Guid, Guid> _dimStyleMap = new Dictionary<Guid, Guid>();
 
@@ -23,15 +23,15 @@ internal abstract class ObjectCourier
 
 	internal int FindOrAddLayerToRhino(Layer layer, RhinoDoc sourceDoc, RhinoDoc destinationRhinoDoc, bool defaultLayerSettingsToExisting = false)
 	{
-		if (_layerMap.ContainsKey(layer.Index))
+		if (_layerMap.ContainsKey((sourceDoc, layer.Index)))
 		{
-			return _layerMap[layer.Index];
+			return _layerMap[(sourceDoc, layer.Index)];
 		}
 		string text = Attributes.RemoveFileNameFromLayer(layer.FullPath);
 		int num = destinationRhinoDoc.Layers.FindByFullPath(text, -1);
 		if (num != -1)
 		{
-			_layerMap.Add(layer.Index, num);
+			_layerMap.Add((sourceDoc, layer.Index), num);
 			if (defaultLayerSettingsToExisting)
 			{
 				return num;
@@ -50,9 +50,9 @@ internal abstract class ObjectCourier
 		{
 			int num3;
 			int key = sourceDoc.Layers.FindByFullPath(parentName, -1);
-			if (_layerMap.ContainsKey(key))
+			if (_layerMap.ContainsKey((sourceDoc, key)))
 			{
-				num3 = _layerMap[key];
+				num3 = _layerMap[(sourceDoc, key)];
 			}
 			else
 			{
@@ -64,16 +64,16 @@ internal abstract class ObjectCourier
 			layer4.ParentLayerId = destinationRhinoDoc.Layers.FindIndex(num3).Id;
 			num = destinationRhinoDoc.Layers.Add(layer4);
 		}
-		_layerMap.Add(layer.Index, num);
+		_layerMap.Add((sourceDoc, layer.Index), num);
 		return num;
 	}
 
 	internal int FindOrAddInstanceDefinition(InstanceDefinition incomingDefinition, RhinoDoc sourceDoc, RhinoDoc destinationDoc, ResolveDuplicateNameMethod duplicateNameHandling)
 	{
 		int result;
-		if (_instanceDefinitionMap.ContainsKey(incomingDefinition.Index))
+		if (_instanceDefinitionMap.ContainsKey((sourceDoc, incomingDefinition.Index)))
 		{
-			result = _instanceDefinitionMap[incomingDefinition.Index];
+			result = _instanceDefinitionMap[(sourceDoc, incomingDefinition.Index)];
 		}
 		else
 		{
@@ -81,7 +81,7 @@ internal abstract class ObjectCourier
 			if (instanceDefinition == null)
 			{
 				int num = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
-				_instanceDefinitionMap.Add(incomingDefinition.Index, num);
+				_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num);
 				result = num;
 			}
 			else
@@ -91,20 +91,20 @@ internal abstract class ObjectCourier
 				case ResolveDuplicateNameMethod.ThrowError:
 					throw new AccessViolationException("Definition with name '" + incomingDefinition.Name + "' already exists.");
 				case ResolveDuplicateNameMethod.UseExisting:
-					_instanceDefinitionMap.Add(incomingDefinition.Index, instanceDefinition.Index);
+					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), instanceDefinition.Index);
 					result = instanceDefinition.Index;
 					break;
 				case ResolveDuplicateNameMethod.AddSuffix:
 				{
 					int num2 = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc, addSuffix: true);
-					_instanceDefinitionMap.Add(incomingDefinition.Index, num2);
+					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num2);
 					result = num2;
 					break;
 				}
 				case ResolveDuplicateNameMethod.Overwrite:
 				{
 					int num2 = OverwriteInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
-					_instanceDefinitionMap.Add(incomingDefinition.Index, num2);
+					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num2);
 					result = num2;
 					break;
 				}
@@ -248,8 +248,8 @@ internal abstract class ObjectCourier
 
 	internal void ReInit()
 	{
-		_instanceDefinitionMap = new Dictionary<int, int>();
-		_layerMap = new Dictionary<int, int>();
+		_instanceDefinitionMap = new Dictionary<(RhinoDoc, int), int>();
+		_layerMap = new Dictionary<(RhinoDoc, int), int>();
 		_dimStyleMap = new Dictionary<Guid, Guid>();
 	}
 }
