@@ -54,10 +54,15 @@ namespace SelreTo.Types
             // if the RhinoDoc has no model yet, create one
             if (!liveDictionary.ContainsKey(rhinoDoc))
             {
-                AddLiveModel(rhinoDoc, false);
+                AddLiveModel(rhinoDoc, cacheGeometry);
             }
             
             return liveDictionary[rhinoDoc];
+        }
+
+        internal static void RemoveLiveModel(RhinoDoc rhinoDoc)
+        {
+            liveDictionary.Remove(rhinoDoc);
         }
 
         internal static SelreToModel GetReferenceModel(string filepath, bool cacheGeometry = false)
@@ -73,12 +78,12 @@ namespace SelreTo.Types
                     refDoc.AdjustModelUnitSystem(RhinoDoc.ActiveDoc.ModelUnitSystem, true);
                 }
 
-                refDoc.Import(filepath);
+                bool imported = refDoc.Import(filepath);
 
                 // add to dictionary
                 SelreToModel selreToModel = new SelreToModel();
                 selreToModel.CopyFromReference(refDoc, cacheGeometry);
-                referenceDictionary[filepath] = selreToModel;
+                if (imported) referenceDictionary[filepath] = selreToModel;
                 refDoc.Dispose();
                 return selreToModel;
             }
@@ -95,11 +100,11 @@ namespace SelreTo.Types
                 doc.AdjustModelUnitSystem(RhinoDoc.ActiveDoc.ModelUnitSystem, true);
             }
 
-            doc.Import(filepath);
+            bool docImported = doc.Import(filepath);
 
             var referenceModel = new SelreToModel(doc, cacheGeometry);
 
-            referenceDictionary[filepath] = referenceModel;
+            if (docImported) referenceDictionary[filepath] = referenceModel;
             doc.Dispose();
 
             return referenceModel;
@@ -182,6 +187,7 @@ namespace SelreTo.Types
 
             private EventType m_EventType;
             private EventArgs m_EventArgs;
+            private readonly Queue<KeyValuePair<EventType, EventArgs>> m_pendingEvents = new Queue<KeyValuePair<EventType, EventArgs>>();
             #endregion
 
             internal SelreToEventHandler()
@@ -327,10 +333,9 @@ namespace SelreTo.Types
 
             private void HookRhinoIdle(EventType eventType, EventArgs e)
             {
+                m_pendingEvents.Enqueue(new KeyValuePair<EventType, EventArgs>(eventType, e));
                 if (m_idle == null)
                 {
-                    m_EventType = eventType;
-                    m_EventArgs = e;
                     RhinoApp.Idle += (m_idle = OnIdle);
                 }
             }
@@ -350,43 +355,48 @@ namespace SelreTo.Types
                 //try-finally to always unhook event after a single call
                 try
                 {
-                    switch (m_EventType)
+                    while (m_pendingEvents.Count > 0)
                     {
-                        case EventType.None:
-                            //do nothing
-                            break;
-                        case EventType.DocumentChanged:
-                            DocumentEventArgs docEventArgs = (DocumentEventArgs)m_EventArgs;
+                        m_EventType = m_pendingEvents.Peek().Key;
+                        m_EventArgs = m_pendingEvents.Dequeue().Value;
+                        switch (m_EventType)
+                        {
+                            case EventType.None:
+                                //do nothing
+                                break;
+                            case EventType.DocumentChanged:
+                                DocumentEventArgs docEventArgs = (DocumentEventArgs)m_EventArgs;
 
-                            if (docEventArgs.Document != null)
-                            {
-                                if (!liveDictionary.ContainsKey(docEventArgs.Document))
+                                if (docEventArgs.Document != null)
                                 {
-                                    GlobalModelReference.AddLiveModel(docEventArgs.Document, false);
+                                    if (!liveDictionary.ContainsKey(docEventArgs.Document))
+                                    {
+                                        GlobalModelReference.AddLiveModel(docEventArgs.Document, false);
+                                    }
                                 }
-                            }
-                            break;
-                        case EventType.Material:
-                            MaterialTableEventArgs materialEventArgs = (MaterialTableEventArgs)m_EventArgs;
-                            GlobalModelReference.GetOrLoadSelreToModel(materialEventArgs.Document).OnMaterialEvent(sender, materialEventArgs);
-                            break;
-                        case EventType.Layer:
-                            LayerTableEventArgs layerEventArgs = (LayerTableEventArgs)m_EventArgs;
-                            GlobalModelReference.GetOrLoadSelreToModel(layerEventArgs.Document).OnLayerEvent(sender, layerEventArgs);
-                            break;
-                        case EventType.DimStyle:
-                            DimStyleTableEventArgs dimStyleEventArgs = (DimStyleTableEventArgs)m_EventArgs;
-                            GlobalModelReference.GetOrLoadSelreToModel(dimStyleEventArgs.Document).OnDimStyleTableEvent(sender, dimStyleEventArgs);
-                            break;
-                        case EventType.InstanceDefinition:
-                            InstanceDefinitionTableEventArgs instanceDefinitionEventArgs = (InstanceDefinitionTableEventArgs)m_EventArgs;
-                            GlobalModelReference.GetOrLoadSelreToModel(instanceDefinitionEventArgs.Document).OnInstanceDefinitionEvent(sender, instanceDefinitionEventArgs);
-                            break;
-                        case EventType.WorksessionModelAdded:
-                            GlobalModelReference.ActiveModel.UpdateAfterAddingWorksession(RhinoDoc.ActiveDoc);
-                            break;
-                        default:
-                            throw new ArgumentOutOfRangeException();
+                                break;
+                            case EventType.Material:
+                                MaterialTableEventArgs materialEventArgs = (MaterialTableEventArgs)m_EventArgs;
+                                GlobalModelReference.GetOrLoadSelreToModel(materialEventArgs.Document).OnMaterialEvent(sender, materialEventArgs);
+                                break;
+                            case EventType.Layer:
+                                LayerTableEventArgs layerEventArgs = (LayerTableEventArgs)m_EventArgs;
+                                GlobalModelReference.GetOrLoadSelreToModel(layerEventArgs.Document).OnLayerEvent(sender, layerEventArgs);
+                                break;
+                            case EventType.DimStyle:
+                                DimStyleTableEventArgs dimStyleEventArgs = (DimStyleTableEventArgs)m_EventArgs;
+                                GlobalModelReference.GetOrLoadSelreToModel(dimStyleEventArgs.Document).OnDimStyleTableEvent(sender, dimStyleEventArgs);
+                                break;
+                            case EventType.InstanceDefinition:
+                                InstanceDefinitionTableEventArgs instanceDefinitionEventArgs = (InstanceDefinitionTableEventArgs)m_EventArgs;
+                                GlobalModelReference.GetOrLoadSelreToModel(instanceDefinitionEventArgs.Document).OnInstanceDefinitionEvent(sender, instanceDefinitionEventArgs);
+                                break;
+                            case EventType.WorksessionModelAdded:
+                                GlobalModelReference.ActiveModel.UpdateAfterAddingWorksession(RhinoDoc.ActiveDoc);
+                                break;
+                            default:
+                                throw new ArgumentOutOfRangeException();
+                        }
                     }
                 }
                 finally

@@ -45,9 +45,9 @@ namespace SelreTo.Types
                         int index = rhinoDoc.Materials.Add(m_value as Material);
 
                         liveModel.MaterialTable.AddOrUpdate(Value, material, true);
+                        liveModel.MaterialTable.SetIndex(material, index);
 
-
-                    break;
+                    return index;
                 case ModelComponentType.LinePattern:
                     break;
                 case ModelComponentType.Layer:

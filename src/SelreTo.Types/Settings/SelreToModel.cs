@@ -45,6 +45,13 @@ namespace SelreTo.Types
          rhinoDocument = selreToModel.rhinoDocument;
          LayerTable = selreToModel.LayerTable;
          MaterialTable = selreToModel.MaterialTable;
+         InstanceDefinitionTable = selreToModel.InstanceDefinitionTable;
+         DimStyleTable = selreToModel.DimStyleTable;
+         LineTypeTable = selreToModel.LineTypeTable;
+         altComponentMap = selreToModel.altComponentMap;
+         cachedGeoDict = selreToModel.cachedGeoDict;
+         RenderMaterials = selreToModel.RenderMaterials;
+         RenderMaterialMap = selreToModel.RenderMaterialMap;
       }
       public SelreToModel()
       {
@@ -86,7 +93,7 @@ namespace SelreTo.Types
       }
       public bool CastTo<T>(out T target)
       {
-         if (typeof(SelreToModel).IsAssignableFrom(typeof(T)))
+         if (typeof(T).IsAssignableFrom(typeof(SelreToModel)))
          {
             target = (T)(object)this;
             return true;
@@ -153,6 +160,7 @@ namespace SelreTo.Types
             }
             SelreToModelComponent<T> selreTo_orig = docToSelreTo[modelComponent.Id];
             if (removeExistingSelreTo) selreToToDoc.Remove(selreTo_orig);
+            guidMap[modelComponent.Id] = modelComponent;
             docToSelreTo[modelComponent.Id] = selreToModelComponent;
             selreToToDoc[selreToModelComponent] = modelComponent;
             indexMap[selreToModelComponent] = modelComponent.Index; // should be this since this will save the correct index

@@ -48,6 +48,11 @@ public abstract class SelreToReferenceComponent : SelreToComponent, IGH_Variable
 	protected override void BeforeSolveInstance()
 	{
 		base.BeforeSolveInstance();
+		foreach (var doc in modelDictionary.Values)
+		{
+			GlobalModelReference.RemoveLiveModel(doc);
+			doc.Dispose();
+		}
 		modelDictionary = new Dictionary<string, RhinoDoc>();
 		_validInputs = true;
 
