@@ -62,6 +62,8 @@ namespace SelreTo.Tests
             Assert.Contains("Material 'Concrete' was not found", d.Messages("nomat"));
             Assert.Equal("{0}:selreTo Attributes", d.Tree("nomat.A"));
             Assert.Contains("Colour Source is not set to 'Object'", d.Messages("notobj"));
+            d.Run("nolt = SelreTo Attributes LT=Dotted");
+            Assert.Equal("{0}:selreTo Attributes", d.Tree("nolt.A"));
         }
 
         [Fact]
@@ -94,6 +96,8 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:200,0,0", d.Tree("layW.C"));
             Assert.Equal("{0}:Brick", d.Tree("layW.M"));
             Assert.Equal("{0}:Continuous", d.Tree("layW.LT"));
+            d.Run("layD = SelreTo Layer L=@lay LT=Dotted"); // no such linetype: Continuous, as Rhino's FindName gives
+            Assert.Equal("{0}:Continuous", d.Tree("layD.LT"));
         }
 
         [Fact]
@@ -125,6 +129,10 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:wall|null|2", d.Tree("uv"));
             d.Run("menu uv Ignore Case");
             Assert.Equal("{0}:null|null|2", d.Tree("uv"));
+            var r = new Definition("pt = SelreTo Attributes K=type V=post", "bk = Bake Objects G={1,2,3} A=@pt N=posts Bake=true",
+                "ref = Reference by BakeName BakeName=posts", "wire bk G={4,5,6}", "uvr = Get User Value G=@ref Key=type", "attr = SelreTo Attributes A=@ref");
+            Assert.Equal("{0}:null", r.Tree("uvr")); // the referenced point was replaced by the next bake
+            Assert.Contains("No attributes could be read", r.Messages("attr"));
         }
 
         [Fact]

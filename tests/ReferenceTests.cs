@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Grasshopper.Kernel;
 using Xunit;
 
 namespace SelreTo.Tests
@@ -145,6 +146,8 @@ namespace SelreTo.Tests
             Assert.Equal("{0}:SelreTo Attributed Curve", d.Tree("fk"));
             Assert.Equal("{0}:house", d.Tree("fk.1"));
             Assert.Equal(2, d.Tree("fe").Split('|').Length);
+            d.Run("plain = Filter by User Attributes Key=use Val=housing A=line{0,0,0}{1,0,0}");
+            Assert.Equal("{0;0}:", d.Tree("plain"));
             d.Run("menu fk Ignore Case");
             d.Run("menu fe Ignore Case");
             Assert.Equal("{0}:", d.Tree("fk"));
@@ -161,6 +164,10 @@ namespace SelreTo.Tests
             d.Run("two = CFA44321-B911-4401-BFCC-6D8329ED2356 Key=use Val=h*;office A=@geo");
             d.Run("zoom two " + Labels);
             Assert.Equal("{0;0}:house|hut {0;1}:tower", d.Tree("two.1"));
+            var two = (GH_Component)d["two"];
+            // Grasshopper's "-" on the stream input: DestroyParameter, then the input goes; its output must go with it
+            if ((bool)two.GetType().GetMethod("DestroyParameter").Invoke(two, new object[] { GH_ParameterSide.Input, 3 })) two.Params.UnregisterInputParameter(two.Params.Input[3]);
+            Assert.Equal("Geometry", string.Join(" ", two.Params.Output.Select(p => p.Name)));
             d.Run("bad = CFA44321-B911-4401-BFCC-6D8329ED2356 Key=use;zone Val=x A=@geo");
             Assert.Contains("must be the same length", d.Messages("bad"));
         }
@@ -173,6 +180,11 @@ namespace SelreTo.Tests
             d.Run("menu fl Return Nulls");
             Assert.Equal("{0}:tower|house|null|null", d.Tree("fl.1"));
             Assert.Equal("{0}:null|null|SelreTo Attributed Curve|SelreTo Attributed Point", d.Tree("fl.Ex"));
+            d.Run("pts = Bake Objects G={3,3,0} N=pts Bake=true");
+            d.Run("refp = Reference by BakeName BakeName=pts");
+            d.Run("wire pts G={4,4,0}"); // the bake replaces the referenced point
+            d.Run("gone = Filter By Layer Layer=* G=@refp");
+            Assert.Equal("{0}:", d.Tree("gone.G"));
         }
 
         [Fact]

@@ -54,9 +54,14 @@ namespace SelreTo.Components.Attributes
             DA.GetData("Layer", ref layerInput);
             SelreToLayer layer = Utilities.Attributes.GetSelreToLayerFromGeneric(layerInput);
 
+            Grasshopper.Kernel.Types.GH_Colour color = null;
+            DA.GetData("Color", ref color);
+
             try
             {
-                DA.SetData(0, new SelreToData(keys, values, name, layer, new SelreToColor()));
+                var data = new SelreToData(keys, values, name, layer);
+                if (color != null) { data.Attributes.ColorSource = (color as SelreToColor)?.source ?? Rhino.DocObjects.ObjectColorSource.ColorFromObject; data.Attributes.ObjectColor = color.Value; }
+                DA.SetData(0, data);
             }
             catch (Exception e)
             {

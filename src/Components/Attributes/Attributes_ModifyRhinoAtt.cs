@@ -58,7 +58,7 @@ namespace SelreTo.Components.Attributes
                 if (!DA.GetData(1, ref inputGoo)) return;
                 var data = Utilities.Attributes.GetSelreToData(inputGoo);
                 data.SyncToDocument(RhinoDoc.ActiveDoc, null);
-                var rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(obj.ReferenceID);
+                var rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(obj.ReferenceID) ?? throw SelreToException.RhinoObjectNotFound(obj.ReferenceID);
                 rhinoObject.Attributes = data.Attributes;
                 var result = rhinoObject.CommitChanges();
                 if (result)

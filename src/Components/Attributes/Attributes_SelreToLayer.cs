@@ -66,7 +66,7 @@ namespace SelreTo.Components.Attributes
             }
             if (linetypeName != null)
             {
-                selreToLayer.Value.LinetypeIndex = RhinoDoc.ActiveDoc.Linetypes.FindName(linetypeName).Index;
+                selreToLayer.Value.LinetypeIndex = RhinoDoc.ActiveDoc.Linetypes.FindName(linetypeName)?.Index ?? -1;
             }
 
 

@@ -39,6 +39,7 @@ namespace SelreTo.Utilities
                 case IGH_GeometricGoo iGH_GeometricGoo: // is a wrapped IGH_GeometricGoo
                     if (!iGH_GeometricGoo.IsReferencedGeometry) return null;
                     RhinoObject rhObject = RhinoDoc.ActiveDoc.Objects.FindId(iGH_GeometricGoo.ReferenceID);
+                    if (rhObject is null) return null;
                     var data = new SelreToData(rhObject, RhinoDoc.ActiveDoc);
                     return data;
 
@@ -63,12 +64,12 @@ namespace SelreTo.Utilities
                 case SelreToGeometricGoo<GeometryBase> selreToGeometry:
                     if (!selreToGeometry.IsReferencedGeometry) return null;
                     RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(selreToGeometry.ReferenceID);
-                    return rhinoObject.Attributes;
+                    return rhinoObject?.Attributes;
 
                 case IGH_GeometricGoo iGH_GeometricGoo: // is a wrapped IGH_GeometricGoo
                     if (!iGH_GeometricGoo.IsReferencedGeometry) return null;
                     RhinoObject rhObject = RhinoDoc.ActiveDoc.Objects.FindId(iGH_GeometricGoo.ReferenceID);
-                    return rhObject.Attributes;
+                    return rhObject?.Attributes;
 
                 // some other type passed into this component
                 default: return null;
@@ -92,7 +93,7 @@ namespace SelreTo.Utilities
                 case IGH_GeometricGoo iGH_GeometricGoo: // is a wrapped IGH_GeometricGoo
                     if (!iGH_GeometricGoo.IsReferencedGeometry) return null;
                     RhinoObject rhObject = RhinoDoc.ActiveDoc.Objects.FindId(iGH_GeometricGoo.ReferenceID);
-                    return rhObject.Attributes.GetUserString(key);
+                    return rhObject?.Attributes.GetUserString(key);
                 default:
                     return null;
             }
@@ -114,6 +115,7 @@ namespace SelreTo.Utilities
                 case IGH_GeometricGoo iGH_GeometricGoo:
                     if (!iGH_GeometricGoo.IsReferencedGeometry) return null;
                     var rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(iGH_GeometricGoo.ReferenceID);
+                    if (rhinoObject is null) return null;
                     return RhinoDoc.ActiveDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex).FullPath;
                 default:
                     return null;

@@ -68,6 +68,7 @@ namespace SelreTo.Types
             Linetype = attributes.Linetype;
             RememberedReferenceColor = attributes.RememberedReferenceColor;
             renderMaterial = attributes.renderMaterial;
+            sourceFilePath = attributes.sourceFilePath;
         }
         public SelreToData(RhinoObject rhinoObject, RhinoDoc rhinoDoc)
         {
@@ -284,8 +285,8 @@ namespace SelreTo.Types
                 valueDict.Add(key, Attributes.GetUserString(key));
             }
 
-            valueDict.Add("SourceModel", sourceFilePath);
-            valueDict.Add("LayerFullPath", Layer == null ? "" : Layer.FullPath);
+            valueDict["SourceModel"] = sourceFilePath;
+            valueDict["LayerFullPath"] = Layer == null ? "" : Layer.FullPath;
 
             var json = JsonConvert.SerializeObject(valueDict, Formatting.None);
             return json;

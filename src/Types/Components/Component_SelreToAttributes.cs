@@ -119,7 +119,8 @@ public class Component_SelreToAttributes : SelreToPassThroughComponent
 		}
 		if (!string.IsNullOrEmpty(linetypeName))
 		{
-			SelreToModelComponent<Linetype> selreToModelComponent = GlobalModelReference.ActiveModel.LineTypeTable.GetMatch(GlobalModelReference.ActiveModel.LineTypeTable.FindByName(linetypeName));
+			Linetype linetype = GlobalModelReference.ActiveModel.LineTypeTable.FindByName(linetypeName);
+			SelreToModelComponent<Linetype> selreToModelComponent = linetype != null ? GlobalModelReference.ActiveModel.LineTypeTable.GetMatch(linetype) : null;
 			if (selreToModelComponent != null)
 			{
 				att.Linetype = selreToModelComponent;
@@ -144,7 +145,7 @@ public class Component_SelreToAttributes : SelreToPassThroughComponent
 		if (linetypeName != null)
 		{
 			att.Attributes.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
-			att.Attributes.LinetypeIndex = RhinoDoc.ActiveDoc.Linetypes.FindName(linetypeName).Index;
+			att.Attributes.LinetypeIndex = RhinoDoc.ActiveDoc.Linetypes.FindName(linetypeName)?.Index ?? -1;
 		}
 		System.Collections.Specialized.NameValueCollection userStrings = att.Attributes.GetUserStrings();
 		foreach (string item in userStrings)

@@ -70,7 +70,7 @@ namespace SelreTo.Components.Attributes
             }
             else if (iGoo is IGH_GeometricGoo iGoG && iGoG.IsReferencedGeometry)
             {
-                RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(iGoG.ReferenceID);
+                RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(iGoG.ReferenceID) ?? throw SelreToException.RhinoObjectNotFound(iGoG.ReferenceID);
 
                 name = rhinoObject.Name;
                 var layerPath = RhinoDoc.ActiveDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex).FullPath;

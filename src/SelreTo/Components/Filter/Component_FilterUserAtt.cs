@@ -182,7 +182,7 @@ namespace SelreTo.Components.Filter
 
         public bool DestroyParameter(GH_ParameterSide side, int index)
         {
-            Params.UnregisterOutputParameter(Params.Output[index - 3]);
+            Params.UnregisterOutputParameter(Params.Output[index - 2]);
             return true;
         }
         public void VariableParameterMaintenance()

@@ -30,7 +30,7 @@ namespace SelreTo.Types.ObjectHandlers
                 UserStringDictionary.Add(ighGoo, new List<string>());
 
                 foreach (string s in filterKeys)
-                    UserStringDictionary[ighGoo].Add(ObjectAttributeDict[ighGoo].GetUserString(s));
+                    UserStringDictionary[ighGoo].Add(ObjectAttributeDict[ighGoo]?.GetUserString(s));
             }
 
             _filterKeys = filterKeys;
@@ -38,6 +38,9 @@ namespace SelreTo.Types.ObjectHandlers
 
         internal virtual List<IGH_Goo> FilterList(List<IGH_Goo> sourceGoo, List<string> filterValues, bool invert = false, bool caseSensitive = false)
         {
+            if (filterValues.Count < _filterKeys.Count)
+                throw new ArgumentException("If more than one key is provided, then the number of filter values must be the same");
+
             var output = new List<IGH_Goo>();
 
             bool useAdvancedMatch = !caseSensitive || filterValues.Any(val => val.Contains("*") || val.Contains("?"));
@@ -45,7 +48,7 @@ namespace SelreTo.Types.ObjectHandlers
             foreach (var ighGoo in sourceGoo)
             {
                 bool include = true;
-                var userStrings = _filterKeys.Select(key => ObjectAttributeDict[ighGoo].GetUserString(key)).ToList();
+                var userStrings = _filterKeys.Select(key => ObjectAttributeDict[ighGoo]?.GetUserString(key)).ToList();
 
                 if (userStrings.Where((val, index) => !(useAdvancedMatch
                     ? Attributes.IsTextMatch(val, filterValues[index], caseSensitive)
@@ -90,11 +93,11 @@ namespace SelreTo.Types.ObjectHandlers
                 foreach (var ighGoo in sourceGoo.get_Branch(path))
                 {
                     bool success = true;
-                    var testValue = searchKeys.Select(key => ObjectAttributeDict[(IGH_Goo)ighGoo].GetUserString(key)).ToList();
+                    var testValue = searchKeys.Select(key => ObjectAttributeDict[(IGH_Goo)ighGoo]?.GetUserString(key)).ToList();
 
                     if (checkWildCard | allowVariableCase)
                     {
-                        if (testValue.Where((t, i) => !Attributes.IsTextMatch(t, searchValues[i], false)).Any())
+                        if (testValue.Where((t, i) => !Attributes.IsTextMatch(t, searchValues[i], !allowVariableCase)).Any())
                             success = false;
                     }
                     else

@@ -207,7 +207,7 @@ namespace SelreTo.Types
                         var modifiedLayer = rhinoDoc.Layers.FindIndex(rhinoLayerInCollectionIndex);
                         modifiedLayer.RenderMaterial = selreToModel.SyncRenderMaterial(renderMaterial, bakeSettings);
                         
-                        selreToModel.LayerTable.AddOrUpdate(rhinoLayerInCollection, this, true);
+                        selreToModel.LayerTable.AddOrUpdate(rhinoLayerInCollection, toSyncSelreToLayer, true);
                         return rhinoLayerInCollectionIndex;
 
                     case ResolveDuplicateNameMethod.AddSuffix:
@@ -222,7 +222,7 @@ namespace SelreTo.Types
             if (string.IsNullOrEmpty(parentLayerName))
             {
                 // no parent Layers in this instance, just add it
-                Value.ParentLayerId = Guid.Empty;
+                toSyncSelreToLayer.Value.ParentLayerId = Guid.Empty;
                 rhinoLayerInCollectionIndex = rhinoDoc.Layers.Add(Layer.GetLeafName(toSyncSelreToLayer.FullPath),
                     toSyncSelreToLayer.Value.Color);
                 if (rhinoLayerInCollectionIndex == -1)

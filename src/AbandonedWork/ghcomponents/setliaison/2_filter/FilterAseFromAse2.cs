@@ -63,7 +63,10 @@ namespace SelreTo.Components.Filter
 
             //verify the keys are a single list
             if (Params.Input[0].VolatileData.PathCount > 1)
+            {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Filter Keys must be a single list - cannot accept trees.");
+                this.inputsAreValid = false;
+            }
 
             //verify the parallel streams are aligned with the primary
             for(int i = 3; i < Params.Input.Count; i++)

@@ -65,10 +65,14 @@ namespace SelreTo.Components.Attributes
             IGH_Goo? layer = null;
             DA.GetData("Layer", ref layer);
             var selreToLayer = Utilities.Attributes.GetSelreToLayerFromGeneric(layer);
+            GH_Colour? color = null;
+            DA.GetData("Color", ref color);
 
             try
             {
-                DA.SetData(0, new Types.SelreToData(userkeys, uservalues, name, selreToLayer));
+                var data = new Types.SelreToData(userkeys, uservalues, name, selreToLayer);
+                if (color != null) { data.Attributes.ColorSource = (color as Types.SelreToColor)?.source ?? Rhino.DocObjects.ObjectColorSource.ColorFromObject; data.Attributes.ObjectColor = color.Value; }
+                DA.SetData(0, data);
             }
             catch (Exception ex)
             {

@@ -53,7 +53,7 @@ namespace SelreTo.Components.Attributes
             {
                 rhinoObj.Attributes.SetUserString(key, null);
             }
-            DA.SetData(0, true);
+            DA.SetData(0, rhinoObj.CommitChanges());
         }
         /// <summary>
         /// Provides an Icon for this component.
