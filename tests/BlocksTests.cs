@@ -97,6 +97,8 @@ namespace SelreTo.Tests
         {
             var d = new Definition(Box, "push = Push Block Definitions O=@box A=true", "ins = Insert Block N=box P={5,0,0}", "info = Get Block Info B=@ins");
             Assert.Equal("{0}:Block: box", d.Tree("ins"));
+            // its box spans its geometry only (the circle reaches back to x=4.5), not the origin
+            Assert.Equal(4.5, ((IGH_GeometricGoo)d.Host.FindOutput("ins").VolatileData.AllData(true).Single()).Boundingbox.Min.X);
             Assert.Equal("{0}:box", d.Tree("info.N"));
             Assert.StartsWith("{0}:Origin=5,0,0", d.Tree("info.P"));
             Assert.Equal("{0}:True", d.Tree("info.D"));

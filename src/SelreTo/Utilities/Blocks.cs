@@ -33,10 +33,10 @@ namespace SelreTo.Utilities
         {
             if (!System.IO.File.Exists(filepath))
             {
-                throw new System.IO.FileNotFoundException("File {0} could not be found", System.IO.Path.GetFileName(filepath));
+                throw new System.IO.FileNotFoundException(string.Format("File {0} could not be found", System.IO.Path.GetFileName(filepath)), System.IO.Path.GetFileName(filepath));
             }
 
-            if (!System.IO.Path.GetExtension(filepath).Equals(".3dm"))
+            if (!System.IO.Path.GetExtension(filepath).Equals(".3dm", StringComparison.OrdinalIgnoreCase))
             {
                 throw new System.FormatException("Must be a Rhino (.3dm) file");
             }

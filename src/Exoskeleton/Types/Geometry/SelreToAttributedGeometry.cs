@@ -51,7 +51,7 @@ namespace SelreTo.Types
 
         public override IGH_Goo Duplicate()
         {
-            return m_value?.Duplicate();
+            return m_value == null ? null : new SelreToAttributedGeometry(m_value, SelreToData) { RememberedId = RememberedId };
         }
 
         public override bool IsValid
@@ -93,8 +93,7 @@ namespace SelreTo.Types
             obj_guid = Guid.Empty;
             if (bakeAwareGeometry == null) return false;
             SelreToData.SyncToDocument(doc);
-            bakeAwareGeometry.BakeGeometry(doc, SelreToData.Attributes, out obj_guid);
-            return true;
+            return bakeAwareGeometry.BakeGeometry(doc, SelreToData.Attributes, out obj_guid);
         }
 
         public BoundingBox ClippingBox
@@ -153,7 +152,7 @@ namespace SelreTo.Types
         // Transform and Morph are not recommended to overload
         public IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {
-            m_value.Morph(xmorph);
+            m_value = m_value.Morph(xmorph);
             return this;
         }
 

@@ -16,7 +16,7 @@ namespace SelreTo.Types
 {
     public class SelreToGeometricGoo<T>:GH_GeometricGoo<T>, IGH_BakeAwareData, IGH_PreviewData, ISelreToGeometricGoo where T:GeometryBase
     {
-        public List<IGH_PreviewData> PreviewData { get; set; }
+        public List<IGH_PreviewData> PreviewData { get; set; } = new List<IGH_PreviewData> { };
 
         internal Guid m_ref_guid;
         public override Guid ReferenceID { get { return m_ref_guid; } }

@@ -42,7 +42,7 @@ namespace SelreTo.Utilities
         SelreToData selreToData = new SelreToData(rhinoObject, sourceRhinoDoc);
         gooObject = new SelreToAttributedGeometry(gooObject, selreToData);
       }
-      else
+      else if (gooObject != null)
         gooObject.ReferenceID = rhinoObject.Id;
 
       return gooObject;
@@ -125,57 +125,57 @@ namespace SelreTo.Utilities
         switch (target)
         {
           case GH_Surface tempSurface:
-            GH_Convert.ToGHSurface(data, GH_Conversion.Both, ref tempSurface);
+            if (!GH_Convert.ToGHSurface(data, GH_Conversion.Both, ref tempSurface)) return false;
             target = (T)(object)tempSurface;
             return true;
 
           case GH_Brep tempBrep:
-            GH_Convert.ToGHBrep(data, GH_Conversion.Both, ref tempBrep);
+            if (!GH_Convert.ToGHBrep(data, GH_Conversion.Both, ref tempBrep)) return false;
             target = (T)(object)tempBrep;
             return true;
 
           case GH_Circle tempCircle:
-            GH_Convert.ToGHCircle(data, GH_Conversion.Both, ref tempCircle);
+            if (!GH_Convert.ToGHCircle(data, GH_Conversion.Both, ref tempCircle)) return false;
             target = (T)(object)tempCircle;
             return true;
 
           case GH_Arc tempArc:
-            GH_Convert.ToGHArc(data, GH_Conversion.Both, ref tempArc);
+            if (!GH_Convert.ToGHArc(data, GH_Conversion.Both, ref tempArc)) return false;
             target = (T)(object)tempArc;
             return true;
 
           case GH_Box tempBox:
-            GH_Convert.ToGHBox(data, GH_Conversion.Both, ref tempBox);
+            if (!GH_Convert.ToGHBox(data, GH_Conversion.Both, ref tempBox)) return false;
             target = (T)(object)tempBox;
             return true;
 
           case GH_Guid tempGuid:
-            GH_Convert.ToGHGuid(data, GH_Conversion.Both, ref tempGuid);
+            if (!GH_Convert.ToGHGuid(data, GH_Conversion.Both, ref tempGuid)) return false;
             target = (T)(IGH_GeometricGoo)tempGuid;
             return true;
 
           case GH_Line tempLine:
-            GH_Convert.ToGHLine(data, GH_Conversion.Both, ref tempLine);
+            if (!GH_Convert.ToGHLine(data, GH_Conversion.Both, ref tempLine)) return false;
             target = (T)(object)tempLine;
             return true;
 
           case GH_Mesh tempMesh:
-            GH_Convert.ToGHMesh(data, GH_Conversion.Both, ref tempMesh);
+            if (!GH_Convert.ToGHMesh(data, GH_Conversion.Both, ref tempMesh)) return false;
             target = (T)(object)tempMesh;
             return true;
 
           case GH_Point tempPoint:
-            GH_Convert.ToGHPoint(data, GH_Conversion.Both, ref tempPoint);
+            if (!GH_Convert.ToGHPoint(data, GH_Conversion.Both, ref tempPoint)) return false;
             target = (T)(object)tempPoint;
             return true;
 
           case GH_Rectangle tempRect:
-            GH_Convert.ToGHRectangle(data, GH_Conversion.Both, ref tempRect);
+            if (!GH_Convert.ToGHRectangle(data, GH_Conversion.Both, ref tempRect)) return false;
             target = (T)(object)tempRect;
             return true;
 
           case GH_SubD tempSubD:
-            GH_Convert.ToGHSubD(data, GH_Conversion.Both, ref tempSubD);
+            if (!GH_Convert.ToGHSubD(data, GH_Conversion.Both, ref tempSubD)) return false;
             target = (T)(object)tempSubD;
             return true;
 

@@ -206,8 +206,9 @@ namespace SelreTo.Types.Blocks
             var comp = DateTime.Compare(_lastRefresh.AddSeconds(30), DateTime.Now);
 
             if (comp >= 0) return;
-            if (SourceArchive == null) return;
+            if (string.IsNullOrEmpty(SourceArchive)) return;
             var headlessDoc = RhinoDoc.CreateHeadless(SourceArchive);
+            AttributedGeos = new List<SelreToAttributedGeometry>();
             foreach (var rhobj in headlessDoc.Objects)
             {
                 var geo = Utilities.Convert.RhinoObjectToGeoGoo(rhobj, headlessDoc);

@@ -83,7 +83,7 @@ namespace SelreTo.Types.Blocks
             {
                 if (!IsPreviewLoaded) SetPreviewData();
 
-                BoundingBox tempBBox = new BoundingBox();
+                BoundingBox tempBBox = BoundingBox.Empty;
                 foreach (var data in PreviewData)
                 {
                     tempBBox.Union(data.ClippingBox);

@@ -76,7 +76,7 @@ namespace SelreTo.Types
             // store all member variables
             if (rhObj.IsReference)
             {
-                _sourceFilePath = string.Intern(Attributes.GetParentPathOfObjectFromWorksession(rhObj, rhinoDoc));
+                _sourceFilePath = string.Intern(Attributes.GetParentPathOfObjectFromWorksession(rhObj, rhinoDoc) ?? "");
             }
             else
             {
@@ -198,7 +198,7 @@ namespace SelreTo.Types
             }
         }
 
-        public BoundingBox Boundingbox { get; }
+        public BoundingBox Boundingbox => _boundingBox;
         public Guid ReferenceID { get; set; }
         public bool IsReferencedGeometry { get; }
         public bool IsGeometryLoaded { get; }
