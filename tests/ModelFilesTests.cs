@@ -90,6 +90,11 @@ namespace SelreTo.Tests
             d.Run("press v12");
             Assert.StartsWith("{0}:Something went wrong", d.Tree("v12"));
             Assert.False(File.Exists(folder + "/v12.3dm"));
+            // Network Save (on by default) reports it the same way: no temp file was written, so none is copied
+            d.Run($"n12 = Export to Rhino File D={folder}/n12.3dm ID=@b.G V=12");
+            d.Run("press n12");
+            Assert.StartsWith("{0}:Something went wrong", d.Tree("n12"));
+            Assert.Empty(d.Messages("n12"));
         }
 
         [Fact]
@@ -118,6 +123,25 @@ namespace SelreTo.Tests
             Assert.Equal(-5, MinX(moved), 9);
             Assert.Equal("office", moved.Attributes.GetUserString("use"));
             Assert.Null(moved.Attributes.GetUserString("Do_Not_Trigger_Update"));
+        }
+
+        [Fact]
+        public void ExportGenericLeavesOutAnObjectDeletedFromTheDocument()
+        {
+            var folder = Folder("generic-deleted");
+            var d = SiteWithBakedPlot();
+            var id = RhinoDoc.ActiveDoc.Objects.Single(o => o.Name == "plot2").Id;
+            RhinoDoc.ActiveDoc.Objects.Delete(new[] { new Guid(Plot) }, true);
+            File.Delete(folder + "\\gone.3dm"); File.Delete(folder + "\\part.3dm");
+            // nothing is left to export (Network Save on): no file, not even an empty one
+            d.Run($"gone = Export Generic F={folder} N=gone ID={Plot} A=true");
+            Assert.Contains("Error saving file", d.Tree("gone"));
+            Assert.False(File.Exists(folder + "\\gone.3dm"));
+            // with an axis system the object still there is exported, and undo is recorded again
+            d.Run($"part = Export Generic F={folder} N=part ID={Plot};{id} P={{5,5,0}} A=true");
+            Assert.Contains("successfully saved", d.Tree("part"));
+            Assert.True(RhinoDoc.ActiveDoc.UndoRecordingEnabled);
+            Assert.Equal(-5, MinX(Open(d, folder + "\\part.3dm").Single()), 9);
         }
 
         [Fact]
@@ -203,7 +227,7 @@ namespace SelreTo.Tests
         public void ModifyRhinoFileAddsAndDeletesObjectsEachAloneOrTogether()
         {
             var folder = Folder("modify");
-            var files = string.Join(";", new[] { "add", "delete", "both" }.Select(n => $"{folder}/{n}.3dm"));
+            var files = string.Join(";", new[] { "add", "delete", "both", "stale" }.Select(n => $"{folder}/{n}.3dm"));
             var d = SiteWithBakedPlot();
             d.Run($"copies = Export to Rhino File D={files} ID={Plot}");
             d.Run("press copies");
@@ -216,11 +240,18 @@ namespace SelreTo.Tests
             d.Run($"none = Modify Rhino File F={folder}/none.3dm A=@b.G");
             d.Run("press none");
             Assert.Contains("does not exist", d.Messages("none"));
+            // an id whose object was deleted from the document adds nothing, the others are added
+            var id = RhinoDoc.ActiveDoc.Objects.Single(o => o.Name == "plot2").Id;
+            RhinoDoc.ActiveDoc.Objects.Delete(new[] { new Guid(Plot) }, true);
+            d.Run($"stale = Modify Rhino File F={folder}/stale.3dm A={Plot};{id}");
+            d.Run("press stale");
+            Assert.Equal("{0}:File saved successfully.", d.Tree("stale"));
 
             Assert.Equal("plot plot2", string.Join(" ", Open(d, folder + "/add.3dm").Select(o => o.Name)));
             Assert.Equal("Site::Plots", RhinoDoc.ActiveDoc.Layers[RhinoDoc.ActiveDoc.Objects.Last().Attributes.LayerIndex].FullPath);
             Assert.Empty(Open(d, folder + "/delete.3dm"));
             Assert.Equal("plot2", Open(d, folder + "/both.3dm").Single().Name);
+            Assert.Equal("plot plot2", string.Join(" ", Open(d, folder + "/stale.3dm").Select(o => o.Name)));
         }
 
         [Fact]

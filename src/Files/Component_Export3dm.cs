@@ -91,7 +91,7 @@ namespace SelreTo.Components.Files
                     return;
                 }
 
-                RhinoDoc doc = RhinoDoc.CreateHeadless(null);
+                using RhinoDoc doc = RhinoDoc.CreateHeadless(null);
                 FileModifier fmSave = new FileModifier(bakeSettings);
                 for (int i = 0; i < objIDs.Count; i++)
                 {
@@ -124,7 +124,7 @@ namespace SelreTo.Components.Files
 
             DA.SetData(0, fileSaved
                 ? "File saved successfully."
-                : "Something went wrong with branch:" + Params.Input[0].VolatileData.Paths[DA.Iteration].ToString(true));
+                : "Something went wrong with branch:" + DA.ParameterTargetPath(0).ToString(true));
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.ef_Export_3dm;

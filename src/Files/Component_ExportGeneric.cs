@@ -113,6 +113,7 @@ namespace SelreTo.Components.Files
                 doc.UndoRecordingEnabled = false;
                 for (int i = 0; i < RhinoObjectIDs.Count; i++)
                 {
+                    if (doc.Objects.FindId(RhinoObjectIDs[i]) == null) continue;
                     // Generate Index Tranform
                     // Get Current ItemPlane
 
@@ -162,7 +163,7 @@ namespace SelreTo.Components.Files
                 foreach (Guid objectID in objectsToExport)
                 {
                     RhinoObject updateFlag = doc.Objects.FindId(objectID);
-                    updateFlag.Attributes.DeleteUserString("Do_Not_Trigger_Update");
+                    updateFlag?.Attributes.DeleteUserString("Do_Not_Trigger_Update");
                 }
 
 
@@ -185,7 +186,7 @@ namespace SelreTo.Components.Files
                 {
                     // Do nothing until the command has completed its operation.
                 }
-                if (booleanToggles[1].State) { File.Copy(tempPath, filePathAndName, true); File.Delete(tempPath); }
+                if (booleanToggles[1].State && File.Exists(tempPath)) { File.Copy(tempPath, filePathAndName, true); File.Delete(tempPath); }
 
                 // Delete oriented objects
                 doc.Objects.UnselectAll();
@@ -199,7 +200,7 @@ namespace SelreTo.Components.Files
                 }
                 // RhinoOutput Confirmation
                 bool fileCreated = System.IO.File.Exists(filePathAndName) ? true : false;
-                if (IsFileLocked(filePathAndName) == true)
+                if (fileCreated && IsFileLocked(filePathAndName) == true)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "File Export Error. The file: " + filePathAndName + " is locked or in use.");
                 }

@@ -108,7 +108,7 @@ namespace SelreTo.Components.Files
 
             DA.SetData(0, fileSaved
                 ? "File saved successfully."
-                : "Something went wrong with branch:" + Params.Input[0].VolatileData.Paths[DA.Iteration].ToString(true));
+                : "Something went wrong with branch:" + DA.ParameterTargetPath(0).ToString(true));
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.ef_Merge_3dm;

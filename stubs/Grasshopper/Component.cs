@@ -38,6 +38,7 @@ namespace Grasshopper.Kernel
         bool SetDataList(int index, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
         bool SetDataTree(int index, IGH_DataTree tree);
+        GH_Path ParameterTargetPath(int paramIndex);
     }
 
     public class GH_ComponentParamServer
@@ -306,6 +307,7 @@ namespace Grasshopper.Kernel
         }
 
         private GH_Path PathFor(int index) => Out[index].Access != GH_ParamAccess.item && _appendIteration ? _outputPath.AppendElement(_itemIndex) : _outputPath;
+        public GH_Path ParameterTargetPath(int paramIndex) => paramIndex < 0 || paramIndex >= Out.Count ? null : PathFor(paramIndex);
 
         public bool SetData(int index, object data)
         {

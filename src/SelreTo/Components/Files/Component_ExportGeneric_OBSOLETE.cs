@@ -76,7 +76,7 @@ namespace SelreTo.Components.Files
                         return;
                     }
 
-                    var newDoc = Rhino.RhinoDoc.CreateHeadless(null);
+                    using var newDoc = Rhino.RhinoDoc.CreateHeadless(null);
 
                     Types.ObjectHandlers.FileModifier fileModifier = new Types.ObjectHandlers.FileModifier(bakeSettings);
                     foreach (var id in rhinoObjectGuids)
@@ -93,7 +93,7 @@ namespace SelreTo.Components.Files
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
                 }
-                DA.SetData(0, successfulWrite ? "File saved successfully." : "Something went wrong with branch:" + Params.Input[0].VolatileData.Paths[DA.Iteration].ToString(true));
+                DA.SetData(0, successfulWrite ? "File saved successfully." : "Something went wrong with branch:" + DA.ParameterTargetPath(0).ToString(true));
 
 
             }

@@ -31,7 +31,7 @@ namespace SelreTo.Types.ObjectHandlers
 
             if (!Files.FilePathIsValidToWriteRhinoFile(destinationPath, false)) throw new AccessViolationException("File cannot be written to. Either it is locked, or is not a valid Rhino filepath.");
 
-            var selreToModel = RhinoDoc.CreateHeadless(null);
+            using var selreToModel = RhinoDoc.CreateHeadless(null);
 
             foreach (var sourceFilePath in sourceFilePaths)
             {

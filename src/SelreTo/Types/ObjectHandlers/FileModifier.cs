@@ -40,9 +40,16 @@ internal class FileModifier : ObjectCourier
 			throw new AccessViolationException("File cannot be written to. Either it is locked, or is not a valid Rhino filepath.");
 		}
 		SortInput(itemsToAdd, itemsToDelete);
-		Execute();
-		bool result = (networkSave ? Files.NetworkSave(_targetDoc, _currentTargetFilePath, 7) : _targetDoc.SaveAs(_currentTargetFilePath));
-		_targetDoc.Dispose();
+		bool result;
+		try
+		{
+			Execute();
+			result = (networkSave ? Files.NetworkSave(_targetDoc, _currentTargetFilePath, 7) : _targetDoc.SaveAs(_currentTargetFilePath));
+		}
+		finally
+		{
+			_targetDoc.Dispose();
+		}
 		return result;
 	}
 

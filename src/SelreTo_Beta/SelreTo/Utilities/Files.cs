@@ -100,8 +100,14 @@ namespace SelreTo.Utilities
 
       success = options != null ? rhinoDoc.Write3dmFile(tmpPath, options) : rhinoDoc.SaveAs(tmpPath, version > 0 ? version : rhinoDoc.ReadFileVersion());
 
-      File.Copy(tmpPath, destinationPath, true);
-      File.Delete(tmpPath);
+      try
+      {
+        if (success) File.Copy(tmpPath, destinationPath, true);
+      }
+      finally
+      {
+        File.Delete(tmpPath);
+      }
 
       success = success && File.Exists(destinationPath);
 
