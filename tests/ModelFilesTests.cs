@@ -240,18 +240,18 @@ namespace SelreTo.Tests
             d.Run($"none = Modify Rhino File F={folder}/none.3dm A=@b.G");
             d.Run("press none");
             Assert.Contains("does not exist", d.Messages("none"));
-            // an id whose object was deleted from the document adds nothing, the others are added
+            // an id whose object was deleted from the document is named in the error, and the file stays as it was
             var id = RhinoDoc.ActiveDoc.Objects.Single(o => o.Name == "plot2").Id;
             RhinoDoc.ActiveDoc.Objects.Delete(new[] { new Guid(Plot) }, true);
             d.Run($"stale = Modify Rhino File F={folder}/stale.3dm A={Plot};{id}");
             d.Run("press stale");
-            Assert.Equal("{0}:File saved successfully.", d.Tree("stale"));
+            Assert.Contains("could not find a Rhino Object with provided Guid: " + Plot, d.Messages("stale"), System.StringComparison.OrdinalIgnoreCase);
 
             Assert.Equal("plot plot2", string.Join(" ", Open(d, folder + "/add.3dm").Select(o => o.Name)));
             Assert.Equal("Site::Plots", RhinoDoc.ActiveDoc.Layers[RhinoDoc.ActiveDoc.Objects.Last().Attributes.LayerIndex].FullPath);
             Assert.Empty(Open(d, folder + "/delete.3dm"));
             Assert.Equal("plot2", Open(d, folder + "/both.3dm").Single().Name);
-            Assert.Equal("plot plot2", string.Join(" ", Open(d, folder + "/stale.3dm").Select(o => o.Name)));
+            Assert.Equal("plot", string.Join(" ", Open(d, folder + "/stale.3dm").Select(o => o.Name)));
         }
 
         [Fact]

@@ -95,7 +95,7 @@ namespace SelreTo.Components.Files
                 FileModifier fmSave = new FileModifier(bakeSettings);
                 for (int i = 0; i < objIDs.Count; i++)
                 {
-                    fmSave.AddRhinoObjectToFile(RhinoDoc.ActiveDoc.Objects.FindId(objIDs[i]), RhinoDoc.ActiveDoc, doc);
+                    fmSave.AddRhinoObjectToFile(RhinoDoc.ActiveDoc.Objects.FindId(objIDs[i]) ?? throw SelreToException.RhinoObjectNotFound(objIDs[i]), RhinoDoc.ActiveDoc, doc);
                 }
                 
                 FileWriteOptions fileWriteOptions = new FileWriteOptions

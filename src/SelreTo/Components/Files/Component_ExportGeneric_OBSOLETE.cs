@@ -81,7 +81,7 @@ namespace SelreTo.Components.Files
                     Types.ObjectHandlers.FileModifier fileModifier = new Types.ObjectHandlers.FileModifier(bakeSettings);
                     foreach (var id in rhinoObjectGuids)
                     {
-                        fileModifier.AddRhinoObjectToFile(Rhino.RhinoDoc.ActiveDoc.Objects.FindId(id), Rhino.RhinoDoc.ActiveDoc, newDoc);
+                        fileModifier.AddRhinoObjectToFile(Rhino.RhinoDoc.ActiveDoc.Objects.FindId(id) ?? throw Types.SelreToException.RhinoObjectNotFound(id), Rhino.RhinoDoc.ActiveDoc, newDoc);
                     }
 
                     var fileWriteOptions = new Rhino.FileIO.FileWriteOptions { };

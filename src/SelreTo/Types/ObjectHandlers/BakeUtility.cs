@@ -131,6 +131,7 @@ namespace SelreTo.Types.ObjectHandlers
             }
             foreach (RhinoDoc sourceDoc in _rhinoDocDictionary.Values)
                 sourceDoc.Dispose();
+            _rhinoDocDictionary.Clear();
 
             var userName = System.Environment.UserName;
             var date = DateTime.UtcNow;

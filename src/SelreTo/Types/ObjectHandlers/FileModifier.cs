@@ -115,7 +115,7 @@ internal class FileModifier : ObjectCourier
 	private bool Execute()
 	{
 		_targetDoc = RhinoDoc.CreateHeadless(_currentTargetFilePath);
-		foreach (RhinoObject item in _guidsToAdd.Select((Guid g) => RhinoDoc.ActiveDoc.Objects.FindId(g)))
+		foreach (RhinoObject item in _guidsToAdd.Select((Guid g) => RhinoDoc.ActiveDoc.Objects.FindId(g) ?? throw SelreToException.RhinoObjectNotFound(g)))
 		{
 			AddRhinoObjectToFile(item, RhinoDoc.ActiveDoc, _targetDoc);
 		}
@@ -128,7 +128,7 @@ internal class FileModifier : ObjectCourier
 			RhinoDoc doc = _modelDictionary[item2];
 			foreach (Guid guid in _objectDictionary[item2])
 			{
-				RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(guid) ?? doc.Objects.FindId(guid);
+				RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(guid) ?? doc.Objects.FindId(guid) ?? throw SelreToException.RhinoObjectNotFound(guid);
 				AddRhinoObjectToFile(rhinoObject, doc, _targetDoc);
 			}
 		}

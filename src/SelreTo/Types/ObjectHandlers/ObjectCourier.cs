@@ -224,7 +224,6 @@ internal abstract class ObjectCourier
 
 	internal Guid AddRhinoObjectToFile(RhinoObject rhinoObject, RhinoDoc sourceDoc, RhinoDoc targetDoc)
 	{
-		if (rhinoObject == null) return Guid.Empty;
 		Layer incomingLayer = sourceDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex);
 		rhinoObject.Attributes.LayerIndex = FindOrAddLayerToRhino(incomingLayer, sourceDoc, targetDoc, defaultLayerSettingsToExisting: true);
 		Guid empty = Guid.Empty;
