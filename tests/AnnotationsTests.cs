@@ -28,6 +28,7 @@ namespace SelreTo.Tests
             Assert.StartsWith("{0}:Origin=1,2,0 ", d.Tree("detext.P"));
             Assert.Equal("{0}:1", d.Tree("detext.H"));
             Assert.Equal("{0}:BottomLeft", d.Tree("detext.J"));
+            Assert.Equal("Arial", Value<TextEntity>(d, "text").Font.ToString());
         }
 
         [Fact]

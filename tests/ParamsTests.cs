@@ -125,6 +125,17 @@ namespace SelreTo.Tests
         }
 
         [Fact]
+        public void EditorAddParamLeftAndRemoveSelectedParamsKeepTheOrderOfSeveralWires()
+        {
+            var d = new Definition(Items, Second, $"desc = {Desc} Data=@items;@second", "editor \"Add param left\" desc");
+            Assert.Equal("{0}:a|b|1 {1}:c|2", d.Tree("desc"));
+            d.Run($"mid = {Desc} Data=@items;@second");
+            d.Run($"end = {Desc} Data=@mid");
+            d.Run("editor \"Remove selected params\" mid");
+            Assert.Equal("{0}:a|b|1 {1}:c|2", d.Tree("end"));
+        }
+
+        [Fact]
         public void ValueListsFillWithKeysValuesHatchPatternsLayersAndBakeOptions()
         {
             var d = new Definition("open " + Model, "all = Reference by Key/Value", "keys = Value List", "wire all Key=@keys", "vals = Value List", "wire all Val=@vals",

@@ -48,6 +48,7 @@ namespace SelreTo.Components.Annotations
             pManager.AddTextParameter("Overwrite Text", "T", "Overwrite Dimension Text", GH_ParamAccess.item);
 
 
+            pManager[2].Optional = true;
             pManager[4].Optional = true;
             pManager[5].Optional = true;
 
@@ -75,8 +76,8 @@ namespace SelreTo.Components.Annotations
             double radius = new Vector3d(tip - center).Length;
             double offset = radius *0.9;
 
-            Point3d point = new Point3d();
-            if (!DA.GetData(2, ref point)) return;
+            Point3d point = Point3d.Unset;
+            DA.GetData(2, ref point);
 
             Plane plane = new Plane();
             DA.GetData(3, ref plane);
@@ -96,8 +97,8 @@ namespace SelreTo.Components.Annotations
             if (point == Point3d.Unset) point = center + radialInputDirection*offset;
 
             RadialDimension radialDim = RadialDimension.Create(ds, AnnotationType.Radius, plane, center, tip, point);
-            if(overwriteText != string.Empty) SelreTo.Utilities.Annotations.SetOverwriteText(radialDim, overwriteText);
-            if (booleanToggles[0].State) SelreTo.Utilities.Annotations.InternalizeValue(radialDim);
+            if(radialDim != null && overwriteText != string.Empty) SelreTo.Utilities.Annotations.SetOverwriteText(radialDim, overwriteText);
+            if (radialDim != null && booleanToggles[0].State) SelreTo.Utilities.Annotations.InternalizeValue(radialDim);
 
             if (radialDim == null || !radialDim.IsValid)
             {

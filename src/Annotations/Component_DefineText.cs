@@ -170,7 +170,7 @@ namespace SelreTo.Components.Annotations
                 textEntity.TextVerticalAlignment = hTxtJ;
             }
 
-            textEntity.Font = new Rhino.DocObjects.Font(font);
+            if (font != string.Empty) textEntity.Font = new Rhino.DocObjects.Font(font);
 
 
             //create curve(s)

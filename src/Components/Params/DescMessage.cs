@@ -17,7 +17,7 @@ namespace SelreTo.Components.Params
         }
 
         /// <summary>
-        /// The owner's current shift (Remove Shifting resets only the owner's).
+        /// The owner's current shift.
         /// </summary>
         private int Current => (Owner as Param_DataDesc)?.shift ?? shift;
 

@@ -86,6 +86,7 @@ namespace SelreTo.Components.Params
         {
             base.AddedToDocument(document);
             this.Hidden = true;
+            ObjectChanged -= OnObjectChanged;
             ObjectChanged += OnObjectChanged;
         }
 
@@ -154,16 +155,16 @@ namespace SelreTo.Components.Params
 
                 if (expire)
                 {
-                    ExpireSolution(true);
                     expire = false;
+                    ExpireSolution(true);
                 }
             }
             else
             {
                 if (expire)
                 {
-                    ExpireSolution(true);
                     expire = false;
+                    ExpireSolution(true);
                 }
             }
 
@@ -186,6 +187,13 @@ namespace SelreTo.Components.Params
             expire = true;
             CollectData();
             CollectVolatileData_FromSources();
+
+            if (m_attributes is DescMessage atts)
+            {
+                atts.shift = shift;
+                atts.ExpireLayout();
+                atts.PerformLayout();
+            }
         }
 
         /// <summary>

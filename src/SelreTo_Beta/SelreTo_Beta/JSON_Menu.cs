@@ -132,25 +132,25 @@ namespace SelreTo.Interaction
         static void RemSelParamClick(object sender, EventArgs e)
         {
             GH_Document doc = Instances.ActiveCanvas.Document;
-            doc.ScheduleSolution(1, CanvasComponentManager.RemoveSelectedParameters);
+            doc?.ScheduleSolution(1, CanvasComponentManager.RemoveSelectedParameters);
         }
 
         static void InsertLeftClick(object sender, EventArgs e)
         {
             GH_Document doc = Instances.ActiveCanvas.Document;
-            doc.ScheduleSolution(1, CanvasComponentManager.OnInsertLeftClick);
+            doc?.ScheduleSolution(1, CanvasComponentManager.OnInsertLeftClick);
         }
 
         static void InsertRightClick(object sender, EventArgs e)
         {
             GH_Document doc = Instances.ActiveCanvas.Document;
-            doc.ScheduleSolution(1, CanvasComponentManager.OnInsertRightClick);
+            doc?.ScheduleSolution(1, CanvasComponentManager.OnInsertRightClick);
         }
 
         static void InsertCompClick(object sender, EventArgs e)
         {
             GH_Document doc = Instances.ActiveCanvas.Document;
-            doc.ScheduleSolution(1, CanvasComponentManager.InsertDescriptionsComponent);
+            doc?.ScheduleSolution(1, CanvasComponentManager.InsertDescriptionsComponent);
         }
     }
 }

@@ -42,8 +42,8 @@ namespace SelreTo.Interaction
 
         public static void RegisterParam(IGH_Param sender, IGH_Param dataSource, ValueListType valueListType, IGH_Param keyParam = null)
         {
-            sender.ObjectChanged -= (send, e) => FillList(send, e, valueListType);
-            sender.ObjectChanged += (send, e) => FillList(send, e, valueListType);
+            if (!paramDictionary.ContainsKey(sender))
+                sender.ObjectChanged += (send, e) => FillList(send, e, valueListType);
 
             if (!paramDictionary.ContainsKey(sender)) paramDictionary.Add(sender, dataSource);
             if (keyParam != null && valueListType.Equals(ValueListType.Values))

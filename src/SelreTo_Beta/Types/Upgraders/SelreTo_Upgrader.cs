@@ -41,7 +41,7 @@ namespace SelreTo.Types.Upgraders
 
             UpgradeOutputs(NewComponent);
 
-            return new Components.Component_SelreToAttributes();
+            return NewComponent;
         }
 
         internal void UpgradeInputs(IGH_Component newComponent)

@@ -54,8 +54,8 @@ namespace SelreTo.Types.Upgraders
 
             // link it up
             GH_UpgradeUtil.MigrateRecipients(NewComponent.Params.Output[1], replacementComp.Params.Output[0]);
-            replacementComp.Params.Input[1].Sources.Add(NewComponent.Params.Output[1]);
-            replacementComp.Params.Input[0].Sources.Add(sourceComp.Params.Output[0]);
+            replacementComp.Params.Input[1].AddSource(NewComponent.Params.Output[1]);
+            replacementComp.Params.Input[0].AddSource(sourceComp.Params.Output[0]);
 
 
             document.DestroyAttributeCache();

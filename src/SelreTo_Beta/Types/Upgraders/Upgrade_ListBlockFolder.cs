@@ -42,7 +42,7 @@ namespace SelreTo.Types.Upgraders
             base.Upgrade(target, document);
 
             // add file type param
-            NewComponent.Params.Input[1].AddVolatileData(new GH_Path(0), 0, "*.3dm");
+            ((Grasshopper.Kernel.Parameters.Param_String)NewComponent.Params.Input[1]).SetPersistentData("*.3dm");
 
             return NewComponent;
         }

@@ -65,7 +65,7 @@ namespace SelreTo.Types.Upgraders
             UpgradeInputs(NewComponent);
             UpgradeOutputs(NewComponent);
 
-            return new Components.Component_SelreToAttributes();
+            return NewComponent;
         }
         /// <summary>
         /// Version of upgrade-action

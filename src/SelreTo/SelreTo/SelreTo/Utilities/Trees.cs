@@ -395,6 +395,7 @@ namespace SelreTo.Utilities
                 GH_Structure<T> graftedTree = new GH_Structure<T>();
 
                 graftedTree.AppendRange(tree2.Branches[0], tree1.Paths[0]);
+                tree2 = graftedTree;
                 return true;
             }
 
@@ -444,9 +445,9 @@ namespace SelreTo.Utilities
                 int branchShift = 0;
 
                 // First check if the branches are uneven.
-                foreach(List<T> homeBranch in treeHome.Branches)
+                foreach(List<T> awayBranch in treeAway.Branches)
                 {
-                    if (homeBranch.Count != awayCount)
+                    if (awayBranch.Count != homeCount)
                     {
                         homeIsTree = false;
                         break;

@@ -128,7 +128,7 @@ namespace SelreTo.Interaction
             {
                 foreach (IGH_Param originalParam in originalParameters)
                 {
-                    int originalIndex = param.Sources.IndexOf(originalParam);
+                    int originalIndex = originalParameters.IndexOf(originalParam);
                     GH_WireAction wire = new GH_WireAction(param);
                     undoRecord.AddAction(wire);
 
@@ -184,7 +184,7 @@ namespace SelreTo.Interaction
                 int insertIndex = input.Sources.IndexOf(parm);
                 foreach (IGH_Param output in outputs)
                 {
-                    input.AddSource(output, insertIndex);
+                    input.AddSource(output, insertIndex++);
                     input.RemoveSource(parm);
                 }
             }
