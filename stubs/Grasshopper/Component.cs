@@ -307,7 +307,7 @@ namespace Grasshopper.Kernel
         }
 
         private GH_Path PathFor(int index) => Out[index].Access != GH_ParamAccess.item && _appendIteration ? _outputPath.AppendElement(_itemIndex) : _outputPath;
-        public GH_Path ParameterTargetPath(int paramIndex) => paramIndex < 0 || paramIndex >= Out.Count ? null : PathFor(paramIndex);
+        public GH_Path ParameterTargetPath(int paramIndex) => PathFor(paramIndex);
 
         public bool SetData(int index, object data)
         {
