@@ -29,8 +29,8 @@ namespace SelreTo.Types.Upgraders
         /// <returns></returns>
         public IGH_DocumentObject Upgrade(IGH_DocumentObject target, GH_Document document)
         {
-            var adapterComponent = target as IGH_Component;
-            var newComponent = GH_UpgradeUtil.SwapComponents(adapterComponent, UpgradeTo, true);
+            var oldComponent = target as IGH_Component;
+            var newComponent = GH_UpgradeUtil.SwapComponents(oldComponent, UpgradeTo, true);
             if (newComponent.NickName.EndsWith("(R6)"))
             {
                 newComponent.NickName = newComponent.NickName.Substring(0, newComponent.NickName.Length - 5);

@@ -28,12 +28,12 @@ namespace SelreTo.Types.Upgraders
             };
 
             // get und set message
-            bool allwithName = ((GH_Component)target).Message == "All";
+            bool allWithName = ((GH_Component)target).Message == "All";
 
             // create a new version
             base.Upgrade(target, document);
 
-            ((SelreToComponent)NewComponent).SetBooleanToggle(1, allwithName);
+            ((SelreToComponent)NewComponent).SetBooleanToggle(1, allWithName);
 
             return NewComponent;
         }
