@@ -33,11 +33,6 @@ namespace SelreTo.Types.Upgraders
                 { "Files", "Name" },
             };
 
-            var oldComp = (GH_Component)target;
-
-            var pivot = oldComp.Attributes.Pivot;
-            int objectCount = document.ObjectCount;
-
             // create a new version
             base.Upgrade(target, document);
 
