@@ -58,13 +58,13 @@ namespace SelreTo.Components.Annotations
             var scale = 1.0;
             DA.GetData(3, ref scale);
 
-            string geoName = string.Empty;
+            string trimmedName = string.Empty;
 
-            geoName = patternName.Trim();
+            trimmedName = patternName.Trim();
 
             try
             {
-                var hatchPattern = RhinoDoc.ActiveDoc.HatchPatterns.FindName(geoName);
+                var hatchPattern = RhinoDoc.ActiveDoc.HatchPatterns.FindName(trimmedName);
                 if (hatchPattern == null) throw new ArgumentException("No Hatch Pattern with that name could be found");
 
                 var hatches = Hatch.Create(curves, hatchPattern.Index, rotation, scale, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);

@@ -161,13 +161,13 @@ namespace SelreTo.Components.Annotations
             // set justification
             if (justification!="")
             {
-                TextVerticalAlignment hTxtJ;
-                TextHorizontalAlignment vTxtJ;
+                TextVerticalAlignment vertical;
+                TextHorizontalAlignment horizontal;
 
-                MapJustification(justification, out hTxtJ, out vTxtJ);
+                MapJustification(justification, out vertical, out horizontal);
 
-                textEntity.TextHorizontalAlignment = vTxtJ;
-                textEntity.TextVerticalAlignment = hTxtJ;
+                textEntity.TextHorizontalAlignment = horizontal;
+                textEntity.TextVerticalAlignment = vertical;
             }
 
             if (font != string.Empty) textEntity.Font = new Rhino.DocObjects.Font(font);

@@ -62,8 +62,8 @@ namespace SelreTo.Components.Params
         {
             if (RhinoDoc.ActiveDoc == null) return null;
 
-            SelreToModel lace = GlobalModelReference.ActiveModel;
-            foreach (SelreToModelComponent<Rhino.DocObjects.Layer> layer in lace.LayerTable.SelreToModelComponents.ToArray())
+            SelreToModel model = GlobalModelReference.ActiveModel;
+            foreach (SelreToModelComponent<Rhino.DocObjects.Layer> layer in model.LayerTable.SelreToModelComponents.ToArray())
             {
                 if ((layer as SelreToLayer).FullPath == fullpath)
                 {

@@ -97,8 +97,8 @@ namespace SelreTo.Components.Trees
 
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
-            var input = new Param_GenericObject();
-            Params.RegisterOutputParam(input, index);
+            var output = new Param_GenericObject();
+            Params.RegisterOutputParam(output, index);
             return new Param_GenericObject {NickName = string.Empty};
         }
 

@@ -91,13 +91,13 @@ namespace SelreTo.Components.Trees
 
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
         {
-            Param_GenericObject param = new Param_GenericObject();
-            Params.RegisterOutputParam(param, index);
+            Param_GenericObject output = new Param_GenericObject();
+            Params.RegisterOutputParam(output, index);
 
 
-            Param_GenericObject param2 = new Param_GenericObject();
-            param2.NickName = String.Empty;
-            return param2;
+            Param_GenericObject input = new Param_GenericObject();
+            input.NickName = String.Empty;
+            return input;
         }
 
         public bool DestroyParameter(GH_ParameterSide side, int index)
