@@ -82,7 +82,7 @@ namespace SelreTo.Components.Annotations
 
                 case SelreToGeometricGoo<RadialDimension> pRadial:
                     plane = pRadial.Value.Plane;
-                    bool pRad1 = pRadial.Value.Get3dPoints(out Point3d pRad3d1, out Point3d pRad3d2, out Point3d pRad3dCenter, out Point3d pRad3dKnuckle);
+                    pRadial.Value.Get3dPoints(out Point3d pRad3d1, out Point3d pRad3d2, out Point3d pRad3dCenter, out Point3d pRad3dKnuckle);
                     points3d.AddRange(new List<Point3d> { pRad3d1, pRad3d2, pRad3dCenter, pRad3dKnuckle });
 
                     AddInfo(pRadial.Value, out numVal, out plainText, out plane, out dimStyleName);

@@ -73,7 +73,7 @@ namespace SelreTo.Components.Annotations
             Point3d tip = new Point3d();
             if (!DA.GetData(1, ref tip)) return;
 
-            double radius = new Vector3d(tip - center).Length;
+            double radius = (tip - center).Length;
             double offset = radius *0.9;
 
             Point3d point = Point3d.Unset;
@@ -91,7 +91,7 @@ namespace SelreTo.Components.Annotations
             var overwriteText = "";
             DA.GetData(5, ref overwriteText);
 
-            var radialInputDirection = new Vector3d(tip- center);
+            var radialInputDirection = tip- center;
             radialInputDirection.Unitize();
 
             if (point == Point3d.Unset) point = center + radialInputDirection*offset;

@@ -221,55 +221,50 @@ namespace SelreTo.Components.Annotations
             switch (index)
             {
                 case 3:
-                    var param_const_justification = new Param_String
+                    return new Param_String
                     {
                         Name = "Justification",
                         NickName = "[]J",
                         Description = "Override justification",
                         Optional = true
                     };
-                    return param_const_justification;
 
                 case 4:
-                    var param_const_size = new Param_Number
+                    return new Param_Number
                     {
                         Name = "Size",
                         NickName = "S",
                         Description = "Override font size",
                         Optional = true
                     };
-                    return param_const_size;
 
                 case 5:
-                    var param_const_font = new Param_String
+                    return new Param_String
                     {
                         Name = "Font",
                         NickName = "F",
                         Description = "Override Font",
                         Optional = true
                     };
-                    return param_const_font;
 
                 case 6:
-                    var param_const_maskColor = new Param_Colour
+                    return new Param_Colour
                     {
                         Name = "MaskColor",
                         NickName = "C",
                         Description = "Set text mask color",
                         Optional = true
                     };
-                    return param_const_maskColor;
 
                 case 7:
 
-                    var param_const_maskMargin = new Param_Number
+                    return new Param_Number
                     {
                         Name = "MaskMargin",
                         NickName = "M",
                         Description = "Set text mask margin",
                         Optional = true
                     };
-                    return param_const_maskMargin;
             }
 
             return param;

@@ -60,9 +60,6 @@ namespace SelreTo.Components.Trees
             var ghListPath = ghPathStructure.FlattenData();
             var ghListPathEnsure = ghPathStructureEnsure.FlattenData();
 
-            List<GH_Path> pathList = new List<GH_Path>();
-            List<GH_Path> pathListEnsure = new List<GH_Path>();
-
 
             var treeNew = new DataTree<IGH_Goo>();
             for (int i = 0; i <= listData.Count - 1; i++)
