@@ -86,8 +86,6 @@ namespace SelreTo.Components.Filter
 
             this.keysCount = keys.Count;
 
-            var singleKeyInput = keys.Count == 1;
-
             this.filter = new DefaultFilter(Params.Input[2].VolatileData.AllData(false), keys);
         }
 
@@ -109,18 +107,18 @@ namespace SelreTo.Components.Filter
             var returnedItems = new GH_Structure<IGH_Goo>();
 
             //compare GH_Path's of all lists for comparison
-            int attPathCount = Params.Input[0].VolatileData.PathCount;
-            int keysPathCount = Params.Input[1].VolatileData.PathCount;
-            int valsPathCount = Params.Input[2].VolatileData.PathCount;
+            int keysPathCount = Params.Input[0].VolatileData.PathCount;
+            int valsPathCount = Params.Input[1].VolatileData.PathCount;
+            int attPathCount = Params.Input[2].VolatileData.PathCount;
 
             GH_Path iterPath;
 
             //find the longest GH_Path so that we can iterate through Keys/Vals to create result for each key
-            if(attPathCount >= keysPathCount && attPathCount >= valsPathCount)
+            if(keysPathCount >= valsPathCount && keysPathCount >= attPathCount)
             {
                 iterPath = Params.Input[0].VolatileData.Paths[DA.Iteration];
             }
-            else if (keysPathCount >= attPathCount && keysPathCount >= valsPathCount)
+            else if (valsPathCount >= keysPathCount && valsPathCount >= attPathCount)
             {
                 iterPath = Params.Input[1].VolatileData.Paths[DA.Iteration];
             }

@@ -72,17 +72,17 @@ namespace SelreTo.Components.Filter
             GH_Structure<IGH_Goo> newTree = new GH_Structure<IGH_Goo>();
 
             // Get Current structure path
-            int aCount = Params.Input[0].VolatileData.PathCount;
-            int kCount = Params.Input[1].VolatileData.PathCount;
+            int kCount = Params.Input[0].VolatileData.PathCount;
+            int vCount = Params.Input[1].VolatileData.PathCount;
             int oCount = Params.Input[2].VolatileData.PathCount;
 
             GH_Path curPath;
 
-            if ((aCount >= kCount) && (aCount >= oCount))
+            if ((kCount >= vCount) && (kCount >= oCount))
             {
                 curPath = Params.Input[0].VolatileData.Paths[DA.Iteration];
             }
-            else if ((kCount >= aCount) && (kCount >= oCount))
+            else if ((vCount >= kCount) && (vCount >= oCount))
             {
                 curPath = Params.Input[1].VolatileData.Paths[DA.Iteration];
             }
