@@ -39,7 +39,7 @@ namespace SelreTo.Components.Reference
             IGH_GeometricGoo ghGeo = null;
             
             if ( !DA.GetData(0, ref ghGeo)
-                || (ghGeo as SelreToGhost) is not SelreToGhost ghost ) 
+                || ghGeo is not SelreToGhost ghost ) 
             { 
                 DA.SetData(0, null);
                 DA.SetData(1, null);

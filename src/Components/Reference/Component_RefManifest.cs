@@ -46,7 +46,7 @@ namespace SelreTo.Components.Reference
 
             IGH_GeometricGoo ghGeo = null;
             if ( !DA.GetData(0, ref ghGeo)
-                || (ghGeo as SelreToGhost) is not SelreToGhost ghost ) 
+                || ghGeo is not SelreToGhost ghost ) 
             { 
                 DA.SetData(0, null);
                 return;
