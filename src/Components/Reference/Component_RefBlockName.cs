@@ -119,28 +119,28 @@ namespace SelreTo.Components.Reference
         {
             var instanceBlocks = new List<SelreToAttributedGeometry>();
 
-            Rhino.DocObjects.InstanceDefinition newInstanceDef = topInstanceObject.InstanceDefinition;
+            Rhino.DocObjects.InstanceDefinition instanceDefinition = topInstanceObject.InstanceDefinition;
             Rhino.Geometry.Transform xf = topInstanceObject.InstanceXform;
             SelreToModel model = GlobalModelReference.GetOrLoadSelreToModel(_rhinoDoc);
             for (int i = 0; i < topInstanceObject.InstanceDefinition.ObjectCount; i++) 
             {
-                var currentObj = newInstanceDef.Object(i);
+                var currentObj = instanceDefinition.Object(i);
                 if (currentObj is not null &&
-                    currentObj is Rhino.DocObjects.InstanceObject currentDef) //Is a Instance Object (Nested Block)
+                    currentObj is Rhino.DocObjects.InstanceObject nestedInstance) //Is a Instance Object (Nested Block)
                 {
-                    if (definitionIndices.Contains(currentDef.InstanceDefinition.Index)) //Definition matches search
+                    if (definitionIndices.Contains(nestedInstance.InstanceDefinition.Index)) //Definition matches search
                     {
-                        var def = model.InstanceDefinitionTable[currentDef.InstanceDefinition] as SelreToInstanceDefinition;
-                        SelreToBlock newBlock = new SelreToBlock(def, xf * currentDef.InstanceXform);                    
-                        instanceBlocks.Add(new SelreToAttributedGeometry(newBlock, new SelreToData(currentDef as Rhino.DocObjects.RhinoObject, _rhinoDoc) ));
+                        var def = model.InstanceDefinitionTable[nestedInstance.InstanceDefinition] as SelreToInstanceDefinition;
+                        SelreToBlock newBlock = new SelreToBlock(def, xf * nestedInstance.InstanceXform);                    
+                        instanceBlocks.Add(new SelreToAttributedGeometry(newBlock, new SelreToData(nestedInstance, _rhinoDoc) ));
                         continue;
                     }
 
                     foreach (var defID in definitionIndices)
                     {
-                        if (currentDef.InstanceDefinition.UsesDefinition(defID) >= 1) 
+                        if (nestedInstance.InstanceDefinition.UsesDefinition(defID) >= 1) 
                         {
-                            var subBlocks = GetNestedBlocks(currentDef);
+                            var subBlocks = GetNestedBlocks(nestedInstance);
                             foreach (var block in subBlocks)
                             {
                                 block.Transform(xf);
