@@ -10,7 +10,7 @@ namespace SelreTo.Components.Reference
 {
    public class Param_UpdateGroupButton : ComponentWithButtonOnly
    {
-      List<SelreToComponent> allBakeComps = new List<SelreToComponent>();
+      List<SelreToComponent> groupComponents = new List<SelreToComponent>();
       public Param_UpdateGroupButton()
         : base("Update Group", "Update Group", "Activate all SelreTo components that share this button's group",
               "selreTo", "01 Reference")
@@ -29,7 +29,7 @@ namespace SelreTo.Components.Reference
          {
             if (ButtonPressed)
             {
-               foreach (SelreToComponent component in allBakeComps)
+               foreach (SelreToComponent component in groupComponents)
                {
                   component.IsButtonActive = true;
                   component.ExpireSolution(true);
@@ -37,7 +37,7 @@ namespace SelreTo.Components.Reference
             }
             else if (!ButtonPressed && IsDataCollected)
             {
-               foreach (var component in allBakeComps)
+               foreach (var component in groupComponents)
                {
                   component.IsButtonActive = true;
                   component.ExpireSolution(true);
@@ -54,15 +54,15 @@ namespace SelreTo.Components.Reference
          
       public override void FindAssociatedComponents()
       {
-         allBakeComps = new List<SelreToComponent>();
+         groupComponents = new List<SelreToComponent>();
          var doc = OnPingDocument();
          var groups = doc.Objects.OfType<GH_Group>().ToList();
 
             foreach (var item in groups.Where(gh_Group => gh_Group.ObjectIDs.Contains(InstanceGuid)).SelectMany(gh_Group => gh_Group.ObjectsRecursive()))
             {
-                if (item is SelreToComponent comp && !allBakeComps.Contains(comp))
+                if (item is SelreToComponent comp && !groupComponents.Contains(comp))
                 {
-                    allBakeComps.Add(comp);
+                    groupComponents.Add(comp);
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace SelreTo.Components.Reference
 
    public class Param_UpdateAllReference : ComponentWithButtonOnly, IGH_InstanceGuidDependent
    {
-      List<SelreToReferenceComponent> allBakeComps = new List<SelreToReferenceComponent>();
+      List<SelreToReferenceComponent> referenceComponents = new List<SelreToReferenceComponent>();
       public Param_UpdateAllReference()
         : base("Update All Reference Components", "Update Refs - All", "Update all selreTo Reference components with this button",
               "selreTo", "01 Reference")
@@ -88,7 +88,7 @@ namespace SelreTo.Components.Reference
          {
             if (m_attributes is SelreTo.Types.Components.ParamButton btn && btn.isPressed)
             {
-               foreach (var component in allBakeComps)
+               foreach (var component in referenceComponents)
                {
                   component.IsButtonActive = true;
                   component.ExpireSolution(true);
@@ -96,7 +96,7 @@ namespace SelreTo.Components.Reference
             }
             else if (!ButtonPressed && IsDataCollected)
             {
-               foreach (var component in allBakeComps)
+               foreach (var component in referenceComponents)
                {
                   component.IsButtonActive = true;
                   component.ExpireSolution(true);
@@ -141,10 +141,10 @@ namespace SelreTo.Components.Reference
 
         public override void FindAssociatedComponents()
       {
-         allBakeComps = new List<SelreToReferenceComponent>();
+         referenceComponents = new List<SelreToReferenceComponent>();
          var doc = OnPingDocument();
 
-         allBakeComps = doc.Objects.OfType<SelreToReferenceComponent>().ToList();
+         referenceComponents = doc.Objects.OfType<SelreToReferenceComponent>().ToList();
       }
    }
 }
