@@ -115,9 +115,9 @@ namespace SelreTo.Components.Reference
             if (!DA.GetDataTree(0, out GH_Structure<GH_Guid> inputs))
                 return;
 
-            GH_Structure<GH_Guid> doc = inputs.ShallowDuplicate();
-            doc.Flatten();
-            var guids = doc.Branches[0].Select(ghGuid => ghGuid.Value).ToList();
+            GH_Structure<GH_Guid> flattened = inputs.ShallowDuplicate();
+            flattened.Flatten();
+            var guids = flattened.Branches[0].Select(ghGuid => ghGuid.Value).ToList();
             switch (Mode)
             {
                 case "Select":
@@ -156,7 +156,7 @@ namespace SelreTo.Components.Reference
                 {
                     foreach (var guid in guids)
                     {
-                        var success = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(guid)?.Select(false);
+                        Rhino.RhinoDoc.ActiveDoc.Objects.FindId(guid)?.Select(false);
                     }
                     break;
                 }

@@ -58,9 +58,7 @@ namespace SelreTo.Components.Reference
             DA.GetDataList(_hasFilePaths ? 1 : 0, keys);
             DA.GetDataList(_hasFilePaths ? 2 : 1, vals);
 
-            var objects = new List<IGH_GeometricGoo>();
-
-            objects = Utilities.Reference.GetObjectsAsGeoGoo(_rhinoDoc, FilterSettings, UseGhostGeometry);
+            var objects = Utilities.Reference.GetObjectsAsGeoGoo(_rhinoDoc, FilterSettings, UseGhostGeometry);
 
             objects = Utilities.Filter.ByKeyValue(objects, keys, vals, out _, CaseSensitive, false);
 

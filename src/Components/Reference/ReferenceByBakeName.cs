@@ -128,7 +128,6 @@ namespace SelreTo.Components.Reference
             DA.GetDataList(this._hasFilePaths ? 3 : 2, refValues);
 
             List<IGH_GeometricGoo> geo = new List<IGH_GeometricGoo>();
-            GH_Structure<IGH_GeometricGoo> dataTree = new GH_Structure<IGH_GeometricGoo>();
 
             if (!this._hasFilePaths)
             {
