@@ -94,9 +94,9 @@ namespace SelreTo.Components.Filter
             // Actual Component
             if (keys.Count == vals.Count)
             {
-                var sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, vals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
+                var filteredObjs = Utilities.Filter.ByKeyValue(objs, keys, vals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
 
-                newTree.AppendRange(sortedObjs, curPath);
+                newTree.AppendRange(filteredObjs, curPath);
                 DA.SetDataList(0, newTree);
 
                 for (int i = 3; i < Params.Input.Count; i++)
@@ -109,7 +109,7 @@ namespace SelreTo.Components.Filter
 
                     for (int j = 0; j < objs.Count; j++)
                     {
-                        if (sortedObjs.Contains(objs[j]))
+                        if (filteredObjs.Contains(objs[j]))
                         {
                             newRefObjList.Add(referenced[j]);
                         }
@@ -121,14 +121,14 @@ namespace SelreTo.Components.Filter
             }
             else if (keys.Count == 1)
             {
-                var sortedObjs = new List<IGH_Goo>();
+                var filteredObjs = new List<IGH_Goo>();
                 for (int i = 0; i < vals.Count; i++)
                 {
                     var newPath = curPath.AppendElement(i);
 
                     List<string> newVals = new List<string>() { vals[i] };
-                    sortedObjs = Utilities.Filter.ByKeyValue(objs, keys, newVals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
-                    newTree.AppendRange(sortedObjs, newPath);
+                    filteredObjs = Utilities.Filter.ByKeyValue(objs, keys, newVals, out List<IGH_Goo> rejected, !GetValue("ignoreCase", true), booleanToggles[0].State);
+                    newTree.AppendRange(filteredObjs, newPath);
 
                     for (int k = 3; k < Params.Input.Count; k++)
                     {
@@ -140,7 +140,7 @@ namespace SelreTo.Components.Filter
 
                         for (int j = 0; j < objs.Count; j++)
                         {
-                            if (sortedObjs.Contains(objs[j]))
+                            if (filteredObjs.Contains(objs[j]))
                             {
                                 newRefObjList.Add(referenced[j]);
                             }
