@@ -29,27 +29,27 @@ namespace SelreTo.Components.Bake
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalMenuItems(menu);
-            var item = Menu_AppendItem(menu, "Safest", PresentClickedSafest, true, GetValue("preset", "safest").Equals("safest"));
-            item.ToolTipText = "Turn off all automatic features, and throw errors on any name conflicts.";
-            var item1 = Menu_AppendItem(menu, "Moderate", PresentClickedModerate, true, GetValue("preset", "safest").Equals("moderate"));
-            item1.ToolTipText = "Try to automatically push blocks and manifest Ghost geometry, but throw errors on any name conflicts.";
-            var item2 = Menu_AppendItem(menu, "Bulldoze", PresentClickedBulldoze, true, GetValue("preset", "safest").Equals("bulldoze"));
-            item2.ToolTipText = "Automatically push all blocks and manifest all Ghost geometry. Block Definitions or DimStyles with the same name are overwritten. Be careful!";
+            var safestItem = Menu_AppendItem(menu, "Safest", PresetClickedSafest, true, GetValue("preset", "safest").Equals("safest"));
+            safestItem.ToolTipText = "Turn off all automatic features, and throw errors on any name conflicts.";
+            var moderateItem = Menu_AppendItem(menu, "Moderate", PresetClickedModerate, true, GetValue("preset", "safest").Equals("moderate"));
+            moderateItem.ToolTipText = "Try to automatically push blocks and manifest Ghost geometry, but throw errors on any name conflicts.";
+            var bulldozeItem = Menu_AppendItem(menu, "Bulldoze", PresetClickedBulldoze, true, GetValue("preset", "safest").Equals("bulldoze"));
+            bulldozeItem.ToolTipText = "Automatically push all blocks and manifest all Ghost geometry. Block Definitions or DimStyles with the same name are overwritten. Be careful!";
         }
 
-        protected void PresentClickedSafest(Object sender, EventArgs e)
+        protected void PresetClickedSafest(Object sender, EventArgs e)
         {
             SetValue("preset", "safest");
             Message = "Safest";
             ExpireSolution(true);
         }
-        protected void PresentClickedModerate(Object sender, EventArgs e)
+        protected void PresetClickedModerate(Object sender, EventArgs e)
         {
             SetValue("preset", "moderate");
             Message = "Moderate";
             ExpireSolution(true);
         }
-        protected void PresentClickedBulldoze(Object sender, EventArgs e)
+        protected void PresetClickedBulldoze(Object sender, EventArgs e)
         {
             SetValue("preset", "bulldoze");
             Message = "Bulldoze";
