@@ -100,7 +100,7 @@ namespace SelreTo.Components.Blocks
                 {
                     try
                     {
-                        def.SyncToDocument(RhinoDoc.ActiveDoc, (Types.ResolveDuplicateNameMethod)(booleanToggles[0].State ? 1 : 0));
+                        def.SyncToDocument(RhinoDoc.ActiveDoc, booleanToggles[0].State ? Types.ResolveDuplicateNameMethod.Overwrite : Types.ResolveDuplicateNameMethod.ThrowError);
                     }
                     catch (Exception ex)
                     {
