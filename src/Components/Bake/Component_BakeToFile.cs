@@ -249,10 +249,10 @@ namespace SelreTo.Components.Bake
 
             //Bake toggle
 
-            bool custom = false;
+            bool forceBake = false;
             
             
-            DA.GetData(5, ref custom);
+            DA.GetData(5, ref forceBake);
 
             ////Version
             int version = 0;
@@ -266,11 +266,11 @@ namespace SelreTo.Components.Bake
             bakeSettings=new BakeSettings(p);
 
 
-            IGH_Goo baseObj = null;
-            DA.GetData(4, ref baseObj);
-            if (baseObj != null)
+            IGH_Goo bakeSettingsReference = null;
+            DA.GetData(4, ref bakeSettingsReference);
+            if (bakeSettingsReference != null)
             {
-                if (baseObj is SelreToBakeSettingsGoo g)
+                if (bakeSettingsReference is SelreToBakeSettingsGoo g)
                 {
                     bakeSettings = g.Value;
                 }
@@ -285,7 +285,7 @@ namespace SelreTo.Components.Bake
             var bakedObjects = new List<Guid>();
             var bakedGhosts = new List<SelreToGhost>();
 
-            if (IsButtonActive || custom)
+            if (IsButtonActive || forceBake)
             {
                 RhinoDoc doc = null;
                 try
@@ -318,35 +318,35 @@ namespace SelreTo.Components.Bake
                     }
 
 
-                    var bakeBlocks = GetValue("overwriteMode", "add").Equals("Overwrite BN");
+                    var overwriteBakeNames = GetValue("overwriteMode", "add").Equals("Overwrite BN");
 
                     // Push Blocks 
                     bakeSettings.AutoPush = true;
-                    bakedObjects = bakeUtility.Bake(doc, geomList, selreToData, bakename, bakeSettings, bakeBlocks);
+                    bakedObjects = bakeUtility.Bake(doc, geomList, selreToData, bakename, bakeSettings, overwriteBakeNames);
 
-                    var ns = booleanToggles[0].State;
+                    var networkSave = booleanToggles[0].State;
 
-                    bool v = false;
+                    bool fileSaved = false;
 
-                    if (ns)
+                    if (networkSave)
                     {
                         var tempLocation = Path.GetTempPath();
-                        var tempP = Path.GetFileName(filePath);
-                        tempLocation = Path.Combine(tempLocation, tempP);
+                        var tempFileName = Path.GetFileName(filePath);
+                        tempLocation = Path.Combine(tempLocation, tempFileName);
 
-                        v = version > 0 ? doc.SaveAs(tempLocation, version) : doc.SaveAs(tempLocation);
+                        fileSaved = version > 0 ? doc.SaveAs(tempLocation, version) : doc.SaveAs(tempLocation);
                     
                         File.Copy(tempLocation, filePath, true);
                         File.Delete(tempLocation);
-                        v = v && File.Exists(filePath);
+                        fileSaved = fileSaved && File.Exists(filePath);
                     }
                     else
                     { 
                        
-                        v = version > 0 ? doc.SaveAs(filePath, version) : doc.SaveAs(filePath); }
+                        fileSaved = version > 0 ? doc.SaveAs(filePath, version) : doc.SaveAs(filePath); }
 
 
-                    if (!v) throw new Exception("Something went wrong. File not saved.");
+                    if (!fileSaved) throw new Exception("Something went wrong. File not saved.");
 
                     doc.Dispose();
                     doc = RhinoDoc.CreateHeadless(filePath);
