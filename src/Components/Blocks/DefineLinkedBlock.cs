@@ -87,15 +87,15 @@ namespace SelreTo.Components.Blocks
                 return;
             }
             int count = 0;
-            foreach (string bn in files)
+            foreach (string file in files)
             {
-                if (!createdDefinitionsDictionary.ContainsKey(bn))
+                if (!createdDefinitionsDictionary.ContainsKey(file))
                 {
-                    SelreToInstanceDefinition def = Utilities.Blocks.ImportLinkedBlock(bn, booleanToggles[0].State, booleanToggles[1].State);
-                    createdDefinitionsDictionary.Add(bn, def);
+                    SelreToInstanceDefinition def = Utilities.Blocks.ImportLinkedBlock(file, booleanToggles[0].State, booleanToggles[1].State);
+                    createdDefinitionsDictionary.Add(file, def);
                 }
 
-                definitions.Add(createdDefinitionsDictionary[bn]);
+                definitions.Add(createdDefinitionsDictionary[file]);
                 count++;
             }
             DA.SetDataList(0, definitions);
