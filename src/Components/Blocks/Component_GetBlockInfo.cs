@@ -37,20 +37,20 @@ namespace SelreTo.Components.Blocks
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            Types.Blocks.SelreToBlock blockComp = new Types.Blocks.SelreToBlock();
-            if(!DA.GetData(0, ref blockComp))
+            Types.Blocks.SelreToBlock block = new Types.Blocks.SelreToBlock();
+            if(!DA.GetData(0, ref block))
                 return;
-            if (blockComp is null)
+            if (block is null)
                 return;
 
-            DA.SetData(0, blockComp.DefinitionName);
+            DA.SetData(0, block.DefinitionName);
             Plane p = Plane.WorldXY;
-            p.Transform(blockComp.xForm);
+            p.Transform(block.xForm);
             DA.SetData(1, p);
-            DA.SetData(2, blockComp.xForm);
-            DA.SetData(3, (blockComp.SelreToInstanceDefinition.UpdateType).ToString());
-            DA.SetData(4, blockComp.SelreToInstanceDefinition.SourceArchive);
-            DA.SetData(5, blockComp.SelreToInstanceDefinition.IsInDocument);
+            DA.SetData(2, block.xForm);
+            DA.SetData(3, block.SelreToInstanceDefinition.UpdateType.ToString());
+            DA.SetData(4, block.SelreToInstanceDefinition.SourceArchive);
+            DA.SetData(5, block.SelreToInstanceDefinition.IsInDocument);
         }
     }
 
@@ -82,13 +82,13 @@ namespace SelreTo.Components.Blocks
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            Types.Blocks.SelreToBlock blockComp = new Types.Blocks.SelreToBlock();
-            if (!DA.GetData(0, ref blockComp))
+            Types.Blocks.SelreToBlock block = new Types.Blocks.SelreToBlock();
+            if (!DA.GetData(0, ref block))
                 return;
 
-            DA.SetDataList(2, blockComp.Explode(booleanToggles[0].State));
-            DA.SetData(0, blockComp.DefinitionName);
-            DA.SetData(1, blockComp.xForm);
+            DA.SetDataList(2, block.Explode(booleanToggles[0].State));
+            DA.SetData(0, block.DefinitionName);
+            DA.SetData(1, block.xForm);
         }
     }
 
