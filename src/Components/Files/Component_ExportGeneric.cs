@@ -117,8 +117,7 @@ namespace SelreTo.Components.Files
                     // Generate Index Tranform
                     // Get Current ItemPlane
 
-                    Plane unOrientedPlane = new Plane();
-                    unOrientedPlane = axisSystem.Value;
+                    Plane unOrientedPlane = axisSystem.Value;
                     Guid orientedObject = orientToWorldXY(RhinoObjectIDs[i], unOrientedPlane, ref doc);
 
                     objectsToExport.Add(orientedObject);
@@ -162,8 +161,8 @@ namespace SelreTo.Components.Files
 
                 foreach (Guid objectID in objectsToExport)
                 {
-                    RhinoObject updateFlag = doc.Objects.FindId(objectID);
-                    updateFlag?.Attributes.DeleteUserString("Do_Not_Trigger_Update");
+                    RhinoObject exportObject = doc.Objects.FindId(objectID);
+                    exportObject?.Attributes.DeleteUserString("Do_Not_Trigger_Update");
                 }
 
 
@@ -199,7 +198,7 @@ namespace SelreTo.Components.Files
                     doc.Objects.Purge(objRef);
                 }
                 // RhinoOutput Confirmation
-                bool fileCreated = System.IO.File.Exists(filePathAndName) ? true : false;
+                bool fileCreated = System.IO.File.Exists(filePathAndName);
                 if (fileCreated && IsFileLocked(filePathAndName) == true)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "File Export Error. The file: " + filePathAndName + " is locked or in use.");
@@ -241,8 +240,7 @@ namespace SelreTo.Components.Files
               new Vector3d(0, 1, 0));
 
             // Orientation plane per Item
-            Plane itemPlane = new Plane();
-            itemPlane = orPln;
+            Plane itemPlane = orPln;
 
             // Generate transform Matrix
             Transform xform = Transform.PlaneToPlane(itemPlane, worldXY);
@@ -258,8 +256,8 @@ namespace SelreTo.Components.Files
             Guid transFormID = doc.Objects.Transform(objID, xform, false);
 
             // Check New object UserString for Do_Not_Trigger_Update
-            RhinoObject objRef2 = doc.Objects.FindId(transFormID);
-            string checkUserStr = objRef2.Attributes.GetUserString("Do_Not_Trigger_Update");
+            RhinoObject transformedObject = doc.Objects.FindId(transFormID);
+            string checkUserStr = transformedObject.Attributes.GetUserString("Do_Not_Trigger_Update");
 
 
             objRef.Attributes.DeleteUserString("Do_Not_Trigger_Update");
