@@ -44,8 +44,7 @@ namespace SelreTo.Components.Files
                 return;
             }
 
-            var files = new List<string>();
-            files = Directory.EnumerateFiles(folder, searchMask, booleanToggles[0].State ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).Where(fp => SelreTo.Utilities.Attributes.IsTextMatch(Path.GetFileName(fp), searchMask, false)).ToList();
+            var files = Directory.EnumerateFiles(folder, searchMask, booleanToggles[0].State ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).Where(fp => SelreTo.Utilities.Attributes.IsTextMatch(Path.GetFileName(fp), searchMask, false)).ToList();
             DA.SetDataList(0, files);
         }
 
