@@ -92,10 +92,10 @@ namespace SelreTo.Components.Files
                 }
 
                 using RhinoDoc doc = RhinoDoc.CreateHeadless(null);
-                FileModifier fmSave = new FileModifier(bakeSettings);
+                FileModifier fileModifier = new FileModifier(bakeSettings);
                 for (int i = 0; i < objIDs.Count; i++)
                 {
-                    fmSave.AddRhinoObjectToFile(RhinoDoc.ActiveDoc.Objects.FindId(objIDs[i]) ?? throw SelreToException.RhinoObjectNotFound(objIDs[i]), RhinoDoc.ActiveDoc, doc);
+                    fileModifier.AddRhinoObjectToFile(RhinoDoc.ActiveDoc.Objects.FindId(objIDs[i]) ?? throw SelreToException.RhinoObjectNotFound(objIDs[i]), RhinoDoc.ActiveDoc, doc);
                 }
                 
                 FileWriteOptions fileWriteOptions = new FileWriteOptions
