@@ -43,7 +43,7 @@ namespace SelreTo.Components.Attributes
         {
             base.AppendAdditionalMenuItems(menu);
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Ignore Case", OnMenuClickIgnoreCase, true, (bool)GetValue("ignoreCase", true));
+            GH_DocumentObject.Menu_AppendItem(menu, "Ignore Case", OnMenuClickIgnoreCase, true, GetValue("ignoreCase", true));
         }
         protected override void BeforeSolveInstance()
         {

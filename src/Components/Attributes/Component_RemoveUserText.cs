@@ -45,7 +45,6 @@ namespace SelreTo.Components.Attributes
             DA.GetData(1, ref activate);
             if (!activate && !IsButtonActive) return;
 
-            geo = (IGH_GeometricGoo)rhinoGoo;
             var rhinoObj = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(geo.ReferenceID)
                 ?? throw SelreToException.RhinoObjectNotFound(geo.ReferenceID);
 
