@@ -40,9 +40,9 @@ namespace SelreTo.Components.Attributes
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            bool machineActuator = false;
-            DA.GetData(2, ref machineActuator);
-            if (!IsButtonActive && !machineActuator) return;
+            bool activate = false;
+            DA.GetData(2, ref activate);
+            if (!IsButtonActive && !activate) return;
 
             if (RuntimeMessages(GH_RuntimeMessageLevel.Warning).Count > 0) return;
 

@@ -61,16 +61,16 @@ namespace SelreTo.Components.Attributes
             string name = null;
             string fullPath = null;
             Color color = new Color();
-            string m_sourceFile = null;
+            string sourceFile = null;
             SelreToLayer layer = null;
             string materialName = null;
             if (iGoo is ISelreToAttObject)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "This component only retrieves information from objects in the Active document. In other cases, use the selreTo Attributes component.");
             }
-            else if (iGoo is IGH_GeometricGoo iGoG && iGoG.IsReferencedGeometry)
+            else if (iGoo is IGH_GeometricGoo geometricGoo && geometricGoo.IsReferencedGeometry)
             {
-                RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(iGoG.ReferenceID) ?? throw SelreToException.RhinoObjectNotFound(iGoG.ReferenceID);
+                RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(geometricGoo.ReferenceID) ?? throw SelreToException.RhinoObjectNotFound(geometricGoo.ReferenceID);
 
                 name = rhinoObject.Name;
                 var layerPath = RhinoDoc.ActiveDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex).FullPath;
@@ -85,11 +85,11 @@ namespace SelreTo.Components.Attributes
 
                 if (layerPath.Contains(".3dm"))
                 {
-                    m_sourceFile = layerPath.Split(new string[] { ".3dm" }, StringSplitOptions.RemoveEmptyEntries)[0] + ".3dm";
+                    sourceFile = layerPath.Split(new string[] { ".3dm" }, StringSplitOptions.RemoveEmptyEntries)[0] + ".3dm";
                 }
                 else
                 {
-                    m_sourceFile = RhinoDoc.ActiveDoc.Path;
+                    sourceFile = RhinoDoc.ActiveDoc.Path;
                 }
             }
 
@@ -102,7 +102,7 @@ namespace SelreTo.Components.Attributes
             DA.SetData(1, layer);
             DA.SetData(2, color);
             DA.SetData(3, materialName);
-            DA.SetData(4, m_sourceFile);
+            DA.SetData(4, sourceFile);
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.ef_Get_Rhino_Attributes;
