@@ -195,9 +195,9 @@ namespace SelreTo.Utilities
 
                 ObjectAttributes att = Attributes.GetAttributes(goo);
                 
-                string[] keys = searchKeys.Select(key => att.GetUserString(key)).ToArray();
+                string[] values = searchKeys.Select(key => att.GetUserString(key)).ToArray();
                 
-                keyValueDictionary.Add(goo, keys);
+                keyValueDictionary.Add(goo, values);
             }
 
 
@@ -269,7 +269,7 @@ namespace SelreTo.Utilities
                 if (values.Count == searchKeys.Count)
                 {
                     // Contains a list of strings
-                    List<string> searchValuesStrings = values.Cast<GH_String>()
+                    List<string> searchValuesStrings = values
                         .Select(ghString => ghString.ToString())
                         .ToList();
 
@@ -291,7 +291,7 @@ namespace SelreTo.Utilities
                 if (searchValues.Branches.Any(branch => branch.Count > 1))
                 {
                     // Graft so every value sits on its own branch.
-                    searchValues.Graft((GH_GraftMode)3);
+                    searchValues.Graft(GH_GraftMode.GraftAll);
                 }
 
                 // Create a dictionary relating goo to its attribute strings.
@@ -376,7 +376,7 @@ namespace SelreTo.Utilities
             foreach (T goo in sourceGoo) 
             {
                 bool isMatch = false;
-                bool matchedAll = false;
+                bool isValueMatch = false;
 
                 // Get Rhino attributes.
                 ObjectAttributes att = Attributes.GetAttributes(goo);
@@ -391,13 +391,13 @@ namespace SelreTo.Utilities
                     else
                     { 
 
-                        string key = att.GetUserString(searchKeys[0]);
+                        string userValue = att.GetUserString(searchKeys[0]);
 
                         foreach (string value in values)
                         {
-                            matchedAll = Attributes.IsTextMatch(key, value, caseSensitive);
+                            isValueMatch = Attributes.IsTextMatch(userValue, value, caseSensitive);
 
-                            if (!matchedAll)
+                            if (!isValueMatch)
                                 continue;
 
                             isMatch = true;
@@ -414,8 +414,8 @@ namespace SelreTo.Utilities
                     for(int i = 0; i < searchKeys.Count; i++)
                     {
                         // The value exists in the dictionary. Get it.
-                        string key = att.GetUserString(searchKeys[i]);
-                        isMatch = isMatch && Attributes.IsTextMatch(key, values[i], caseSensitive);
+                        string userValue = att.GetUserString(searchKeys[i]);
+                        isMatch = isMatch && Attributes.IsTextMatch(userValue, values[i], caseSensitive);
                     }
                    
                 }
