@@ -40,8 +40,7 @@ namespace SelreTo.Utilities
                     if (!iGH_GeometricGoo.IsReferencedGeometry) return null;
                     RhinoObject rhObject = RhinoDoc.ActiveDoc.Objects.FindId(iGH_GeometricGoo.ReferenceID);
                     if (rhObject is null) return null;
-                    var data = new SelreToData(rhObject, RhinoDoc.ActiveDoc);
-                    return data;
+                    return new SelreToData(rhObject, RhinoDoc.ActiveDoc);
 
                 default: return null;
             }

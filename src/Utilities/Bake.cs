@@ -13,10 +13,8 @@ namespace SelreTo.Utilities
 {
     static class Bake
     {
-        internal static RhinoObject[] GetExistingGuids(RhinoDoc rhinoDoc, string bakeName)
+        internal static RhinoObject[] GetExistingObjects(RhinoDoc rhinoDoc, string bakeName)
         {
-            List<Guid> existingGuids = new List<Guid>();
-
             if (string.IsNullOrEmpty(bakeName)) return Array.Empty<RhinoObject>();
 
             // Find objects based on the bake name
@@ -28,8 +26,7 @@ namespace SelreTo.Utilities
                 VisibleFilter = false,
                 ReferenceObjects = false
             };
-            var objects = rhinoDoc.Objects.FindByUserString("BakeName", bakeName, false, false, true, settings);
-            return objects;
+            return rhinoDoc.Objects.FindByUserString("BakeName", bakeName, false, false, true, settings);
         }
 
         internal static void CheckGeometricGooIsValid(IGH_GeometricGoo geometricGoo)

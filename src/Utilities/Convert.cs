@@ -96,26 +96,25 @@ namespace SelreTo.Utilities
 
     public static SelreToGhost RhinoObjectToSelreToGhost(RhinoObject rhinoObject, RhinoDoc rhinoDoc)
     {
-      SelreToGhost o = new SelreToGhost(rhinoObject, rhinoDoc);
-      return o;
+      return new SelreToGhost(rhinoObject, rhinoDoc);
     }
 
     public static List<ISelreToAttObject> GeometricGooToSelreToAttObjects(List<IGH_GeometricGoo> geometricGoos)
     {
-      List<ISelreToAttObject> o = new List<ISelreToAttObject>();
-      foreach (var g in geometricGoos)
+      List<ISelreToAttObject> attObjects = new List<ISelreToAttObject>();
+      foreach (var goo in geometricGoos)
       {
-        if (g is ISelreToAttObject attObj)
-          o.Add(attObj);
+        if (goo is ISelreToAttObject attObj)
+          attObjects.Add(attObj);
 
-        else if (g.IsReferencedGeometry)
-          o.Add(new SelreToGhost(g.ReferenceID, RhinoDoc.ActiveDoc));
+        else if (goo.IsReferencedGeometry)
+          attObjects.Add(new SelreToGhost(goo.ReferenceID, RhinoDoc.ActiveDoc));
 
         else
-          o.Add(null);
+          attObjects.Add(null);
       }
 
-      return o;
+      return attObjects;
     }
 
     public static bool AttGeoCast<T>(object data, ref T target)

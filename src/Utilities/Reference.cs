@@ -50,11 +50,11 @@ namespace SelreTo.Utilities
 
 
             geoList = Filter.FilterGeoGoo<SelreToGhost>(geoList, filterType, filterKey, out geoList, caseSensitive);
-            List<IGH_GeometricGoo> geoGoos = geoList.Select(eGuid =>
+            List<IGH_GeometricGoo> geoGoos = geoList.Select(ghost =>
             {
                 IGH_GeometricGoo ghGoo;
-                if (!returnLightweight) ghGoo = Convert.RhinoObjectToGeoGoo(rhinoDoc.Objects.FindId(eGuid.ReferenceID), rhinoDoc);
-                else ghGoo = eGuid;
+                if (!returnLightweight) ghGoo = Convert.RhinoObjectToGeoGoo(rhinoDoc.Objects.FindId(ghost.ReferenceID), rhinoDoc);
+                else ghGoo = ghost;
                 return ghGoo;
             }).ToList();
             return geoGoos;

@@ -88,7 +88,7 @@ namespace SelreTo.Types.ObjectHandlers
 
             if (overwriteBakeNames)
             {
-                existingObjects = Utilities.Bake.GetExistingGuids(rhinoDoc, bakeName);
+                existingObjects = Utilities.Bake.GetExistingObjects(rhinoDoc, bakeName);
             }
 
 
