@@ -16,7 +16,7 @@ namespace SelreTo.Interaction
         static ToolStripMenuItem insertLeft;
         static ToolStripMenuItem insertRight;
         static ToolStripMenuItem insertComp;
-        static ToolStripMenuItem remSelParm;
+        static ToolStripMenuItem removeSelectedParams;
 
         static List<ToolStripMenuItem> menuItems;
 
@@ -53,12 +53,12 @@ namespace SelreTo.Interaction
             }
             if (menuStrip == null) return;
 
-            ToolStripMenuItem secodaryMenu = new ToolStripMenuItem();
-            secodaryMenu.Text = "selreTo";
+            ToolStripMenuItem selreToMenu = new ToolStripMenuItem();
+            selreToMenu.Text = "selreTo";
             SetMenuItems(canvas);
-            secodaryMenu.DropDownItems.AddRange(menuItems.ToArray());
+            selreToMenu.DropDownItems.AddRange(menuItems.ToArray());
 
-            menuStrip.Items.Add(secodaryMenu);
+            menuStrip.Items.Add(selreToMenu);
 
             GH_DocumentEditor.AggregateShortcutMenuItems += AggregateMenuItems;
         }
@@ -107,17 +107,17 @@ namespace SelreTo.Interaction
                 menuItems.Add(insertComp);
             }
 
-            if (!menuItems.Contains(remSelParm))
+            if (!menuItems.Contains(removeSelectedParams))
             {
-                remSelParm = new ToolStripMenuItem()
+                removeSelectedParams = new ToolStripMenuItem()
                 {
                     Text = "Remove selected params",
                     ShortcutKeys = (Keys.RButton | Keys.ShiftKey | Keys.Space | Keys.Shift | Keys.Alt),
                     ToolTipText = "Remove all selected description parameters and reconnect the remaining wires",
                 };
-                remSelParm.Click -= new EventHandler(RemSelParamClick);
-                remSelParm.Click += new EventHandler(RemSelParamClick);
-                menuItems.Add(remSelParm);
+                removeSelectedParams.Click -= new EventHandler(RemoveSelectedParamsClick);
+                removeSelectedParams.Click += new EventHandler(RemoveSelectedParamsClick);
+                menuItems.Add(removeSelectedParams);
             }
         }
         
@@ -129,7 +129,7 @@ namespace SelreTo.Interaction
             }
         }
 
-        static void RemSelParamClick(object sender, EventArgs e)
+        static void RemoveSelectedParamsClick(object sender, EventArgs e)
         {
             GH_Document doc = Instances.ActiveCanvas.Document;
             doc?.ScheduleSolution(1, CanvasComponentManager.RemoveSelectedParameters);
