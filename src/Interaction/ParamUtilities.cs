@@ -14,31 +14,31 @@ namespace SelreTo.Interaction
     static class ParameterUtilities
     {
         //Appoints positions around connected objects
-        internal static void AlignParams(IGH_Component component, List<IGH_Param> addedParms, bool left, float offset = 100, GH_UndoRecord undoRecord = null)
+        internal static void AlignParams(IGH_Component component, List<IGH_Param> addedParams, bool left, float offset = 100, GH_UndoRecord undoRecord = null)
         {
-            if (addedParms.Count == 0) return;
+            if (addedParams.Count == 0) return;
 
-            int orderWith = addedParms.Count;
-            float[] widths = new float[orderWith];
-            IGH_Param[] params_ = addedParms.ToArray();
+            int paramCount = addedParams.Count;
+            float[] widths = new float[paramCount];
+            IGH_Param[] sortedParams = addedParams.ToArray();
             int index = 0;
-            foreach (var param in addedParms)
+            foreach (var param in addedParams)
             {
                 widths[index] = param.Attributes.Bounds.Width;
                 index++;
             }
-            Array.Sort(widths, params_);
+            Array.Sort(widths, sortedParams);
             
-            int count = params_.Length;
+            int count = sortedParams.Length;
             
-            var paramWithFurthestReacess = params_[params_.Length - 1];
-            var furthestThrowPivot = paramWithFurthestReacess.Attributes.Pivot;
-            var furthestThrowBounds = paramWithFurthestReacess.Attributes.Bounds;
+            var paramWithFurthestReach = sortedParams[sortedParams.Length - 1];
+            var furthestThrowPivot = paramWithFurthestReach.Attributes.Pivot;
+            var furthestThrowBounds = paramWithFurthestReach.Attributes.Bounds;
 
             var compLeftBoundThrow = component.Attributes.Bounds.Left - component.Attributes.Pivot.X;
             var compRightBoundThrow = component.Attributes.Bounds.Right - component.Attributes.Pivot.X;
 
-            foreach (var param in addedParms)
+            foreach (var param in addedParams)
             {
                 var currentPivot = param.Attributes.Pivot;
                 var currentBounds = param.Attributes.Bounds;
@@ -73,9 +73,9 @@ namespace SelreTo.Interaction
         }
 
         //Adds params w/o connections
-        internal static void PlaceFloatingParams(List<IGH_Param> addedParms, float offset = 100)
+        internal static void PlaceFloatingParams(List<IGH_Param> addedParams, float offset = 100)
         {
-            foreach (var currentParam in addedParms)
+            foreach (var currentParam in addedParams)
             {
                 var currentPivot = currentParam.Attributes.Pivot;
                 var correctPivot = new PointF(currentPivot.X + offset, currentPivot.Y);
@@ -100,11 +100,11 @@ namespace SelreTo.Interaction
 
             if (param.TypeName.Equals("selreToDataDescription")) return param.NickName;
             
-            if (input) { foreach (var recipient in param.Sources) {
-                if (recipient.TypeName.Equals("selreToDataDescription")) return recipient.NickName; } }
-
-            if (!input) { foreach (var source in param.Recipients) {
+            if (input) { foreach (var source in param.Sources) {
                 if (source.TypeName.Equals("selreToDataDescription")) return source.NickName; } }
+
+            if (!input) { foreach (var recipient in param.Recipients) {
+                if (recipient.TypeName.Equals("selreToDataDescription")) return recipient.NickName; } }
 
             if (param.Name != "") name = param.Name;
             else name = param.NickName; //catches original

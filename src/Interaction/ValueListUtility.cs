@@ -118,13 +118,13 @@ namespace SelreTo.Interaction
                     throw new ArgumentOutOfRangeException(nameof(valueListType), valueListType, null);
             }
 
-            var vlis = keySet.Select(key => new GH_ValueListItem(key, "\"" + key + "\"")).ToList();
+            var valueListItems = keySet.Select(key => new GH_ValueListItem(key, "\"" + key + "\"")).ToList();
 
             var vl = param.Sources[0] as GH_ValueList;
             if (vl == null) return;
 
             vl.ListItems.Clear();
-            vl.ListItems.AddRange(vlis);
+            vl.ListItems.AddRange(valueListItems);
             ResetValueList(vl);
         }
 
@@ -204,21 +204,21 @@ namespace SelreTo.Interaction
 
         static void GetJustifications(ref List<string> keySet)
         {
-            var jArray = new string[] { "BottomLeft", "MiddleLeft", "TopLeft", "BottomCenter", "MiddleCenter", "TopCenter", "BottomRight", "MiddleRight", "TopRight" };
-            keySet.AddRange(jArray);
+            var justifications = new string[] { "BottomLeft", "MiddleLeft", "TopLeft", "BottomCenter", "MiddleCenter", "TopCenter", "BottomRight", "MiddleRight", "TopRight" };
+            keySet.AddRange(justifications);
             keySet.Sort();
         }
 
         static void GetTypes(ref List<string> keySet)
         {
-            var jArray = new string[] { "Point", "Curve", "Arc", "Circle", "Ellipse", "Line", "Polyline", "Brep", "Surface", "Polysurface", "Extrusion", "Block", "Text", "TextDot", "Dimension", "LinearDimension", "AngularDimension", "RadialDimension", "Hatch", "Leader" };
-            keySet.AddRange(jArray);
+            var types = new string[] { "Point", "Curve", "Arc", "Circle", "Ellipse", "Line", "Polyline", "Brep", "Surface", "Polysurface", "Extrusion", "Block", "Text", "TextDot", "Dimension", "LinearDimension", "AngularDimension", "RadialDimension", "Hatch", "Leader" };
+            keySet.AddRange(types);
         }
 
         static void GetColorSources(ref List<string> keySet)
         {
-            var cArray = new string[] { "Object", "Layer", "Parent", "Material" };
-            keySet.AddRange(cArray);
+            var colorSources = new string[] { "Object", "Layer", "Parent", "Material" };
+            keySet.AddRange(colorSources);
             keySet.Sort();
         }
 
