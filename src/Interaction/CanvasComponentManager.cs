@@ -172,27 +172,27 @@ namespace SelreTo.Interaction
             if (undoRecord.ActionCount > 0) doc.UndoUtil.RecordEvent(undoRecord);
         }
 
-        private static void RemoveParameter(IGH_Param parm, GH_UndoRecord undoRecord)
+        private static void RemoveParameter(IGH_Param param, GH_UndoRecord undoRecord)
         {
-            List<IGH_Param> outputs = ParameterUtilities.CopyList(parm.Sources.ToList());
-            List<IGH_Param> inputs = ParameterUtilities.CopyList(parm.Recipients.ToList());
+            List<IGH_Param> outputs = ParameterUtilities.CopyList(param.Sources.ToList());
+            List<IGH_Param> inputs = ParameterUtilities.CopyList(param.Recipients.ToList());
             if (outputs.Count == 0 || inputs.Count == 0) return;
             foreach (IGH_Param input in inputs)
             {
                 GH_WireAction wire = new GH_WireAction(input);
                 undoRecord.AddAction(wire);
-                int insertIndex = input.Sources.IndexOf(parm);
+                int insertIndex = input.Sources.IndexOf(param);
                 foreach (IGH_Param output in outputs)
                 {
                     input.AddSource(output, insertIndex++);
-                    input.RemoveSource(parm);
+                    input.RemoveSource(param);
                 }
             }
 
             GH_Document canvasActiveDoc = Instances.ActiveCanvas.Document;
-            GH_RemoveObjectAction remove = new GH_RemoveObjectAction(parm);
+            GH_RemoveObjectAction remove = new GH_RemoveObjectAction(param);
             undoRecord.AddAction(remove);
-            canvasActiveDoc.RemoveObject(parm, false);
+            canvasActiveDoc.RemoveObject(param, false);
         }
         #endregion
     }
