@@ -31,7 +31,7 @@ namespace SelreTo.Types.ObjectHandlers
 
             if (!Files.FilePathIsValidToWriteRhinoFile(destinationPath, false)) throw new AccessViolationException("File cannot be written to. Either it is locked, or is not a valid Rhino filepath.");
 
-            using var selreToModel = RhinoDoc.CreateHeadless(null);
+            using var mergedDoc = RhinoDoc.CreateHeadless(null);
 
             foreach (var sourceFilePath in sourceFilePaths)
             {
@@ -41,22 +41,22 @@ namespace SelreTo.Types.ObjectHandlers
 
                     foreach (Layer sourceLayer in sourceDoc.Layers)
                     {
-                        FindOrAddLayerToRhino(sourceLayer, sourceDoc, selreToModel, false);
+                        FindOrAddLayerToRhino(sourceLayer, sourceDoc, mergedDoc, false);
                     }
 
                     foreach (InstanceDefinition sourceInstanceDef in sourceDoc.InstanceDefinitions)
                     {
-                        FindOrAddInstanceDefinition(sourceInstanceDef, sourceDoc, selreToModel, BakeSettings.DuplicateBlockNameMethod);
+                        FindOrAddInstanceDefinition(sourceInstanceDef, sourceDoc, mergedDoc, BakeSettings.DuplicateBlockNameMethod);
                     }
 
                     foreach (var dimStyle in sourceDoc.DimStyles)
                     {
-                        FindOrAddDimStyle(dimStyle.Id, sourceDoc, selreToModel, BakeSettings.DuplicateDimStyle);
+                        FindOrAddDimStyle(dimStyle.Id, sourceDoc, mergedDoc, BakeSettings.DuplicateDimStyle);
                     }
 
                     foreach (var rhObj in sourceDoc.Objects)
                     {
-                        AddRhinoObjectToFile(rhObj, sourceDoc, selreToModel);
+                        AddRhinoObjectToFile(rhObj, sourceDoc, mergedDoc);
                     }
                 }
 
@@ -66,9 +66,9 @@ namespace SelreTo.Types.ObjectHandlers
             bool success = false;
 
             if (version == 0)
-                version = selreToModel.ReadFileVersion();
+                version = mergedDoc.ReadFileVersion();
 
-            success = networkSave ? Files.NetworkSave(selreToModel, destinationPath, version) : selreToModel.SaveAs(destinationPath, version);
+            success = networkSave ? Files.NetworkSave(mergedDoc, destinationPath, version) : mergedDoc.SaveAs(destinationPath, version);
 
             return success;
         }

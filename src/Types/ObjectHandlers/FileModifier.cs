@@ -94,20 +94,20 @@ internal class FileModifier : ObjectCourier
 				_guidsToAdd.Add(guid);
 			}
 		}
-		foreach (IGH_Goo item2 in itemsToDelete)
+		foreach (IGH_Goo item in itemsToDelete)
 		{
-			switch (item2)
+			switch (item)
 			{
-			case SelreToGhost selreToGhost2:
-				_guidsToDelete.Add(selreToGhost2.ReferenceID);
+			case SelreToGhost selreToGhost:
+				_guidsToDelete.Add(selreToGhost.ReferenceID);
 				continue;
-			case SelreToAttributedGeometry { IsReferencedGeometry: not false } selreToAttributedGeometry2:
-				_guidsToDelete.Add(selreToAttributedGeometry2.ReferenceID);
+			case SelreToAttributedGeometry { IsReferencedGeometry: not false } selreToAttributedGeometry:
+				_guidsToDelete.Add(selreToAttributedGeometry.ReferenceID);
 				continue;
 			}
-			if (GH_Convert.ToGUID(item2, out var guid2, GH_Conversion.Both))
+			if (GH_Convert.ToGUID(item, out var guid, GH_Conversion.Both))
 			{
-				_guidsToDelete.Add(guid2);
+				_guidsToDelete.Add(guid);
 			}
 		}
 	}
@@ -115,18 +115,18 @@ internal class FileModifier : ObjectCourier
 	private bool Execute()
 	{
 		_targetDoc = RhinoDoc.CreateHeadless(_currentTargetFilePath);
-		foreach (RhinoObject item in _guidsToAdd.Select((Guid g) => RhinoDoc.ActiveDoc.Objects.FindId(g) ?? throw SelreToException.RhinoObjectNotFound(g)))
+		foreach (RhinoObject rhinoObject in _guidsToAdd.Select((Guid g) => RhinoDoc.ActiveDoc.Objects.FindId(g) ?? throw SelreToException.RhinoObjectNotFound(g)))
 		{
-			AddRhinoObjectToFile(item, RhinoDoc.ActiveDoc, _targetDoc);
+			AddRhinoObjectToFile(rhinoObject, RhinoDoc.ActiveDoc, _targetDoc);
 		}
-		foreach (string item2 in _objectDictionary.Keys.Select((string x) => x).ToList())
+		foreach (string filePath in _objectDictionary.Keys.ToList())
 		{
-			if (!_modelDictionary.ContainsKey(item2))
+			if (!_modelDictionary.ContainsKey(filePath))
 			{
-				_modelDictionary.Add(item2, RhinoDoc.CreateHeadless(item2));
+				_modelDictionary.Add(filePath, RhinoDoc.CreateHeadless(filePath));
 			}
-			RhinoDoc doc = _modelDictionary[item2];
-			foreach (Guid guid in _objectDictionary[item2])
+			RhinoDoc doc = _modelDictionary[filePath];
+			foreach (Guid guid in _objectDictionary[filePath])
 			{
 				RhinoObject rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(guid) ?? doc.Objects.FindId(guid) ?? throw SelreToException.RhinoObjectNotFound(guid);
 				AddRhinoObjectToFile(rhinoObject, doc, _targetDoc);

@@ -27,45 +27,45 @@ internal abstract class ObjectCourier
 		{
 			return _layerMap[(sourceDoc, layer.Index)];
 		}
-		string text = Attributes.RemoveFileNameFromLayer(layer.FullPath);
-		int num = destinationRhinoDoc.Layers.FindByFullPath(text, -1);
-		if (num != -1)
+		string layerPath = Attributes.RemoveFileNameFromLayer(layer.FullPath);
+		int layerIndex = destinationRhinoDoc.Layers.FindByFullPath(layerPath, -1);
+		if (layerIndex != -1)
 		{
-			_layerMap.Add((sourceDoc, layer.Index), num);
+			_layerMap.Add((sourceDoc, layer.Index), layerIndex);
 			if (defaultLayerSettingsToExisting)
 			{
-				return num;
+				return layerIndex;
 			}
-			Layer layer2 = destinationRhinoDoc.Layers.FindIndex(num);
-			layer.ParentLayerId = (layer2.ParentLayerId.Equals(Guid.Empty) ? Guid.Empty : layer2.ParentLayerId);
-			destinationRhinoDoc.Layers.Modify(layer, num, quiet: true);
-			return num;
+			Layer existingLayer = destinationRhinoDoc.Layers.FindIndex(layerIndex);
+			layer.ParentLayerId = (existingLayer.ParentLayerId.Equals(Guid.Empty) ? Guid.Empty : existingLayer.ParentLayerId);
+			destinationRhinoDoc.Layers.Modify(layer, layerIndex, quiet: true);
+			return layerIndex;
 		}
-		string parentName = Layer.GetParentName(text);
+		string parentName = Layer.GetParentName(layerPath);
 		if (string.IsNullOrEmpty(parentName))
 		{
-			num = destinationRhinoDoc.Layers.Add(layer);
+			layerIndex = destinationRhinoDoc.Layers.Add(layer);
 		}
 		else
 		{
-			int num3;
-			int key = sourceDoc.Layers.FindByFullPath(parentName, -1);
-			if (_layerMap.ContainsKey((sourceDoc, key)))
+			int parentIndex;
+			int sourceParentIndex = sourceDoc.Layers.FindByFullPath(parentName, -1);
+			if (_layerMap.ContainsKey((sourceDoc, sourceParentIndex)))
 			{
-				num3 = _layerMap[(sourceDoc, key)];
+				parentIndex = _layerMap[(sourceDoc, sourceParentIndex)];
 			}
 			else
 			{
-				Layer layer3 = sourceDoc.Layers.FindIndex(key);
-				num3 = FindOrAddLayerToRhino(layer3, sourceDoc, destinationRhinoDoc, defaultLayerSettingsToExisting);
+				Layer sourceParentLayer = sourceDoc.Layers.FindIndex(sourceParentIndex);
+				parentIndex = FindOrAddLayerToRhino(sourceParentLayer, sourceDoc, destinationRhinoDoc, defaultLayerSettingsToExisting);
 			}
-			Layer layer4 = new Layer();
-			layer4.CopyAttributesFrom(layer);
-			layer4.ParentLayerId = destinationRhinoDoc.Layers.FindIndex(num3).Id;
-			num = destinationRhinoDoc.Layers.Add(layer4);
+			Layer newLayer = new Layer();
+			newLayer.CopyAttributesFrom(layer);
+			newLayer.ParentLayerId = destinationRhinoDoc.Layers.FindIndex(parentIndex).Id;
+			layerIndex = destinationRhinoDoc.Layers.Add(newLayer);
 		}
-		_layerMap.Add((sourceDoc, layer.Index), num);
-		return num;
+		_layerMap.Add((sourceDoc, layer.Index), layerIndex);
+		return layerIndex;
 	}
 
 	internal int FindOrAddInstanceDefinition(InstanceDefinition incomingDefinition, RhinoDoc sourceDoc, RhinoDoc destinationDoc, ResolveDuplicateNameMethod duplicateNameHandling)
@@ -80,9 +80,9 @@ internal abstract class ObjectCourier
 			InstanceDefinition instanceDefinition = destinationDoc.InstanceDefinitions.Find(incomingDefinition.Name);
 			if (instanceDefinition == null)
 			{
-				int num = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
-				_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num);
-				result = num;
+				int definitionIndex = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
+				_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), definitionIndex);
+				result = definitionIndex;
 			}
 			else
 			{
@@ -96,16 +96,16 @@ internal abstract class ObjectCourier
 					break;
 				case ResolveDuplicateNameMethod.AddSuffix:
 				{
-					int num2 = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc, addSuffix: true);
-					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num2);
-					result = num2;
+					int definitionIndex = MigrateInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc, addSuffix: true);
+					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), definitionIndex);
+					result = definitionIndex;
 					break;
 				}
 				case ResolveDuplicateNameMethod.Overwrite:
 				{
-					int num2 = OverwriteInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
-					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), num2);
-					result = num2;
+					int definitionIndex = OverwriteInstanceDefinition(incomingDefinition, sourceDoc, destinationDoc);
+					_instanceDefinitionMap.Add((sourceDoc, incomingDefinition.Index), definitionIndex);
+					result = definitionIndex;
 					break;
 				}
 				default:
@@ -118,45 +118,45 @@ internal abstract class ObjectCourier
 
 	internal int MigrateInstanceDefinition(InstanceDefinition instanceDefinition, RhinoDoc sourceDoc, RhinoDoc destinationDoc, bool addSuffix = false)
 	{
-		int num = -1;
-		string text = (addSuffix ? destinationDoc.InstanceDefinitions.GetUnusedInstanceDefinitionName(instanceDefinition.Name) : instanceDefinition.Name);
+		int definitionIndex = -1;
+		string definitionName = (addSuffix ? destinationDoc.InstanceDefinitions.GetUnusedInstanceDefinitionName(instanceDefinition.Name) : instanceDefinition.Name);
 		if (!string.IsNullOrEmpty(instanceDefinition.SourceArchive))
 		{
-			num = destinationDoc.InstanceDefinitions.Add(text, string.Empty, Point3d.Origin, new List<GeometryBase> { new Sphere(Plane.WorldXY, 1.0).ToBrep() });
-			destinationDoc.InstanceDefinitions.ModifySourceArchive(num, instanceDefinition.SourceArchive, instanceDefinition.UpdateType, false);
-			return num;
+			definitionIndex = destinationDoc.InstanceDefinitions.Add(definitionName, string.Empty, Point3d.Origin, new List<GeometryBase> { new Sphere(Plane.WorldXY, 1.0).ToBrep() });
+			destinationDoc.InstanceDefinitions.ModifySourceArchive(definitionIndex, instanceDefinition.SourceArchive, instanceDefinition.UpdateType, false);
+			return definitionIndex;
 		}
 		RhinoObject[] objects = instanceDefinition.GetObjects();
-		List<ObjectAttributes> list = new List<ObjectAttributes>();
+		List<ObjectAttributes> attributesList = new List<ObjectAttributes>();
 		foreach (RhinoObject rhinoObject in objects)
 		{
 			ObjectAttributes objectAttributes = rhinoObject.Attributes.Duplicate();
 			objectAttributes.LayerIndex = FindOrAddLayerToRhino(sourceDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex), sourceDoc, destinationDoc);
-			list.Add(objectAttributes);
+			attributesList.Add(objectAttributes);
 		}
-		num = destinationDoc.InstanceDefinitions.Add(text, instanceDefinition.Description, Point3d.Origin, objects.Select((RhinoObject x) => x.Geometry), list);
-		return num;
+		definitionIndex = destinationDoc.InstanceDefinitions.Add(definitionName, instanceDefinition.Description, Point3d.Origin, objects.Select((RhinoObject x) => x.Geometry), attributesList);
+		return definitionIndex;
 	}
 
 	internal int OverwriteInstanceDefinition(InstanceDefinition instanceDefinition, RhinoDoc sourceDoc, RhinoDoc destinationDoc)
 	{
-		InstanceDefinition instanceDefinition2 = destinationDoc.InstanceDefinitions.Find(instanceDefinition.Name);
-		int index = instanceDefinition2.Index;
+		InstanceDefinition existingDefinition = destinationDoc.InstanceDefinitions.Find(instanceDefinition.Name);
+		int index = existingDefinition.Index;
 		if (!string.IsNullOrEmpty(instanceDefinition.SourceArchive))
 		{
 			destinationDoc.InstanceDefinitions.ModifySourceArchive(index, instanceDefinition.SourceArchive, instanceDefinition.UpdateType, false);
 			return index;
 		}
 		RhinoObject[] objects = instanceDefinition.GetObjects();
-		List<ObjectAttributes> list = new List<ObjectAttributes>();
+		List<ObjectAttributes> attributesList = new List<ObjectAttributes>();
 		foreach (RhinoObject rhinoObject in objects)
 		{
 			ObjectAttributes objectAttributes = rhinoObject.Attributes.Duplicate();
 			objectAttributes.LayerIndex = FindOrAddLayerToRhino(sourceDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex), sourceDoc, destinationDoc);
-			list.Add(objectAttributes);
+			attributesList.Add(objectAttributes);
 		}
-		destinationDoc.InstanceDefinitions.DestroySourceArchive(instanceDefinition2, quiet: true);
-		destinationDoc.InstanceDefinitions.ModifyGeometry(instanceDefinition2.Index, objects.Select((RhinoObject x) => x.Geometry), list);
+		destinationDoc.InstanceDefinitions.DestroySourceArchive(existingDefinition, quiet: true);
+		destinationDoc.InstanceDefinitions.ModifyGeometry(existingDefinition.Index, objects.Select((RhinoObject x) => x.Geometry), attributesList);
 		return index;
 	}
 
@@ -167,8 +167,8 @@ internal abstract class ObjectCourier
 			return _dimStyleMap[dimStyleGuid];
 		}
 		DimensionStyle dimensionStyle = sourceDoc.DimStyles.FindId(dimStyleGuid);
-		SelreToModel orLoadSelreToModel = GlobalModelReference.GetOrLoadSelreToModel(destinationDoc);
-		if (orLoadSelreToModel.DimStyleTable.GetMatch(dimensionStyle) != null)
+		SelreToModel destinationModel = GlobalModelReference.GetOrLoadSelreToModel(destinationDoc);
+		if (destinationModel.DimStyleTable.GetMatch(dimensionStyle) != null)
 		{
 			_dimStyleMap.Add(dimStyleGuid, dimensionStyle.Id);
 			return dimensionStyle.Id;
@@ -186,8 +186,8 @@ internal abstract class ObjectCourier
 		Guid result;
 		if (dimensionStyle == null)
 		{
-			int num = destinationDoc.DimStyles.Add(incomingStyle.Duplicate(), false);
-			dimensionStyle = destinationDoc.DimStyles.FindIndex(num);
+			int styleIndex = destinationDoc.DimStyles.Add(incomingStyle.Duplicate(), false);
+			dimensionStyle = destinationDoc.DimStyles.FindIndex(styleIndex);
 			_dimStyleMap.Add(incomingStyle.Id, dimensionStyle.Id);
 			result = dimensionStyle.Id;
 		}
@@ -208,9 +208,9 @@ internal abstract class ObjectCourier
 				break;
 			case ResolveDuplicateNameMethod.AddSuffix:
 			{
-				string text = destinationDoc.DimStyles.GetUnusedStyleName(incomingStyle.Name);
-				int num2 = destinationDoc.DimStyles.Add(incomingStyle.Duplicate(text, Guid.Empty, Guid.Empty), false);
-				dimensionStyle = destinationDoc.DimStyles.FindIndex(num2);
+				string unusedName = destinationDoc.DimStyles.GetUnusedStyleName(incomingStyle.Name);
+				int styleIndex = destinationDoc.DimStyles.Add(incomingStyle.Duplicate(unusedName, Guid.Empty, Guid.Empty), false);
+				dimensionStyle = destinationDoc.DimStyles.FindIndex(styleIndex);
 				_dimStyleMap.Add(incomingStyle.Id, dimensionStyle.Id);
 				result = dimensionStyle.Id;
 				break;
@@ -226,24 +226,23 @@ internal abstract class ObjectCourier
 	{
 		Layer incomingLayer = sourceDoc.Layers.FindIndex(rhinoObject.Attributes.LayerIndex);
 		rhinoObject.Attributes.LayerIndex = FindOrAddLayerToRhino(incomingLayer, sourceDoc, targetDoc, defaultLayerSettingsToExisting: true);
-		Guid empty = Guid.Empty;
-		RhinoObject rhinoObject2 = rhinoObject;
-		if (rhinoObject2 is InstanceObject instanceObject)
+		Guid addedId = Guid.Empty;
+		if (rhinoObject is InstanceObject instanceObject)
 		{
 			int definitionIndex = FindOrAddInstanceDefinition(instanceObject.InstanceDefinition, sourceDoc, targetDoc, BakeSettings.DuplicateBlockNameMethod);
-			empty = targetDoc.Objects.AddInstanceObject(definitionIndex, instanceObject.InstanceXform, instanceObject.Attributes);
+			addedId = targetDoc.Objects.AddInstanceObject(definitionIndex, instanceObject.InstanceXform, instanceObject.Attributes);
 		}
-		else if (rhinoObject2 is AnnotationObjectBase annotationObjectBase)
+		else if (rhinoObject is AnnotationObjectBase annotationObjectBase)
 		{
 			Guid dimensionStyleId = annotationObjectBase.AnnotationGeometry.DimensionStyleId;
 			annotationObjectBase.AnnotationGeometry.DimensionStyleId = FindOrAddDimStyle(dimensionStyleId, sourceDoc, targetDoc, BakeSettings.DuplicateDimStyle);
-			empty = targetDoc.Objects.Add(annotationObjectBase.Geometry, annotationObjectBase.Attributes);
+			addedId = targetDoc.Objects.Add(annotationObjectBase.Geometry, annotationObjectBase.Attributes);
 		}
 		else
 		{
-			empty = targetDoc.Objects.Add(rhinoObject.Geometry, rhinoObject.Attributes);
+			addedId = targetDoc.Objects.Add(rhinoObject.Geometry, rhinoObject.Attributes);
 		}
-		return empty;
+		return addedId;
 	}
 
 	internal void ReInit()
