@@ -120,7 +120,7 @@ namespace SelreTo.Types
         #endregion
 
         #region SelreTo methods
-        public virtual GeometryBase Geometry { get { return (GeometryBase)this.m_value; } }
+        public virtual GeometryBase Geometry { get { return this.m_value; } }
 
         public virtual void SetPreviewData() { }
         

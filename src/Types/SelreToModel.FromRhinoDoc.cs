@@ -20,7 +20,7 @@ namespace SelreTo.Types
             MaterialTable = new ModelComponentMap<ModelComponent>();
             DimStyleTable = new ModelComponentMap<DimensionStyle>();
             LineTypeTable = new ModelComponentMap<Linetype>();
-            altComponentMap = new ModelComponentMap<ModelComponent>();
+            HatchPatternTable = new ModelComponentMap<ModelComponent>();
             cachedGeoDict = new Dictionary<Guid, SelreToAttributedGeometry>();
 
             rhinoDocument = rhinoDoc;

@@ -26,7 +26,7 @@ namespace SelreTo.Types
       internal ModelComponentMap<ModelComponent> MaterialTable;
       internal ModelComponentMap<DimensionStyle> DimStyleTable;
       internal ModelComponentMap<Linetype> LineTypeTable;
-      internal ModelComponentMap<ModelComponent> altComponentMap;
+      internal ModelComponentMap<ModelComponent> HatchPatternTable;
       internal Dictionary<Guid, SelreToAttributedGeometry> cachedGeoDict;
       internal Dictionary<Guid, RenderMaterial> RenderMaterials;
       internal Dictionary<Guid, Guid> RenderMaterialMap;
@@ -40,7 +40,7 @@ namespace SelreTo.Types
          MaterialTable = new ModelComponentMap<ModelComponent>();
          DimStyleTable = new ModelComponentMap<DimensionStyle>();
          LineTypeTable = new ModelComponentMap<Linetype>();
-         altComponentMap = new ModelComponentMap<ModelComponent>();
+         HatchPatternTable = new ModelComponentMap<ModelComponent>();
          cachedGeoDict = new Dictionary<Guid, SelreToAttributedGeometry>();
          rhinoDocument = selreToModel.rhinoDocument;
          LayerTable = selreToModel.LayerTable;
@@ -48,7 +48,7 @@ namespace SelreTo.Types
          InstanceDefinitionTable = selreToModel.InstanceDefinitionTable;
          DimStyleTable = selreToModel.DimStyleTable;
          LineTypeTable = selreToModel.LineTypeTable;
-         altComponentMap = selreToModel.altComponentMap;
+         HatchPatternTable = selreToModel.HatchPatternTable;
          cachedGeoDict = selreToModel.cachedGeoDict;
          RenderMaterials = selreToModel.RenderMaterials;
          RenderMaterialMap = selreToModel.RenderMaterialMap;
@@ -60,7 +60,7 @@ namespace SelreTo.Types
          MaterialTable = new ModelComponentMap<ModelComponent>();
          DimStyleTable = new ModelComponentMap<DimensionStyle>();
          LineTypeTable = new ModelComponentMap<Linetype>();
-         altComponentMap = new ModelComponentMap<ModelComponent>();
+         HatchPatternTable = new ModelComponentMap<ModelComponent>();
          cachedGeoDict = new Dictionary<Guid, SelreToAttributedGeometry>();
       }
       public SelreToModel(RhinoDoc rhinoDoc, bool cacheGeometry)
@@ -70,7 +70,7 @@ namespace SelreTo.Types
          MaterialTable = new ModelComponentMap<ModelComponent>();
          DimStyleTable = new ModelComponentMap<DimensionStyle>();
          LineTypeTable = new ModelComponentMap<Linetype>();
-         altComponentMap = new ModelComponentMap<ModelComponent>();
+         HatchPatternTable = new ModelComponentMap<ModelComponent>();
          cachedGeoDict = new Dictionary<Guid, SelreToAttributedGeometry>();
          rhinoDocument = rhinoDoc;
          readTime = System.DateTime.UtcNow;
@@ -85,7 +85,7 @@ namespace SelreTo.Types
       {
          switch (source)
          {
-            case SelreToModel g0:
+            case SelreToModel model:
                return true;
             default:
                return false;
@@ -280,8 +280,8 @@ namespace SelreTo.Types
             foreach (var hatchPattern in rhinoDoc.HatchPatterns)
             {
                if (hatchPattern.IsDeleted) continue;
-               altComponentMap.AddOrUpdate(hatchPattern, new SelreToModelComponent<ModelComponent>(hatchPattern));
-               if (hatchPattern.IsReference) altComponentMap.ResetIndex(hatchPattern);
+               HatchPatternTable.AddOrUpdate(hatchPattern, new SelreToModelComponent<ModelComponent>(hatchPattern));
+               if (hatchPattern.IsReference) HatchPatternTable.ResetIndex(hatchPattern);
             }
             if (cacheGeometry)
             {
@@ -358,9 +358,9 @@ namespace SelreTo.Types
             foreach (var hatchPattern in rhinoDoc.HatchPatterns)
             {
                if (hatchPattern.IsDeleted) continue;
-               if (altComponentMap.GetMatch(hatchPattern) != null) continue;
-               altComponentMap.AddOrUpdate(hatchPattern, new SelreToModelComponent<ModelComponent>(hatchPattern));
-               if (hatchPattern.IsReference) altComponentMap.ResetIndex(hatchPattern);
+               if (HatchPatternTable.GetMatch(hatchPattern) != null) continue;
+               HatchPatternTable.AddOrUpdate(hatchPattern, new SelreToModelComponent<ModelComponent>(hatchPattern));
+               if (hatchPattern.IsReference) HatchPatternTable.ResetIndex(hatchPattern);
             }
          }
          catch (Exception ex)

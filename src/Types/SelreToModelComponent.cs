@@ -28,9 +28,9 @@ namespace SelreTo.Types
 
         public override bool IsValid { get { return m_value.IsValid; } }
 
-        public override string TypeName { get { return "SelreTo " + ((ModelComponent)m_value).ComponentType.ToString(); } }
+        public override string TypeName { get { return "SelreTo " + m_value.ComponentType.ToString(); } }
 
-        public override string TypeDescription { get { return "SelreTo " + ((ModelComponent)m_value).ComponentType.ToString(); } }
+        public override string TypeDescription { get { return "SelreTo " + m_value.ComponentType.ToString(); } }
         internal virtual int SyncToDocument(RhinoDoc rhinoDoc, BakeSettings bakeSettings)
         {
             SelreToModel liveModel = GlobalModelReference.GetOrLoadSelreToModel(rhinoDoc);

@@ -126,7 +126,7 @@ namespace SelreTo.Types
             throw new ArgumentException("selreTo could not create the layer called: " + layer.Name);
         }
 
-        public static ArgumentOutOfRangeException KeyValueCountMistmatch() =>
+        public static ArgumentOutOfRangeException KeyValueCountMismatch() =>
             new ArgumentOutOfRangeException("The number of Keys and Values does not match.");
     }
 }

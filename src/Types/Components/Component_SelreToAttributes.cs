@@ -53,7 +53,7 @@ public class Component_SelreToAttributes : SelreToPassThroughComponent
 		}
 		if (values.Count != keys.Count)
 		{
-			throw SelreToException.KeyValueCountMistmatch();
+			throw SelreToException.KeyValueCountMismatch();
 		}
 		for (int i = 0; i < keys.Count; i++)
 		{

@@ -262,7 +262,7 @@ namespace SelreTo.Types.ObjectHandlers
 
         public void Visit(SelreToAttributedGeometry efAttGeo)
         {
-            IGH_GeometricGoo innerValue = (IGH_GeometricGoo)efAttGeo.Value;
+            IGH_GeometricGoo innerValue = efAttGeo.Value;
             switch (innerValue)
             {
                 case SelreTo.Types.Blocks.SelreToBlock efBlock:
