@@ -21,10 +21,10 @@ namespace SelreTo.Types
         internal SelreToAttributedGeometry(IGH_GeometricGoo ighGeometricGoo, SelreToData selreToData)
         {
             RememberedId = ighGeometricGoo.ReferenceID;
-            SelreToAttributedGeometry attEn = ighGeometricGoo as SelreToAttributedGeometry;
-            if (attEn != null)
+            SelreToAttributedGeometry attributedGeometry = ighGeometricGoo as SelreToAttributedGeometry;
+            if (attributedGeometry != null)
             {
-                m_value = attEn.m_value;
+                m_value = attributedGeometry.m_value;
             }
             else
             {
@@ -40,8 +40,8 @@ namespace SelreTo.Types
             var rhinoObject = rhinoDoc.Objects.FindId(referenceGuid);
             RememberedId = referenceGuid;
             m_value = Convert.RhinoObjectToGeoGoo(rhinoObject, rhinoDoc);
-            SelreToAttributedGeometry eDef = m_value as SelreToAttributedGeometry;
-            if(eDef != null) m_value = eDef.m_value;
+            SelreToAttributedGeometry attributedGeometry = m_value as SelreToAttributedGeometry;
+            if(attributedGeometry != null) m_value = attributedGeometry.m_value;
             if(RhinoDoc.ActiveDoc != null && !RhinoDoc.ActiveDoc.Equals(rhinoDoc))
             {
                 m_value.ReferenceID = Guid.Empty;

@@ -137,10 +137,10 @@ namespace SelreTo.Types
         public override bool CastFrom(object source)
         {
             if (source == null) return false;
-            var s = string.Empty;
-            if (!GH_Convert.ToString(source, out s, GH_Conversion.Primary)) return false;
-            Name = Layer.GetLeafName(s);
-            FullPath = s;
+            var layerPath = string.Empty;
+            if (!GH_Convert.ToString(source, out layerPath, GH_Conversion.Primary)) return false;
+            Name = Layer.GetLeafName(layerPath);
+            FullPath = layerPath;
             return true;
         }
         public override IGH_Goo Duplicate() => new SelreToLayer(this);

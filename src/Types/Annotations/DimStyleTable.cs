@@ -17,10 +17,10 @@ namespace SelreTo.Types.Annotations
         public static DimensionStyle StoreDimensionStyle(DimensionStyle dimensionStyle)
         {
             string name = dimensionStyle.Name;
-            DimensionStyle sp = dimensionStyle.Duplicate();
+            DimensionStyle duplicate = dimensionStyle.Duplicate();
             if (!DimensionStyles.ContainsKey(name))
             {
-                DimensionStyles.Add(name, sp);
+                DimensionStyles.Add(name, duplicate);
             }
 
             return DimensionStyles[name];

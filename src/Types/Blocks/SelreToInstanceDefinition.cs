@@ -174,9 +174,9 @@ namespace SelreTo.Types.Blocks
             UpdateType = InstanceDefinitionUpdateType.Static;
             for (var i = 0; i < geometricGoos.Count; i++)
             {
-                var g = selreToDatas.Count > 0 ? new SelreToData(selreToDatas[selreToDatas.Count > 1 ? i : 0]): new SelreToData();
+                var data = selreToDatas.Count > 0 ? new SelreToData(selreToDatas[selreToDatas.Count > 1 ? i : 0]): new SelreToData();
                 if (!geometricGoos[i].IsValid) throw SelreToException.InvalidObjectException(geometricGoos[i].IsValidWhyNot);
-                AttributedGeos.Add(new SelreToAttributedGeometry(((IGH_GeometricGoo)geometricGoos[i].Duplicate()).Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane)), g));
+                AttributedGeos.Add(new SelreToAttributedGeometry(((IGH_GeometricGoo)geometricGoos[i].Duplicate()).Transform(Transform.ChangeBasis(Plane.WorldXY, basePlane)), data));
             }
         }
 
@@ -292,10 +292,10 @@ namespace SelreTo.Types.Blocks
             {
 
                 var index = rhinoDoc.InstanceDefinitions.Add(Path.GetFileName(Name), string.Empty, Point3d.Origin, new List<GeometryBase> { (new Sphere(Plane.WorldXY, 1)).ToBrep() }); // give the .3dm file a tiny sphere as a dummy geometry
-                var doc_def = rhinoDoc.InstanceDefinitions.Find(Name);
+                var linkedDefinition = rhinoDoc.InstanceDefinitions.Find(Name);
                 var added = rhinoDoc.InstanceDefinitions.ModifySourceArchive(index, SourceArchive, UpdateType, false);
-                doc_def.LayerStyle = LayerStyle;
-                model.InstanceDefinitionTable.AddOrUpdate(doc_def, this, true);
+                linkedDefinition.LayerStyle = LayerStyle;
+                model.InstanceDefinitionTable.AddOrUpdate(linkedDefinition, this, true);
                 Name = currentName;
                 return index;
             }
@@ -310,19 +310,19 @@ namespace SelreTo.Types.Blocks
 
             var (geometry, objectAttributes) = UnpackForEmbeddedBlock(rhinoDoc, duplicateResolution);
 
-            var index2 = rhinoDoc.InstanceDefinitions.Add(Name, string.Empty, Point3d.Origin, new List<GeometryBase> { (new Sphere(Plane.WorldXY, 1)).ToBrep() }); // give the block a tiny sphere as a dummy geometry
-            var added2 = rhinoDoc.InstanceDefinitions.ModifyGeometry(index2, geometry, objectAttributes);
-            if (index2 == -1)
+            var embeddedIndex = rhinoDoc.InstanceDefinitions.Add(Name, string.Empty, Point3d.Origin, new List<GeometryBase> { (new Sphere(Plane.WorldXY, 1)).ToBrep() }); // give the block a tiny sphere as a dummy geometry
+            var geometryModified = rhinoDoc.InstanceDefinitions.ModifyGeometry(embeddedIndex, geometry, objectAttributes);
+            if (embeddedIndex == -1)
             {
                 throw SelreToException.InstanceDefinitionNotCreated(Name);
             }
 
-            var doc_def2 = rhinoDoc.InstanceDefinitions.Find(Name);
-            model.InstanceDefinitionTable.AddOrUpdate(doc_def2, this, true);
+            var embeddedDefinition = rhinoDoc.InstanceDefinitions.Find(Name);
+            model.InstanceDefinitionTable.AddOrUpdate(embeddedDefinition, this, true);
 
             identityBlock.SelreToInstanceDefinition = this;
             Name = currentName;
-            return index2;
+            return embeddedIndex;
         }
 
         private (List<GeometryBase> geometryBases, List<ObjectAttributes> objectAttributesList)

@@ -148,63 +148,63 @@ public class Component_SelreToAttributes : SelreToPassThroughComponent
 			att.Attributes.LinetypeIndex = RhinoDoc.ActiveDoc.Linetypes.FindName(linetypeName)?.Index ?? -1;
 		}
 		System.Collections.Specialized.NameValueCollection userStrings = att.Attributes.GetUserStrings();
-		foreach (string item in userStrings)
+		foreach (string key in userStrings)
 		{
-			if (item.StartsWith("BakeName"))
+			if (key.StartsWith("BakeName"))
 			{
-				att.Attributes.SetUserString(item, null);
+				att.Attributes.SetUserString(key, null);
 			}
 		}
-		for (int num = 0; num < base.Params.Output.Count; num++)
+		for (int i = 0; i < base.Params.Output.Count; i++)
 		{
-			string name = base.Params.Output[num].Name;
+			string name = base.Params.Output[i].Name;
 			switch (name)
 			{
 			case "Attributes":
-				DA.SetData(num, att);
+				DA.SetData(i, att);
 				break;
 			case "Keys":
-				DA.SetDataList(num, att.GetUserStrings());
+				DA.SetDataList(i, att.GetUserStrings());
 				break;
 			case "Values":
-				DA.SetDataList(num, from k in att.Attributes.GetUserStrings().AllKeys
+				DA.SetDataList(i, from k in att.Attributes.GetUserStrings().AllKeys
 					select att.Attributes.GetUserString(k));
 				break;
 			case "Name":
-				DA.SetData(num, att.Attributes.Name);
+				DA.SetData(i, att.Attributes.Name);
 				break;
 			case "Layer":
-				DA.SetData(num, att.Layer);
+				DA.SetData(i, att.Layer);
 				break;
 			case "Colour Source":
-				DA.SetData(num, att.Attributes.ColorSource);
+				DA.SetData(i, att.Attributes.ColorSource);
 				break;
 			case "Display Colour":
 				if (att.Attributes.ColorSource != ObjectColorSource.ColorFromParent)
 				{
-					DA.SetData(num, att.GetColor());
+					DA.SetData(i, att.GetColor());
 				}
 				break;
 			case "Linetype":
 				if (att.Linetype != null && att.Linetype.Value != null)
 				{
-					DA.SetData(num, RhinoDoc.ActiveDoc.Linetypes.FindIndex(att.Attributes.LinetypeIndex).Name);
+					DA.SetData(i, RhinoDoc.ActiveDoc.Linetypes.FindIndex(att.Attributes.LinetypeIndex).Name);
 				}
 				break;
 			case "Print Colour":
-				DA.SetData(num, att.Attributes.PlotColor);
+				DA.SetData(i, att.Attributes.PlotColor);
 				break;
 			case "Print Width":
-				DA.SetData(num, att.Attributes.PlotWeight);
+				DA.SetData(i, att.Attributes.PlotWeight);
 				break;
 			case "Material Name":
 				if (att.renderMaterial != null)
 				{
-					DA.SetData(num, att.renderMaterial.Name);
+					DA.SetData(i, att.renderMaterial.Name);
 				}
 				break;
 			case "Material Source":
-				DA.SetData(num, att.Attributes.MaterialSource);
+				DA.SetData(i, att.Attributes.MaterialSource);
 				break;
 			}
 		}
