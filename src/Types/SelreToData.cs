@@ -136,8 +136,7 @@ namespace SelreTo.Types
         {
             if (typeof(ObjectAttributes).IsAssignableFrom(typeof(T)))
             {
-                object ptr = Attributes;
-                target = (T)ptr;
+                target = (T)(object)Attributes;
                 return true;
             }
 
@@ -255,8 +254,7 @@ namespace SelreTo.Types
                 case ObjectColorSource.ColorFromMaterial:
                     if (renderMaterial is null) break;
                     var convertedMaterial = renderMaterial.ConvertToPhysicallyBased(RenderTexture.TextureGeneration.Skip);
-                    var color = convertedMaterial.BaseColor.AsSystemColor();
-                    return color;
+                    return convertedMaterial.BaseColor.AsSystemColor();
                 case ObjectColorSource.ColorFromParent:
                     break;
                 default:
@@ -270,8 +268,7 @@ namespace SelreTo.Types
 
         public string GetSourceFile()
         {
-            var returnValue = sourceFilePath;
-            return returnValue ?? null;
+            return sourceFilePath;
         }
 
         #region Serialization
@@ -288,8 +285,7 @@ namespace SelreTo.Types
             valueDict["SourceModel"] = sourceFilePath;
             valueDict["LayerFullPath"] = Layer == null ? "" : Layer.FullPath;
 
-            var json = JsonConvert.SerializeObject(valueDict, Formatting.None);
-            return json;
+            return JsonConvert.SerializeObject(valueDict, Formatting.None);
         }
 
         public void FromJSON(string json)

@@ -174,9 +174,7 @@ namespace SelreTo.Types
 
         private static System.Drawing.Color GetDotTextColor(System.Drawing.Color color)
         {
-            Color result = Color.White;
-            result = (color.GetBrightness() <= 0.5 ? Color.White : Color.Black);
-            return result;
+            return color.GetBrightness() <= 0.5 ? Color.White : Color.Black;
         }
         #endregion
 

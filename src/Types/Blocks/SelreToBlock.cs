@@ -105,8 +105,7 @@ namespace SelreTo.Types.Blocks
 
         public override IGH_GeometricGoo DuplicateGeometry()
         {
-            IGH_GeometricGoo dup = new SelreToBlock(this) {m_ref_guid = Guid.Empty};
-            return dup;
+            return new SelreToBlock(this) {m_ref_guid = Guid.Empty};
         }
 
         public override void SetPreviewData()
