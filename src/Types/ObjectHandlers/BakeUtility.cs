@@ -93,7 +93,7 @@ namespace SelreTo.Types.ObjectHandlers
 
 
             //The Editor Document from any SelreTo Document should already have instance definitions and dimstyles loaded, which will be added to when baking geometry
-            //The SelreTo Doc doesn't contain the geometry but we sync all academies/instanceDefs/dimStyles to make sure everything is in order before baking
+            //The SelreTo Doc doesn't contain the geometry but we sync all layers/instanceDefs/dimStyles to make sure everything is in order before baking
             foreach (var mergedData in mergedDataSet)
             {
                 mergedData.SyncToDocument(rhinoDoc, bakeSettings);
